@@ -1,0 +1,64 @@
+using System.Collections.Generic;
+using System.Windows;
+using System.Windows.Controls;
+
+namespace OPCNet.Common
+{
+	public class TreeViewSelectedItemProps
+	{
+		public static readonly DependencyProperty SelectedItemProperty =
+		   DependencyProperty.RegisterAttached("SelectedItem", typeof(object), typeof(TreeViewSelectedItemProps),
+		   new UIPropertyMetadata(null, OnSelectedItemChanged));
+
+		/// <summary>
+		/// The behaviour is created once per TreeView and kept strongly referenced, so a view is
+		/// never removed from this dictionary.
+		/// </summary>
+		private static readonly Dictionary<DependencyObject, TreeViewSelectedItemBehavior> Behaviors = new Dictionary<DependencyObject, TreeViewSelectedItemBehavior>();
+
+		public static object GetSelectedItem(DependencyObject obj)
+		{
+			return obj.GetValue(SelectedItemProperty);
+		}
+
+		public static void SetSelectedItem(DependencyObject obj, object value)
+		{
+			obj.SetValue(SelectedItemProperty, value);
+		}
+
+		private static void OnSelectedItemChanged(DependencyObject d, DependencyPropertyChangedEventArgs args)
+		{
+			// The property is honoured only on a TreeView. Other elements ignore it.
+			if (!(d is TreeView)) return;
+
+			if (!Behaviors.ContainsKey(d))
+				Behaviors.Add(d, new TreeViewSelectedItemBehavior(d as TreeView));
+
+			Behaviors[d].ChangeSelectedItem(args.NewValue);
+		}
+
+		private class TreeViewSelectedItemBehavior
+		{
+			private readonly TreeView view;
+
+			public TreeViewSelectedItemBehavior(TreeView view)
+			{
+				this.view = view;
+
+				// Selection made by the user flows back into the attached property, which makes
+				// the binding two-way.
+				view.SelectedItemChanged 
+					+= (sender, e) => SetSelectedItem(view, e.NewValue);
+			}
+
+			internal void ChangeSelectedItem(object p)
+			{
+				// Only a root-level container is found, because ContainerFromItem looks only at
+				// direct children. Nested or not-yet-generated items stay unselected.
+				var item = view.ItemContainerGenerator.ContainerFromItem(p);
+				if (item is TreeViewItem)
+					((TreeViewItem)item).IsSelected = true;
+			}
+		}
+	}
+}

@@ -1,0 +1,10 @@
+using CommandLine;
+
+namespace OPCNet.ViewModel.Updater
+{
+    public class ConsoleOptions
+    {
+        [Option('t')]
+        public bool IsTestUpdate { get; set; }
+    }
+}
