@@ -364,12 +364,12 @@ namespace JallaDex.IO
             var endMarker = Encoding.UTF8.GetString(new byte[] { 0x0D });
             do
             {
-                if (stream.Read(buffer, 0, 1) != 0)
-                {
-                    // Each byte is decoded on its own, so multi-byte UTF-8 characters are not
-                    // rebuilt; the protocol's ASCII frames are unaffected.
-                    sb.Append(Encoding.UTF8.GetChars(buffer).First());
-                }
+                // Zero bytes read means the peer has closed the connection.
+                if (stream.Read(buffer, 0, 1) == 0)
+                    throw new IOException(Resources.IOException_NoConnected);
+                // Each byte is decoded on its own, so multi-byte UTF-8 characters are not
+                // rebuilt; the protocol's ASCII frames are unaffected.
+                sb.Append(Encoding.UTF8.GetChars(buffer).First());
             } while (!sb.ToString().EndsWith(endMarker));
 
             return sb.ToString().Substring(0, sb.Length - endMarker.Length);

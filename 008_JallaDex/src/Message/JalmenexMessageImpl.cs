@@ -122,7 +122,7 @@ namespace JallaDex.Message
                 using (var ms = new MemoryStream(2 + dataBlock.Length))
                 {
                     byte header = 0;
-                    if (AddressLength == AddressLengthType.Byte)
+                    if (AddressLength == AddressLengthType.Bits8)
                     {
                         ms.WriteByte((byte)Address);
                     }
@@ -158,7 +158,7 @@ namespace JallaDex.Message
             if (frame.Length < 6)
                 throw new FormatException(string.Format(Resources.FormatException_MinFrameSize, 6));
 
-            if (addressLength == AddressLengthType.Byte)
+            if (addressLength == AddressLengthType.Bits8)
             {
                 Address = frame[0];
             }

@@ -11,7 +11,7 @@ namespace JallaDex.Message
     /// Device reply to a write, echoing the written data and, for array elements, the index that
     /// follows it.
     /// </summary>
-    public class WriteDataBlockResponse : AbstractJalmenexMessageWithData
+    public class WriteDataBlockResponse : AbstractJalmenexMessageWithData, IJalmenexMessage
     {
         private string _parameterName;
 
