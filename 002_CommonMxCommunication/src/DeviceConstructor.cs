@@ -22,8 +22,8 @@ namespace CommonMxCommunication
 
     using Modbus.Device;
 
-    using Owen.Common.Tools.Crypto;
-    using Owen.Common.Tools.Logging;
+    using Jalmenex.Common.Tools.Crypto;
+    using Jalmenex.Common.Tools.Logging;
     using TimeoutException = System.TimeoutException;
     using Attribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
     using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
@@ -113,7 +113,7 @@ namespace CommonMxCommunication
                 catch (Exception ex)
                 {
                     parameter.Status = new ErrorStatus();
-                    OwenLogging.LogErrorException(typeof(DeviceConstructor), nameof(DeviceConstructor.ReadParametersValue), communication.ToString(), ex);
+                    JalmenexLogging.LogErrorException(typeof(DeviceConstructor), nameof(DeviceConstructor.ReadParametersValue), communication.ToString(), ex);
                     isAllGood = false;
                 }
             }

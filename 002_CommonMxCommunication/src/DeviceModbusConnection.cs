@@ -22,7 +22,7 @@ namespace CommonMxCommunication
 
     using Modbus.Device;
 
-    using Owen.Common.Tools.Logging;
+    using Jalmenex.Common.Tools.Logging;
 
     using ElementType = Configurer.CommonObjects.ConfigurationClasses.ElementType;
 
@@ -146,7 +146,7 @@ namespace CommonMxCommunication
             var ownType = GetType();
             var stopWatch = new System.Diagnostics.Stopwatch();
             stopWatch.Start();
-            OwenLogging.LogMethodStartingFinished(ownType, method);
+            JalmenexLogging.LogMethodStartingFinished(ownType, method);
             try
             {
                 // Each string field is 16 holding registers, so up to 32 bytes and 32 characters
@@ -199,26 +199,26 @@ namespace CommonMxCommunication
             {
                 // Also rethrown unchanged from the fallback read in GetMxDevice, which adds no
                 // status of its own.
-                OwenLogging.LogErrorException(ownType, method, ex.Message, ex);
+                JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Error, Properties.Resources.AdditionalInfoProtocolVersionNotSupported));
             }
             catch (System.Security.Cryptography.CryptographicException)
             {
                 // Logged as info without the exception. This is the only Critical status this
                 // method adds.
-                OwenLogging.LogInfoMessage(ownType, method, string.Empty, "password");
+                JalmenexLogging.LogInfoMessage(ownType, method, string.Empty, "password");
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Critical, Properties.Resources.AdditionalInfoPasswordRequired));
             }
             catch (TreeConstructingException ex)
             {
                 // When this comes from the fallback read in GetMxDevice, an Error status was
                 // already added there, so none is added here.
-                OwenLogging.LogErrorException(ownType, method, ex.Message, ex);
-                OwenLogging.LogInfoMessage(ownType, method, communication.Address, Properties.Resources.LogConfigurationTreeConstructionError);
+                JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
+                JalmenexLogging.LogInfoMessage(ownType, method, communication.Address, Properties.Resources.LogConfigurationTreeConstructionError);
             }
             catch (ConvertingToConfigFormatException ex)
             {
-                OwenLogging.LogErrorException(ownType, method, ex.Message, ex);
+                JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
             }
             catch (System.IO.IOException ex)
             {
@@ -226,12 +226,12 @@ namespace CommonMxCommunication
                 // which rethrows them instead of marking a parameter. If the fallback read in
                 // GetMxDevice failed with one of them, it added its own status as well, so two
                 // statuses appear.
-                OwenLogging.LogErrorException(ownType, method, ex.Message, ex);
+                JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Error, Properties.Resources.DeviceDisconnectedError));
             }
             catch (InvalidOperationException ex)
             {
-                OwenLogging.LogErrorException(ownType, method, ex.Message, ex);
+                JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Error, Properties.Resources.DeviceDisconnectedError));
             }
             catch (Exception ex)
@@ -239,15 +239,15 @@ namespace CommonMxCommunication
                 // Catches everything not matched above, including failures in the analysts. C#
                 // requires the more specific catches to stay above this one.
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Error, Properties.Resources.UnknownError));
-                OwenLogging.LogErrorException(ownType, method, Properties.Resources.UnknownError, ex);
+                JalmenexLogging.LogErrorException(ownType, method, Properties.Resources.UnknownError, ex);
             }
             finally
             {
                 // Runs after the success return too, so the finish message and elapsed time are
                 // logged once per call on every path.
-                OwenLogging.LogMethodStartingFinished(ownType, method, string.Empty, false);
+                JalmenexLogging.LogMethodStartingFinished(ownType, method, string.Empty, false);
                 stopWatch.Stop();
-                OwenLogging.LogElapsedTime(ownType, method, stopWatch.Elapsed);
+                JalmenexLogging.LogElapsedTime(ownType, method, stopWatch.Elapsed);
             }
         
             // Reached only after a caught exception.
@@ -276,16 +276,16 @@ namespace CommonMxCommunication
             catch (Modbus.SlaveException)
             {
                 isCurrentPrgReadFailed = true;
-                OwenLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogCurrentPrgDownloadError);
+                JalmenexLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogCurrentPrgDownloadError);
             }
             catch (TimeoutException)
             {
                 isCurrentPrgReadFailed = true;
-                OwenLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogCurrentPrgDownloadError);
+                JalmenexLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogCurrentPrgDownloadError);
             }
             catch (TreeConstructingException)
             {
-                OwenLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogConfigurationTreeConstructionError);
+                JalmenexLogging.LogInfoMessage(ownType, method, string.Empty, Properties.Resources.LogConfigurationTreeConstructionError);
                 isCurrentPrgReadFailed = true;
                 // Only this cause of fallback adds a warning; slave exceptions and timeouts are
                 // only logged.
@@ -358,7 +358,7 @@ namespace CommonMxCommunication
             {
                 // Logs the start register and rethrows the original exception unchanged, so
                 // callers still match on its type.
-                OwenLogging.LogErrorException(typeof(DeviceModbusConnection), "GetStringFromRegister", regStart.ToString(), ex);
+                JalmenexLogging.LogErrorException(typeof(DeviceModbusConnection), "GetStringFromRegister", regStart.ToString(), ex);
                 throw;
             }
         }

@@ -15,8 +15,8 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.Properties;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
-using Owen.CommonConfiguration.Extensions;
-using Owen.Common.Tools.Logging;
+using Jalmenex.CommonConfiguration.Extensions;
+using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
 using JallaDex.Types;
 
@@ -215,7 +215,7 @@ namespace CommonFileConfigurationCommunication.Communications
 		        }
 		        catch (InvalidOperationException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
 		            // A lost connection ends the loop: the current parameter and every one not yet
 		            // read are marked failed, since further reads on the same line are not
 		            // attempted.
@@ -225,14 +225,14 @@ namespace CommonFileConfigurationCommunication.Communications
 		        }
 		        catch (IOException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                     failed.AddRange(enumerableParams.Except(sucessful));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
                 catch (TimeoutException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                     // A timeout fails only this parameter and the loop goes on, so one slow
                     // parameter yields a partial result instead of aborting the read.
                     failed.Add(parameter);
@@ -240,7 +240,7 @@ namespace CommonFileConfigurationCommunication.Communications
                 }
                 catch (Exception ex)
                 {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                     failed.Add(parameter);
                     // A generic error sets the message only when none is set yet, so a disconnect
                     // or timeout reason already recorded keeps priority.
@@ -272,7 +272,7 @@ namespace CommonFileConfigurationCommunication.Communications
 				}
 				catch (Exception ex)
 				{
-					OwenLogging.LogErrorException(typeof(DeviceModbusCommunication), "ReadParametersValues",
+					JalmenexLogging.LogErrorException(typeof(DeviceModbusCommunication), "ReadParametersValues",
 						$"{parameter.FullName}", ex, "");
 				}
 			}
@@ -301,27 +301,27 @@ namespace CommonFileConfigurationCommunication.Communications
 		        }
 		        catch (InvalidOperationException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
 		            failed.AddRange(enumerableParams.Except(sucessful));
 		            message = CommonResources.ReadParamsDisconnectError;
 		            break;
 		        }
 		        catch (IOException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                     failed.AddRange(enumerableParams.Except(sucessful));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
                 catch (TimeoutException ex)
 		        {
-                    OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                    JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                     failed.Add(parameter);
                     message = CommonResources.ReadParamsTimeoutError;
                 }
                 catch (Exception ex)
                 {
-		            OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+		            JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
 		            failed.Add(parameter);
 		            if (string.IsNullOrWhiteSpace(message)) message = CommonResources.ReadUnknownError;
                 }
@@ -338,7 +338,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			var type = GetType();
 			var sw = new Stopwatch();
 			sw.Start();
-			OwenLogging.LogMethodStartingFinished(type, method, "", true, "");
+			JalmenexLogging.LogMethodStartingFinished(type, method, "", true, "");
 			var sucessful = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 			var failed = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 			var message = string.Empty;
@@ -357,7 +357,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			        }
                     catch (InvalidOperationException ex)
                     {
-                        OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                        JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                         // Everything not yet written, including the parameter that just failed,
                         // joins the failed list, and writing stops because the connection is
                         // treated as lost.
@@ -367,7 +367,7 @@ namespace CommonFileConfigurationCommunication.Communications
                     }
                     catch (IOException ex)
                     {
-                        OwenLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
+                        JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
                         failed = failed.Concat(parameters.Except(sucessful)).ToList();
                         message = CommonResources.WriteParamsDisconnectError;
                         break;
@@ -390,9 +390,9 @@ namespace CommonFileConfigurationCommunication.Communications
 			}
 			finally
 			{
-				OwenLogging.LogMethodStartingFinished(type, method, "", false, "");
+				JalmenexLogging.LogMethodStartingFinished(type, method, "", false, "");
 				sw.Stop();
-				OwenLogging.LogElapsedTime(type, method, sw.Elapsed);
+				JalmenexLogging.LogElapsedTime(type, method, sw.Elapsed);
 			}
 		}
 

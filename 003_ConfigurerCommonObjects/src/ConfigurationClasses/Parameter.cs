@@ -7,7 +7,7 @@ using Configurer.CommonObjects.DataValidators;
 using Configurer.CommonObjects.Interfaces;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.ValueTypes;
-using Owen.Configuration;
+using Jalmenex.Configuration;
 
 namespace Configurer.CommonObjects.ConfigurationClasses
 {
@@ -39,7 +39,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 						 object value,
 						 ParameterCatalogue parent,
 						 IValidator validator = null,
-						 ElementDesiredView desiredView = ElementDesiredView.None,
+						 ElementDesiredView desiredView = ElementDesiredView.Default,
 						 string suffix = "",
 						 bool isOpearive = false,
 						 Guid? id = default(Guid?))

@@ -6,8 +6,8 @@ using System.Threading.Tasks;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Properties;
-using Owen.Common.Tools.Logging;
-using Owen.Configuration;
+using Jalmenex.Common.Tools.Logging;
+using Jalmenex.Configuration;
 
 namespace Configurer.CommonObjects.ProjectClasses
 {
@@ -266,7 +266,7 @@ namespace Configurer.CommonObjects.ProjectClasses
 			}
 			catch(Exception e)
 			{
-				OwenLogging.LogErrorException(typeof(Project), nameof(OnDeviceOnlineStatusChanged), "", e);
+				JalmenexLogging.LogErrorException(typeof(Project), nameof(OnDeviceOnlineStatusChanged), "", e);
 			}
 		}
 

@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using Owen.Configuration;
+using Jalmenex.Configuration;
 
 namespace Configurer.CommonObjects.Services
 {

@@ -78,23 +78,22 @@ namespace Configurer.CommonObjects.ValueTypes
 
 			if(PointPosition < 0)
 			{
+				// The sign is set aside so that only digits are counted and padded; for example -1234
+				// with position -2 gives "-12.34".
+				var sign = Value < 0 ? culture.NumberFormat.NegativeSign : string.Empty;
+				digits = digits.Substring(sign.Length);
+				var separator = culture.NumberFormat.NumberDecimalSeparator;
+
 				// The separator fits inside the digits; for example 1234 with position -2 gives
 				// "12.34".
 				if(digits.Length > Math.Abs(PointPosition))
 				{
-					var separator = culture.NumberFormat.NumberDecimalSeparator;
-					// Zero and negative values get a "0" before the separator.
-					if(Value <= 0)
-					{
-						separator = "0" + separator;
-					}
-
-					return digits.Insert(digits.Length + PointPosition, separator);
+					return sign + digits.Insert(digits.Length + PointPosition, separator);
 				}
 
 				// Pads with zeros after "0."; for example 5 with position -3 gives "0.005".
 				var leadingZeros = new string('0', Math.Abs(digits.Length + PointPosition));
-				return "0" + culture.NumberFormat.CurrencyDecimalSeparator + leadingZeros + digits;
+				return sign + "0" + separator + leadingZeros + digits;
 			}
 
 			return digits;
