@@ -218,7 +218,7 @@ namespace CommonMxCommunication
                 var attribute = new Attribute(
                     ModificatorsValues.GetModificatorHumanReadableName(modificator.Header),
                     val,
-                    AccessRights.Read,
+                    AccessRights.ReadOnly,
                     modificator.GetElementType(elementType));
                 return attribute;
             }
@@ -239,15 +239,15 @@ namespace CommonMxCommunication
         /// <returns>Тип элемента</returns>
         private ElementType GetElementType(ValueTypes deviceType, IEnumerable<NodeModificator> modificators)
         {
-            // A header-9 modificator whose first byte is 4 overrides the property's value type
-            // with Status.
+            // A header-9 modificator whose first byte is 4 (the IP address view) overrides the
+            // property's value type with Ip.
             var modificator = modificators.FirstOrDefault(mod => mod.Header == 9);
             if (modificator.Value != null && modificator.Value[0] == 4)
             {
-                return ElementType.Status;
+                return ElementType.Ip;
             }
 
-            return deviceType;
+            return deviceType.ToElementType();
         }
 
         /// <summary>
@@ -292,13 +292,13 @@ namespace CommonMxCommunication
                 if ((common.Value[0] & 0x02) != 0)
                 {
                     // Нет прав на запись
-                    return AccessRights.Read;
+                    return AccessRights.ReadOnly;
                 }
             }
 
             if (property.IsWriteOnly)
             {
-                return AccessRights.Read;
+                return AccessRights.ReadOnly;
             }
 
             // No path after this point grants writing. A missing header-3 modificator gives Read,
@@ -308,7 +308,7 @@ namespace CommonMxCommunication
             if (flags.Value == null)
             {
                 // Расширенных флагов нет
-                return AccessRights.Read;
+                return AccessRights.ReadOnly;
             }
 
             var flagsExt = parameterModificators.FirstOrDefault(mod => mod.Header == 12);
@@ -322,7 +322,7 @@ namespace CommonMxCommunication
             if ((flagsExt.Value[0] & 0x1) != 0x1) return AccessRights.Deny;
 
             // Атрибут ReadOnly\ReadWrite задан(есть в устройстве), проверяем
-            return AccessRights.Read;
+            return AccessRights.ReadOnly;
         }
 
         /// <summary>

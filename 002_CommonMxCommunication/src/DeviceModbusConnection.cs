@@ -21,6 +21,7 @@ namespace CommonMxCommunication
     using Configurer.CommonObjects.Services;
 
     using Modbus.Device;
+    using Modbus.Extensions.Enron;
 
     using Jalmenex.Common.Tools.Logging;
 

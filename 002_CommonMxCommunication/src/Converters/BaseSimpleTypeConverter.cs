@@ -18,5 +18,16 @@ namespace CommonMxCommunication.Converters
 		public abstract byte[] ConvertBack(object value);
 
 		public abstract string ValueType { get; }
+
+		/// <summary>
+		/// Data lengths of values the device gives outside its parameter tree.
+		/// </summary>
+		public static class DesiredTypeView
+		{
+			/// <summary>
+			/// Seconds counted from the base date in two words.
+			/// </summary>
+			public const int ReferenseToFirstWord = 4;
+		}
 	}
 }

@@ -125,7 +125,7 @@ namespace CommonMxCommunication.Factories
             switch (desiredViewInBytes[0])
             {
                 case 0:
-                    return ElementDesiredView.Dec;
+                    return ElementDesiredView.Decimal;
                 case 1:
                     // Hex and Bin are honoured only for unsigned values; other types fall back to
                     // Default.
@@ -139,7 +139,7 @@ namespace CommonMxCommunication.Factories
                     {
                         return ElementDesiredView.Default;
                     }
-                    return ElementDesiredView.Bin;
+                    return ElementDesiredView.Binary;
                 case 4:
                     // The IP view needs an unsigned value of exactly four bytes, one per octet;
                     // any other size falls back to Default.
@@ -159,7 +159,7 @@ namespace CommonMxCommunication.Factories
             if (!string.IsNullOrWhiteSpace(suffix))
             {
                 return new Attribute(Configurer.CommonObjects.Properties.Descriptor.UnitOfMesurement, suffix,
-                    AccessRights.Read, ElementType.String);
+                    AccessRights.ReadOnly, ElementType.String);
             }
             return null;
         }
@@ -220,7 +220,7 @@ namespace CommonMxCommunication.Factories
             // Without an explicit maximum, the limit comes from the value size and element type.
             object value = maximumModificator.Value != null ? conveter.Convert(maximumModificator.Value) : DefaultMaxValue((int)node.Property.ValueSize, elementType);
             return new Attribute(ModificatorsValues.GetModificatorHumanReadableName(ModificatorsValues.MaxValue), value,
-                AccessRights.Read, elementType);
+                AccessRights.ReadOnly, elementType);
         }
 
         /// <summary>
@@ -260,7 +260,7 @@ namespace CommonMxCommunication.Factories
             NodeModificator minimumModificator = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.MinValue);
             object value = minimumModificator.Value != null ? conveter.Convert(minimumModificator.Value) : DefaultMinValue((int)node.Property.ValueSize, elementType);
             return new Attribute(ModificatorsValues.GetModificatorHumanReadableName(ModificatorsValues.MinValue), value,
-                AccessRights.Read, elementType);
+                AccessRights.ReadOnly, elementType);
         }
 
         /// <summary>

@@ -106,7 +106,7 @@ namespace CommonMxCommunication.Services
 
             using (var sr = new StreamReader(new MemoryStream(statusFromBytes), Encoding.ASCII))
             {
-                // The first line is an XML declaration whose first attribute names the text
+                // The first line is an XML declaration whose encoding attribute names the text
                 // encoding; if it is missing or unreadable, code page 1251 is used.
                 var header = sr.ReadLine();
                 try
@@ -114,8 +114,9 @@ namespace CommonMxCommunication.Services
                     var document = new XmlDocument();
                     // No resolver is set, so loading the header never fetches external resources.
                     document.XmlResolver = null;
-                    document.LoadXml(header);
-                    deviceEncoding = Encoding.GetEncoding(document.FirstChild.Attributes[0].Value);
+                    // A declaration alone is no document, so an empty root follows it.
+                    document.LoadXml(header + "<status/>");
+                    deviceEncoding = Encoding.GetEncoding(((XmlDeclaration)document.FirstChild).Encoding);
                 }
                 catch (Exception)
                 {
@@ -172,7 +173,7 @@ namespace CommonMxCommunication.Services
                                         case ElementDesiredView.Hex:
                                             valueParameterId = uint.Parse(valueParameterId).ToString("X");
                                             break;
-                                        case ElementDesiredView.IpAddres:
+                                        case ElementDesiredView.Ip:
                                             valueParameterId = new IPAddress(long.Parse(valueParameterId)).ToString();
                                             break;
                                         case ElementDesiredView.Binary:

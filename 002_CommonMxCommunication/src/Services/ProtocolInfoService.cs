@@ -100,8 +100,8 @@ namespace CommonMxCommunication.Services
             dataRow[Resources.RegistryCount] = communicationInfo.WordsLength;
             // Readable parameters list function 3 and writable ones 16; "-" marks an access the
             // parameter does not allow.
-            dataRow[Resources.ReadFunction] = (parameter.AccessRights == AccessRights.ReadOnly || parameter.AccessRights == AccessRights.ReadWrite) ? "3" : "-";
-            dataRow[Resources.WriteFunction] = (parameter.AccessRights == AccessRights.WriteOnly || parameter.AccessRights == AccessRights.ReadWrite) ? "16" : "-";
+            dataRow[Resources.ReadFunction] = (parameter.AccessRights == AccessRights.ReadOnly || parameter.AccessRights == AccessRights.ReadWrite || parameter.AccessRights == AccessRights.ReadWriteByPassword) ? "3" : "-";
+            dataRow[Resources.WriteFunction] = (parameter.AccessRights == AccessRights.WriteOnly || parameter.AccessRights == AccessRights.ReadWrite || parameter.AccessRights == AccessRights.ReadWriteByPassword) ? "16" : "-";
             dataRow[Resources.DataType] = communicationInfo.DataType;
             dataRow[Resources.Group] = parameter.Parent?.Name;
 

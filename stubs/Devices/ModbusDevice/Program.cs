@@ -12,7 +12,8 @@ namespace ModbusDevice
     using System.Threading;
 
     /// <summary>
-    /// ModbusDevice tcp &lt;port&gt; &lt;folder&gt; | serial &lt;portName&gt; &lt;folder&gt;.
+    /// ModbusDevice tcp &lt;port&gt; &lt;folder&gt; | serial &lt;portName&gt; &lt;folder&gt; | mx &lt;folder&gt; [password]
+    /// (the last writes the sample MX device folder, see MxSample).
     /// The folder holds registers.txt (lines "unit N", or "coil|discrete|holding|input ADDRESS VALUE..." giving
     /// consecutive addresses; numbers decimal or 0x hex; '#' starts a comment) and files XXXX.bin named by the
     /// file number in four hex digits. Writes are kept: registers as lines appended to registers.txt, files in place.
@@ -38,9 +39,15 @@ namespace ModbusDevice
 
         public static int Main(string[] args)
         {
+            if (args.Length >= 2 && args.Length <= 3 && args[0] == "mx")
+            {
+                MxSample.Write(args[1], args.Length == 3 ? args[2] : string.Empty);
+                return 0;
+            }
+
             if (args.Length != 3 || (args[0] != "tcp" && args[0] != "serial"))
             {
-                Console.Error.WriteLine("usage: ModbusDevice tcp <port> <folder> | serial <portName> <folder>");
+                Console.Error.WriteLine("usage: ModbusDevice tcp <port> <folder> | serial <portName> <folder> | mx <folder> [password]");
                 return 2;
             }
 
