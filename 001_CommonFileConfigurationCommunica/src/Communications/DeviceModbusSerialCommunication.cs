@@ -13,7 +13,6 @@ namespace CommonFileConfigurationCommunication.Communications
 	using Configurer.CommonObjects.ConfigurationClasses;
 	using Configurer.CommonObjects.Exceptions;
 	using Configurer.CommonObjects.ProjectClasses;
-	using global::Configuration.Extensions;
 	using Modbus.Device;
 	using Jalmenex.Common.ModbusConfigurations.Communications;
 	using Jalmenex.Common.Tools.Logging;

@@ -8,7 +8,7 @@ using System.Runtime.Serialization;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication.Communications.Loaders;
 using CommonFileConfigurationCommunication.Services;
-using CommonFileConfigurationCommunication.Services.OwenProtocol;
+using CommonFileConfigurationCommunication.Services.JalmenexProtocol;
 using Configurer.CommonObjects;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Exceptions;
@@ -56,7 +56,7 @@ namespace CommonFileConfigurationCommunication.Communications
 		[DataMember] public Bitmap OfflineImage { get; private set; }
 
 		[DataMember]
-		private readonly OwenMasterLoader _loader;
+		private readonly JalmenexMasterLoader _loader;
 
         /// <summary>
         /// Address is the display text, for example "16 (COM3)"; _address holds the parsed number,
@@ -70,7 +70,7 @@ namespace CommonFileConfigurationCommunication.Communications
             _address = int.Parse(comSettings.Address);
             Version = version;
 			AdditionalInfo = addInfo;
-            _loader = new OwenMasterLoader { CommunicationSettings = comSettings };
+            _loader = new JalmenexMasterLoader { CommunicationSettings = comSettings };
 
 			// Without supplied services, only the protocol info service is registered, so
 			// GetService returns null for the online-check and conflict services.
@@ -83,7 +83,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			else
 			{
 				_availableServices = new Dictionary<string, IDeviceService>();
-				AvailableServices.Add(typeof(IProtocolInfoService).Name, new OwenProtocolInfo(Resources.OwenProtocol));
+				AvailableServices.Add(typeof(IProtocolInfoService).Name, new JalmenexProtocolInfo(Resources.OwenProtocol));
 			}
 		}
 
@@ -96,7 +96,7 @@ namespace CommonFileConfigurationCommunication.Communications
 		{
 			// Replaces the loader created by the chained constructor; both carry the same
 			// settings.
-			_loader = new OwenMasterLoader { CommunicationSettings = comSettings };
+			_loader = new JalmenexMasterLoader { CommunicationSettings = comSettings };
 			// The services are the same instances as in the source communication, so repointing
 			// their loaders changes that communication's services too.
 			foreach (var ds in communication.AvailableServices.Values.OfType<ICommunicationRequiredService>())
@@ -123,14 +123,14 @@ namespace CommonFileConfigurationCommunication.Communications
 
 	            if (onlineCheckService == null)
 	            {
-	                var x = (OwenParameterCommunication)parameters.First().CommunicationParameters;
+	                var x = (JalmenexParameterCommunication)parameters.First().CommunicationParameters;
 	                await _loader.ReadData(x.Hash, x.ChannelIndex, x.Index);
 	            }
 	            else
 	            {
 	                foreach (var parameter in onlineCheckService.OnlineCheckParameters)
 	                {
-	                    var com = (OwenParameterCommunication)parameter.CommunicationParameters;
+	                    var com = (JalmenexParameterCommunication)parameter.CommunicationParameters;
 	                    var val = await com.ReadData(_loader, parameter);
 	                    // Any mismatch with the expected value means another device or none
 	                    // answers at this address, so the check stops as Offline before the
@@ -147,7 +147,7 @@ namespace CommonFileConfigurationCommunication.Communications
 	            {
 	                foreach (var parameter in conflictService.ConflictCheckParameters)
 	                {
-	                    var com = (OwenParameterCommunication) parameter.CommunicationParameters;
+	                    var com = (JalmenexParameterCommunication) parameter.CommunicationParameters;
 	                    var val = await com.ReadData(_loader, parameter);
 	                    // A mismatch here marks a conflict but reading continues, so every
 	                    // conflict parameter still adds to the identity hash.
@@ -205,7 +205,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			var message = string.Empty;
 		    foreach (var parameter in enumerableParams)
 		    {
-                var parameterCom = (OwenParameterCommunication)parameter.CommunicationParameters;
+                var parameterCom = (JalmenexParameterCommunication)parameter.CommunicationParameters;
 		        try
 		        {
                     var value = await parameterCom.ReadData(_loader, parameter);
@@ -264,7 +264,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			{
 				try
 				{
-					var value = await ((OwenParameterCommunication) parameter.CommunicationParameters).ReadData(_loader, parameter);
+					var value = await ((JalmenexParameterCommunication) parameter.CommunicationParameters).ReadData(_loader, parameter);
 				    if (value != null)
 				    {
 				        result[parameter] = value;
@@ -291,7 +291,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			var message = string.Empty;
 		    foreach (var parameter in enumerableParams)
 		    {
-                var parameterCom = (OwenParameterCommunication)parameter.CommunicationParameters;
+                var parameterCom = (JalmenexParameterCommunication)parameter.CommunicationParameters;
 		        try
 		        {
                     var value = await parameterCom.ReadData(_loader, parameter);
@@ -346,7 +346,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			{
 			    foreach (var parameter in parameters)
 			    {
-			        var parameterCom = (OwenParameterCommunication) parameter.CommunicationParameters;
+			        var parameterCom = (JalmenexParameterCommunication) parameter.CommunicationParameters;
 				    try
 			        {
 			            await parameterCom.WriteData(_loader, parameter);
@@ -407,6 +407,14 @@ namespace CommonFileConfigurationCommunication.Communications
 			return await ReadOwenParameters(paramList);
 		}
 		#endregion
+
+		/// <summary>
+		/// A file-configured device has no password to read it again with.
+		/// </summary>
+		public Task<Device> RereadDevice(string password, System.Threading.CancellationToken cancellationToken)
+		{
+			throw new NotSupportedException();
+		}
 
 	    /// <summary>
 	    /// Falls back to an empty dictionary when the field is null, such as after deserialization

@@ -21,7 +21,7 @@ using DevExpress.Mvvm.POCO;
 using FileConfigurationCommunication.Views;
 using FileConfigurationCommunication.Properties;
 using Jalmenex.Common.ModbusConfigurations.Communications;
-using Jalmenex.Common.ModbusConfigurations.Converters;
+using CommonMxCommunication.Converters;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Interfaces;
@@ -172,6 +172,15 @@ namespace FileConfigurationCommunication.Communications
 
         /// <inheritdoc />
         public bool IsNetworkScanAvailable => false;
+
+        /// <summary>
+        /// Devices are found one at a time by their configuration, so there is no network scan.
+        /// </summary>
+        public Task<List<Device>> ScanNetworkAsync(CommunicationChannel channel, string password,
+            IProgress<ScanNetworkAsyncProgress> progress, CancellationToken cancellationToken)
+        {
+            throw new NotSupportedException();
+        }
 
         /// <inheritdoc />
         public List<Type> KnownTypes

@@ -56,7 +56,7 @@ namespace FenleLix.Classes {
                 if(_param.DesiredView == ElementDesiredView.BitMask)
                 return "BitMaskTemplate";
 
-                if (_param.DesiredView == ElementDesiredView.Phone)
+                if (_param.DesiredView == ElementDesiredView.PhoneNumber)
                     return "PhoneTemplate";
 
                 if (_param.DesiredView == ElementDesiredView.Hex)

@@ -61,9 +61,9 @@ namespace FenleLix.Factories
             _desiredViewCases = new Dictionary<ElementDesiredView, Type>
             {
                  {ElementDesiredView.BitMask, typeof (ViewModels.TreeViewModelDataTypes.BitMaskViewModel)},
-                 {ElementDesiredView.IP, typeof (IpValue)},
+                 {ElementDesiredView.Ip, typeof (IpValue)},
                  {ElementDesiredView.Bool, typeof (StringValue)},
-                 {ElementDesiredView.HEX, typeof (StringValue)},
+                 {ElementDesiredView.Hex, typeof (StringValue)},
                  {ElementDesiredView.Date, typeof (NumericValue<ulong>)}
             };
         }

@@ -11,7 +11,6 @@ using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using Jalmenex.Common.Tools.Extensions;
 using FenleLix.Classes;
-using FenleLix.Interfaces;
 using FenleLix.Properties;
 
 namespace FenleLix.ViewModels

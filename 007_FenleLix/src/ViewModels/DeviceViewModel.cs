@@ -88,6 +88,11 @@ namespace FenleLix.ViewModels
 
 	    public bool IsConflicted => Device.IsDeviceConflict;
 
+		/// <summary>
+		/// The device has no connection: it works through the offline communication.
+		/// </summary>
+		public bool OfflineMode => Device.DeviceCommunication is DeviceOfflineCommunication;
+
 		public Bitmap DeviceImage => Device.IsDeviceOnline 
 				? Device.DeviceCommunication.OnlineImage ?? UIThemes.Icons32Pixel.DeviceMX110
 				: Device.DeviceCommunication.OfflineImage ?? UIThemes.Icons32Pixel.DeviceMX110Gray;
@@ -244,10 +249,10 @@ namespace FenleLix.ViewModels
 				IsBusy = true;
 				ReadWriteResult result = await Device.ReadAllParameters();
 
-				// Warning and Failure both list the message followed by one line per failed
+				// PartialSuccess and Failure both list the message followed by one line per failed
 				// parameter name; the device is still marked online afterwards because it
 				// answered.
-				if (result.Status == ReadWriteStatus.Warning || result.Status == ReadWriteStatus.Failure)
+				if (result.Status == ReadWriteStatus.PartialSuccess || result.Status == ReadWriteStatus.Failure)
 				{
 					StringBuilder builder = new StringBuilder();
 					builder.AppendLine(result.Message);
@@ -306,7 +311,7 @@ namespace FenleLix.ViewModels
 			{
 				IsBusy = true;
 				ReadWriteResult result = await Device.WriteAllParameters();
-				if (result.Status == ReadWriteStatus.Warning || result.Status == ReadWriteStatus.Failure)
+				if (result.Status == ReadWriteStatus.PartialSuccess || result.Status == ReadWriteStatus.Failure)
 				{
 					StringBuilder builder = new StringBuilder();
 					builder.AppendLine(result.Message);
@@ -363,7 +368,7 @@ namespace FenleLix.ViewModels
 			DeviceOnlineStatus status = await Device.DeviceCommunication.CheckIsOnline();
 			if (status == DeviceOnlineStatus.VersionMissmatch)
 				NotificationService.CreateCustomNotification(new NotificationViewModel("Version mismatch", "Bad luck, bro.", false)).ShowAsync();
-			Device.IsDeviceConflict = status == DeviceOnlineStatus.CommunicationConflict;
+			Device.IsDeviceConflict = status == DeviceOnlineStatus.Conflict;
 			Device.IsDeviceOnline = status != DeviceOnlineStatus.Offline;
 		}
 
@@ -374,7 +379,7 @@ namespace FenleLix.ViewModels
 			    // The info dialog opens only for an online device with no conflict; an offline
 			    // result shows nothing here.
 			    DeviceOnlineStatus status = await Device.DeviceCommunication.CheckIsOnline();
-			    if (status == DeviceOnlineStatus.OnlineNoConflict)
+			    if (status == DeviceOnlineStatus.Online)
 			    {
 					var service = Device.DeviceCommunication.GetService<IInfoService>();
 					DeviceInfo deviceInfo;
@@ -394,7 +399,7 @@ namespace FenleLix.ViewModels
 					// ShowDialog blocks until the info window closes.
 					view.ShowDialog();
 				}
-			    if (status == DeviceOnlineStatus.CommunicationConflict)
+			    if (status == DeviceOnlineStatus.Conflict)
 			    {
 				    // A conflict means the device answered, so it is marked both conflicted and
 				    // online.

@@ -8,17 +8,10 @@ using System.Windows.Threading;
 using Configurer.CommonObjects;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
-using Microsoft.Practices.Prism.Regions;
 using FenleLix.AdditionalControls.PasswordSetter;
-using FenleLix.AdditionalControls.TimeLableMenuControl;
-using FenleLix.FileExporting;
-using FenleLix.FileExporting.ExportProject;
-using FenleLix.FileExporting.ImportProject;
 using FenleLix.Messages;
-using FenleLix.Messanges;
 using FenleLix.Properties;
 using FenleLix.Tools;
-using FenleLix.UserControls;
 using FenleLix.ViewModels.RibbonViewModels;
 using FenleLix.Localization.Properties;
 using Jalmenex.Updater;
@@ -281,9 +274,8 @@ namespace FenleLix.ViewModels
                 KeyGesture = "F6"
             });
 
-            // Availability follows the isDuplicateAvailable field, and the lambda reads it each
-            // time it runs. Changing the field does not update the button by itself; the command's
-            // can-execute state has to be re-queried afterwards.
+            // Availability follows CanCopyToSimilarDevices, which the lambda runs each time the
+            // command's can-execute state is re-queried.
             DuplicateValuesButton = ViewModelSource.Create(() => new MenuButtonViewModel()
             {
                 EnabledTooltip = string.Format("{0}  \n{1}", MainResources.DuplicateValuesTxt,
@@ -291,7 +283,7 @@ namespace FenleLix.ViewModels
                 Title = MainResources.DuplicateValuesTxt,
                 LargeImageBitmap = Icons32Pixel.CloneBackground,
                 SmallImageBitmap = Icons16Pixel.CloneBackground,
-                Command = new DelegateCommand(DuplicateValues, () => isDuplicateAvailable, true),
+                Command = new DelegateCommand(DuplicateValues, CanCopyToSimilarDevices, true),
                 IsVisible = true,
                 DisabledTooltip = MainResources.DuplicateValuesDisabledTooltip,
             });
@@ -346,8 +338,8 @@ namespace FenleLix.ViewModels
                 IsEnabled = false
             });
 
-            // Availability follows the isDeviceInfo field, read inside the lambda each time it
-            // runs. Unlike the other device commands, this one does not look at SelectedDevices.
+            // Availability follows CanShowDeviceInfo: one unlocked, unconflicted device with an
+            // info service.
             DeviceInfoButton = ViewModelSource.Create(() => new MenuButtonViewModel
             {
                 IsVisible = true,
@@ -356,7 +348,7 @@ namespace FenleLix.ViewModels
                 Title = MainResources.DeviceInfo,
                 EnabledTooltip = MainResources.DeviceInfo,
                 DisabledTooltip = MainResources.SelectDeviceTxt,
-                Command = new AsyncCommand(ShowDeviceInfo, () => isDeviceInfo, false, true)
+                Command = new AsyncCommand(ShowDeviceInfo, CanShowDeviceInfo, false, true)
             });
                 //Кнопки сервисных команд======================================
             Func<bool> isArchiveAvailable = () => SelectedDevices.Count > 0 && SelectedDevices.All(device => (device.IsConflicted == false && device.IsLocked == false)) && SelectedDevices.Count(device => (device.OfflineMode == false)) >0;
@@ -473,22 +465,20 @@ namespace FenleLix.ViewModels
                                                      });
            //Для окна выбора устройства=====================================
             PopupOkCommand = new DelegateCommand(UnlockDevices);
-            // Cancel marks the device communication for rollback before closing the popup. The
-            // flag has to be set first so the closing step can see it.
+            // Cancel closes the popup and drops the locked selection.
             PopupCancelCommand = new DelegateCommand(() =>
                                                          {
-                                                             RollbackDeviceCommunication = true;
-                                                             ClosePopupAfterCommunication();
+                                                             IsPasswordPopupOpen = false;
+                                                             WriteNodes();
                                                          });
 
             // Closing the popup, however it happens, re-evaluates the read, write and delete
             // button states for the selection that results.
             PopupClosedCommand = new DelegateCommand(() => { EnableOrDisableReadWriteDeleteButton(); });
 
-            // Both buttons of the conflict popup go to the same resolver. true means OK and false
-            // means Cancel.
-            ConflictPopupOkCommand = new DelegateCommand(() => ConflikdedDeviceResolving(true));
-            ConflictPopupCancelCommand = new DelegateCommand(() => ConflikdedDeviceResolving(false));
+            // OK runs the chosen resolution; Cancel only closes the popup.
+            ConflictPopupOkCommand = new DelegateCommand(YesConflictResolv);
+            ConflictPopupCancelCommand = new DelegateCommand(CancelConflictResolv);
             // After a conflict is resolved, the button states are refreshed, just as they are when
             // the device-selection popup closes.
             ConflictPopupClosedCommand = new DelegateCommand(() => EnableOrDisableReadWriteDeleteButton());

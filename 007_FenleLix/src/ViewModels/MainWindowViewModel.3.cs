@@ -113,6 +113,11 @@ namespace FenleLix.ViewModels
         private void OnSelectionChanged(DeviceSelectionChangedMessage message)
         {
             IsConflictPopupOpen = false;
+            EnableOrDisableReadWriteDeleteButton();
+        }
+
+        private void EnableOrDisableReadWriteDeleteButton()
+        {
             foreach (var button in _buttonsIsEnabledChangeable)
             {
                 button.Command.RaiseCanExecuteChanged();
@@ -136,7 +141,7 @@ namespace FenleLix.ViewModels
                 var deviceCfg
                     = _model.Communications.SelectMany(e => e.DeviceConfigurations)
                         .FirstOrDefault(c => c.IdentityHash == identityHash);
-                ConflictDeviceName = deviceCfg?.Name ?? MainResources.ConflictConfigurationNotFoundPopupText;
+                ConflictDeviceName = deviceCfg?.Bundle?.ToString() ?? MainResources.ConflictConfigurationNotFoundPopupText;
                 IsConflictDeviceCfgFound = deviceCfg != null;
                 // A missing configuration is logged and flagged so the popup can tell the two
                 // cases apart.
@@ -243,9 +248,9 @@ namespace FenleLix.ViewModels
                 new List<MenuButtonViewModel> {ArchiveButton, FirmwareUpdateButton, DeviceCommunicationButton, DeviceInfoButton},
             };
 
-            // The watch view model's AddParameters is handed to each device so a device can add
-            // its own parameters to the watch.
-            var deviceVms = devices.Select(device => new DeviceViewModel(device, ToolBarPages, LoadParcetClassGroupParameters, contextMenu, _watchViewModel.AddParameters)).ToList();
+            // Each device gets its own tree view; the tree factory carries the watch view model's
+            // add action, so a device's parameters can be added to the watch.
+            var deviceVms = devices.Select(device => ViewModelSource.Create(() => new DeviceViewModel(device, _treeViewModule.CreateView(), _treeFactory, contextMenu))).ToList();
             foreach (var deviceVm in deviceVms)
             {
                 ((ISupportParentViewModel)deviceVm).ParentViewModel = this;
@@ -260,201 +265,6 @@ namespace FenleLix.ViewModels
         private void ModelOnPropertyChanged(object sender, PropertyChangedEventArgs propertyChangedEventArgs)
         {
         }
-
-        #endregion
-
-
-        public ObservableCollection<CategoryViewModel> ToolBarPages { get; private set; }
-        public ObservableCollection<PageViewModel> ToolBarMainPages { get; } = new ObservableCollection<PageViewModel>();
-        
-        private ObservableCollection<PageGroupViewModel> MainGroups { get; } = new ObservableCollection<PageGroupViewModel>();
-
-        public MenuButtonViewModel SaveButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarSaveTxt, new Uri("pack://application:,,,/FenleLix;component/Images/save.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel SaveAsButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarSaveAsTxt, new Uri("pack://application:,,,/FenleLix;component/Images/save.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel OpenButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarOpenTxt, new Uri("pack://application:,,,/FenleLix;component/Images/open_project.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel NewButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarNewTxt, new Uri("pack://application:,,,/FenleLix;component/Images/new.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel HelpButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarHelpTxt, new Uri("pack://application:,,,/FenleLix;component/Images/HelpButton.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel AboutButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarAboutTxt, new Uri("pack://application:,,,/FenleLix;component/Images/about.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel UpdateButton { get; } = new MenuButtonViewModel(
-            MainResources.Update, new Uri("pack://application:,,,/FenleLix;component/Images/Update.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        #region FileMenu
-
-        public ObservableCollection<MenuButtonViewModel> ToolbarFileItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-        public ObservableCollection<MenuButtonViewModel> ToolbarQuickItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-        public ObservableCollection<MenuButtonViewModel> ToolbarPageHeaderItems { get; } =
-            new ObservableCollection<MenuButtonViewModel> { };
-
-        #endregion
-
-        #region AddDevice
-
-        
-
-        public MenuButtonViewModel AddDevice { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarAddDeviceTxt, new Uri("pack://application:,,,/FenleLix;component/Images/AddDevice1.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel IpDestribution { get; } = new MenuButtonViewModel(
-            MainResources.IpDistribution, new Uri("pack://application:,,,/FenleLix;component/Images/IpDistribution.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        public MenuButtonViewModel DeleteDevice { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeleteDeviceTxt, new Uri("pack://application:,,,/FenleLix;component/Images/DeleteDevice.ico"))
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        private MenuButtonViewModel ReplaceDeviceButton { get; } = new MenuButtonViewModel(
-            FenleLix.Localization.Properties.Resources.ChangeConnectionParameters, new Uri("pack://application:,,,/FenleLix;component/Images/ReplaceCom.ico"))
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        #endregion
-
-        #region DevicesMenu
-
-        public ObservableCollection<MenuButtonViewModel> ToolbarDeviceItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-
-
-        public MenuButtonViewModel ReadDeviceData { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceCfgFromDeviceTxt, new Uri("pack://application:,,,/FenleLix;component/Images/cfg_from_module.png"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public MenuButtonViewModel WriteDeviceData { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceCfgToDeviceTxt, new Uri("pack://application:,,,/FenleLix;component/Images/cfg_to_modul.png"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public MenuButtonViewModel DuplicateValuesButton { get; } = new MenuButtonViewModel(
-            MainResources.DuplicateValuesTxt, new Uri("pack://application:,,,/FenleLix;component/Images/Copy-CFG.ico"))
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        #endregion
-
-        #region CommandsMenu
-
-        public ObservableCollection<MenuButtonViewModel> ToolbarCommunicationItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-
-
-        public MenuButtonViewModel SyncTime { get; } = new MenuButtonViewModel(
-            MainResources.SyncTimeTxt, new Uri("pack://application:,,,/FenleLix;component/Images/syncTime.png"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        #endregion
-
-        #region DebugMenu
-
-        public MenuButtonViewModel WatchWindowDevice { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceWatchWindow, new Uri("pack://application:,,,/FenleLix;component/Images/Osciloscoup.ico"))
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-
-        #endregion
-
-        #region DevicesMenu
-
-        public ObservableCollection<MenuButtonViewModel> AdditionalToolbarDeviceItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-
-        #endregion
-
-        #region WatchWindow
-
-        public MenuButtonViewModel WatchWindowMenu { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceWatchWindow, new Uri("pack://application:,,,/FenleLix;component/Images/Osciloscoup.ico"), IconLocation.ToolbarPageHeader)
-        {
-            ClickType = ClickType.RundefinedMenu
-        };
-        #endregion
-
-        #region DebugToolbarMenu
-
-        
-
-        public ObservableCollection<MenuButtonViewModel> DebugToolbarDeviceItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
-
-        #endregion
-
-        #region ServicesMenu
-
-        public MenuButtonViewModel ArchiveButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceArchiveTxt, new Uri("pack://application:,,,/FenleLix;component/Images/Archive.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public MenuButtonViewModel DeviceInfoButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceInformationTxt, new Uri("pack://application:,,,/FenleLix;component/Images/Information_16px.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public MenuButtonViewModel FirmwareUpdateButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceUploadFirmwareTxt, new Uri("pack://application:,,,/FenleLix;component/Images/firware_update_1.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public MenuButtonViewModel DeviceCommunicationButton { get; } = new MenuButtonViewModel(
-            MainResources.ToolbarDeviceOpenCommunication, new Uri("pack://application:,,,/FenleLix;component/Images/connect.ico"), IconLocation.Toolbar)
-        {
-            ClickType = ClickType.OperationMenu
-        };
-
-        public ObservableCollection<MenuButtonViewModel> ServicesDeviceItems { get; } =
-            new ObservableCollection<MenuButtonViewModel>();
 
         #endregion
 
@@ -579,7 +389,7 @@ namespace FenleLix.ViewModels
             try
             {
 
-                System.Diagnostics.Process.Start(HelpFileName);
+                System.Diagnostics.Process.Start(new System.Diagnostics.ProcessStartInfo(HelpFileName) { UseShellExecute = true });
             }
             catch (Exception)
             {

@@ -90,8 +90,8 @@ namespace FenleLix.ViewModels
                     // a failed check leaves the project changed but still lands in the catch
                     // block.
                     var onlineStatus = await dev.DeviceCommunication.CheckIsOnline();
-                    dev.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineButConflicted;
-                    dev.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineButConflicted;
+                    dev.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.Conflict;
+                    dev.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.Conflict;
 
                     // After the conflicting device is removed, selection moves to the first
                     // remaining device without a group, or is emptied if none are left. A new
@@ -180,8 +180,8 @@ namespace FenleLix.ViewModels
                     // Only the newly added device is checked; the moved device's flags were
                     // already set by hand.
                     var onlineStatus = await dev.DeviceCommunication.CheckIsOnline();
-                    dev.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.OnlineButConflicted;
-                    dev.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.OnlineButConflicted;
+                    dev.IsDeviceOnline = onlineStatus == DeviceOnlineStatus.Online || onlineStatus == DeviceOnlineStatus.Conflict;
+                    dev.IsDeviceConflict = onlineStatus == DeviceOnlineStatus.Conflict;
 
                     // определяем следующее конфликтующее устройство.
                     SelectedDevices = DevicesWithoutGroup.Any() ? new ObservableCollection<DeviceViewModel>() { DevicesWithoutGroup.First() } : new ObservableCollection<DeviceViewModel>();

@@ -10,30 +10,25 @@ namespace FenleLix.ViewModels
     using System.Threading.Tasks;
     using System.Windows;
     using System.Windows.Controls;
-    using AdditionalControls.Loader;
     using AdditionalControls.PasswordSetter;
-    using Configuration;
     using Configurer.CommonObjects.ProjectClasses;
     using DevExpress.Mvvm;
     using DevExpress.Mvvm.DataAnnotations;
     using DevExpress.Mvvm.POCO;
     using Factories;
-    using Helpers;
     using Messages;
     using Models;
     using Jalmenex.UI.Framework.AttachedProperties.EventsAttached;
-    using Jalmenex.UI.Framework.ValueHolders.TypableValueHolders;
     using FenleLix.Views;
     using PluginsCommonAccessLibrary;
     using WatchCommonAccessLibrary;
-    using WatchViewModel = ViewModels.WatchViewModel;
 
     [Export(typeof(MainWindowViewModel))]
     [POCOViewModel(ImplementINotifyPropertyChanging = true)]
     public partial class MainWindowViewModel : ISupportServices
     {
         private Window _watch;
-        private readonly List<MenuButtonViewModel> _buttonsIsEnabledChangeable;
+        private readonly List<MenuButtonViewModel> _buttonsIsEnabledChangeable = new List<MenuButtonViewModel>();
         private IServiceContainer _serviceContainer;
         private ObservableCollection<DeviceViewModel> _devicesWithoutGroup;
         private const string HelpFileName = "FenleLix.chm";

@@ -5,7 +5,6 @@ using System.Threading.Tasks;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.Services.FirmwareServices;
-using CommonFileConfigurationCommunication.Communications.Communicators;
 using CommonFileConfigurationCommunication.Communications.Loaders;
 using Jalmenex.Common.Tools.Logging;
 using Jalmenex.Configuration;

@@ -6,7 +6,6 @@ using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Communications.Loaders;
 using CommonFileConfigurationCommunication.Communications.JalmenexConverters;
 using System.Runtime.Serialization;
-using CommonFileConfigurationCommunication.Communications.Communicators;
 
 namespace CommonFileConfigurationCommunication.Services.JalmenexProtocol
 {

@@ -1,6 +1,8 @@
 using System.Windows;
+using DevExpress.Mvvm;
 using DevExpress.Xpf.Core;
 using DevExpress.Xpf.Editors;
+using FenleLix.Service;
 
 namespace FenleLix.AdditionalControls.PasswordSetter
 {
@@ -9,6 +11,8 @@ namespace FenleLix.AdditionalControls.PasswordSetter
         public PasswordSetterView()
         {
             InitializeComponent();
+            // The view model given to this window shows its notices through this service.
+            DataContextChanged += (sender, e) => (e.NewValue as ISupportServices)?.ServiceContainer.RegisterService(new NotificationService());
         }
 
         private void PasswordSetterView_OnLoaded(object sender, RoutedEventArgs e)

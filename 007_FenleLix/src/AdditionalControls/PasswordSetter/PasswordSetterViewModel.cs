@@ -13,6 +13,7 @@ using DevExpress.Mvvm;
 using FenleLix.Messages;
 using Jalmenex.Common.Tools.Crypto;
 using Jalmenex.UI.Framework.ViewModels;
+using ViewModelBase = DevExpress.Mvvm.ViewModelBase;
 using FenleLix.Properties;
 using FenleLix.ViewModels;
 using Configurer.CommonObjects.Exceptions;

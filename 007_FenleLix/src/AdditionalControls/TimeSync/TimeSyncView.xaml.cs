@@ -1,4 +1,7 @@
+using DevExpress.Mvvm;
 using DevExpress.Xpf.Core;
+using FenleLix.Service;
+using System.Windows;
 using System.Windows.Controls;
 
 namespace FenleLix.AdditionalControls.TimeSync
@@ -12,7 +15,18 @@ namespace FenleLix.AdditionalControls.TimeSync
         public TimeSyncView()
         {
             InitializeComponent();
+            // The view model that takes this window shows its notices through this service.
+            DataContextChanged += (sender, e) => (e.NewValue as ISupportServices)?.ServiceContainer.RegisterService(new NotificationService());
         }
 
+        private void OnTimeEditGotFocus(object sender, RoutedEventArgs e)
+        {
+            (DataContext as TimeSyncViewModel)?.TimeEditGotFocusCommand.Execute(null);
+        }
+
+        private void OnTimeEditLostFocus(object sender, RoutedEventArgs e)
+        {
+            (DataContext as TimeSyncViewModel)?.TimeEditLostFocusCommand.Execute(null);
+        }
     }
 }

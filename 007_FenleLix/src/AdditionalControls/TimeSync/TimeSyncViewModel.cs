@@ -15,6 +15,7 @@ using FenleLix.Messages;
 using FenleLix.Properties;
 using FenleLix.ViewModels;
 using Jalmenex.UI.Framework.ViewModels;
+using ViewModelBase = DevExpress.Mvvm.ViewModelBase;
 
 namespace FenleLix.AdditionalControls.TimeSync
 {

@@ -5,8 +5,6 @@ using Configurer.CommonObjects.ProjectClasses;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
 using DevExpress.Mvvm.POCO;
-using FenleLix.ViewModels.Interfaces;
-using FenleLix.ViewModels.ProjectViewModels;
 
 namespace FenleLix.ViewModels.AddDevicesViewModels
 {

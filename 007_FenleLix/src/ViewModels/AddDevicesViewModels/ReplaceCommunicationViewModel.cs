@@ -13,7 +13,6 @@ using DevExpress.Mvvm.POCO;
 using Jalmenex.Common.Tools.Crypto;
 using Jalmenex.Common.Tools.Logging;
 using FenleLix.Localization.Properties;
-using FenleLix.ViewModels.Interfaces;
 
 namespace FenleLix.ViewModels.AddDevicesViewModels
 {
@@ -88,8 +87,8 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         _device.DeviceCommunication = newCommunication;
         var status = await _device.DeviceCommunication.CheckIsOnline();
         // Set from the result of this check and cleared again in the fallback branch below.
-        _device.IsDeviceConflict = status == DeviceOnlineStatus.Another500;
-        if (status == DeviceOnlineStatus.DeviceOnline)
+        _device.IsDeviceConflict = status == DeviceOnlineStatus.Conflict;
+        if (status == DeviceOnlineStatus.Online)
         {
           await _device.CheckParameterValuesForDifference();
           _device.IsDeviceOnline = true;

@@ -177,7 +177,7 @@ namespace FenleLix.ViewModels.ArchiveViewModels
 				switch (notificationTaskResult)
 				{
 					case DevExpress.Mvvm.NotificationResult.Activated:
-						Process.Start(FolderService.ResultPath);
+						Process.Start(new ProcessStartInfo(FolderService.ResultPath) { UseShellExecute = true });
 						break;
 					case DevExpress.Mvvm.NotificationResult.UserCanceled:
 						break;

@@ -5,8 +5,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
-using Configurer.CommonObjects.TypableValueClasses;
-using FenleLix.Service;
 using PluginsCommonAccessLibrary;
 using PluginsCommonAccessLibrary.Enums;
 using WatchCommonAccessLibrary;

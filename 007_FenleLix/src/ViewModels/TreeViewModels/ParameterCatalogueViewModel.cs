@@ -7,7 +7,6 @@ using System.Linq.Expressions;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.ProjectClasses;
-using FenleLix.Service;
 using PluginsCommonAccessLibrary;
 using PluginsCommonAccessLibrary.Enums;
 using WatchCommonAccessLibrary;

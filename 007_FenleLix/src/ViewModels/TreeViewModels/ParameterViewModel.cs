@@ -5,7 +5,6 @@ using System.ComponentModel;
 using System.Linq.Expressions;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
-using FenleLix.Service;
 using PluginsCommonAccessLibrary;
 using PluginsCommonAccessLibrary.Enums;
 using WatchCommonAccessLibrary;
@@ -250,7 +249,7 @@ namespace FenleLix.ViewModels.TreeViewModels
                 if (DesiredView == ElementDesiredView.PhoneNumber)
                     return "PhoneTemplate";
 
-                if (DesiredView == ElementDesiredView.HexView)
+                if (DesiredView == ElementDesiredView.Hex)
                     return "HexTemplate";
 
                 return ElementType + "Template";

@@ -6,6 +6,7 @@ using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.Services.FirmwareServices;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.DataAnnotations;
+using DevExpress.Mvvm.POCO;
 using FenleLix.Properties;
 
 namespace FenleLix.ViewModels.UpdateFirmwareViewModels

@@ -186,9 +186,9 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 				var status = await _device.DeviceCommunication.CheckIsOnline();
 
 				_device.IsDeviceOnline = status == DeviceOnlineStatus.Online ||
-				                         status == DeviceOnlineStatus.OnlineConflict;
+				                         status == DeviceOnlineStatus.Conflict;
 
-				_device.IsDeviceConflict = status == DeviceOnlineStatus.OnlineConflict;
+				_device.IsDeviceConflict = status == DeviceOnlineStatus.Conflict;
 			}
 			catch (TimeoutException)
 			{
