@@ -20,7 +20,7 @@ namespace JallaDex.Tests
 
         public MasterTests()
         {
-            File.WriteAllLines(_parameters, new[] { "r.oUt 0102", "SP 41C80000", "Ain:0 0011", "Ain:1 0022", "bad 0000 badcrc" });
+            File.WriteAllLines(_parameters, new[] { "r.oUt 0102", "SP 41C80000", "Ain:0 0011", "Ain:1 0022", "bad 0000 badcrc", "name 000000000000000000000000000000" });
         }
 
         public void Dispose()
@@ -51,6 +51,10 @@ namespace JallaDex.Tests
             Assert.Equal(new byte[] { 1, 2 }, _master.JalmenexRead(16, AddressLengthType.Bits8, "r.oUt"));
             _master.JalmenexWrite(16, AddressLengthType.Bits8, "SP", new byte[] { 0x42, 0, 0, 0 });
             Assert.Equal(new byte[] { 0x42, 0, 0, 0 }, _master.JalmenexRead(16, AddressLengthType.Bits8, "SP"));
+            // The data field holds up to 15 bytes.
+            var name = System.Text.Encoding.ASCII.GetBytes("JALMENEX DEVICE");
+            _master.JalmenexWrite(16, AddressLengthType.Bits8, "name", name);
+            Assert.Equal(name, _master.JalmenexRead(16, AddressLengthType.Bits8, "name"));
         }
 
         [Fact]
@@ -89,6 +93,9 @@ namespace JallaDex.Tests
             // The master opens "COM<n>", which on Linux is a path: socat links it here to one end of a pair.
             var number = 40 + Environment.ProcessId % 50;
             var deviceEnd = Path.GetFullPath("device" + number);
+            // Links left by an earlier run would be taken for the new pair.
+            File.Delete("COM" + number);
+            File.Delete(deviceEnd);
             using var socat = Process.Start("socat", $"pty,raw,echo=0,link=COM{number} pty,raw,echo=0,link={deviceEnd}");
             try
             {
@@ -108,6 +115,8 @@ namespace JallaDex.Tests
             finally
             {
                 socat.Kill();
+                File.Delete("COM" + number);
+                File.Delete(deviceEnd);
             }
         }
     }

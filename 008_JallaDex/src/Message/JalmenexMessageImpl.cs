@@ -101,8 +101,9 @@ namespace JallaDex.Message
                     dataList.AddRange(BitConverter.GetBytes(RequestParameterHash.Value).Reverse());
                 if (TimeStamp != null)
                     dataList.AddRange(BitConverter.GetBytes(TimeStamp.Value).Reverse());
-                // 15 is the largest data field the 4-bit size field in the header can hold.
-                if (dataList.Count > 15)
+                // 15 is the largest data field the 4-bit size field in the header can hold; the
+                // two hash bytes are not part of that field.
+                if (dataList.Count - 2 > 15)
                 {
                     throw new FormatException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
                 }
