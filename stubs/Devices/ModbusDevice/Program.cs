@@ -10,6 +10,7 @@ namespace ModbusDevice
     using System.Net;
     using System.Net.Sockets;
     using System.Threading;
+    using Modbus.IO;
 
     /// <summary>
     /// ModbusDevice tcp &lt;port&gt; &lt;folder&gt; | serial &lt;portName&gt; &lt;folder&gt; | mx &lt;folder&gt; [password]
@@ -113,8 +114,8 @@ namespace ModbusDevice
                 {
                     while (true)
                     {
-                        var header = ReadExactly(stream, 7);
-                        var pdu = ReadExactly(stream, ((header[4] << 8) | header[5]) - 1);
+                        var header = ModbusIpTransport.ReadExactly(stream, 7);
+                        var pdu = ModbusIpTransport.ReadExactly(stream, ((header[4] << 8) | header[5]) - 1);
                         var reply = Handle(header[6], pdu);
                         if (reply == null)
                         {
@@ -136,23 +137,6 @@ namespace ModbusDevice
             }
         }
 
-        private static byte[] ReadExactly(Stream stream, int count)
-        {
-            var buffer = new byte[count];
-            for (var read = 0; read < count;)
-            {
-                var n = stream.Read(buffer, read, count - read);
-                if (n == 0)
-                {
-                    throw new IOException("closed");
-                }
-
-                read += n;
-            }
-
-            return buffer;
-        }
-
         /// <summary>
         /// RTU: the function code tells the request's length; a frame with a wrong CRC or an unknown
         /// function is dropped with whatever follows it on the line.
@@ -168,22 +152,22 @@ namespace ModbusDevice
                 {
                     port.ReadTimeout = SerialPort.InfiniteTimeout;
                     var length = 2;
-                    ReadSerial(port, buffer, 0, 1);
+                    ModbusRtuTransport.Read(port, buffer, 0, 1);
                     port.ReadTimeout = 100;
                     try
                     {
-                        ReadSerial(port, buffer, 1, 1);
+                        ModbusRtuTransport.Read(port, buffer, 1, 1);
                         switch (buffer[1])
                         {
                             case 1: case 2: case 3: case 4: case 5: case 6:
                                 length = 8;
                                 break;
                             case 15: case 16:
-                                ReadSerial(port, buffer, 2, 5);
+                                ModbusRtuTransport.Read(port, buffer, 2, 5);
                                 length = 7 + 2 + buffer[6];
                                 break;
                             case 20: case 21:
-                                ReadSerial(port, buffer, 2, 1);
+                                ModbusRtuTransport.Read(port, buffer, 2, 1);
                                 length = 3 + 2 + buffer[2];
                                 break;
                             default:
@@ -193,14 +177,14 @@ namespace ModbusDevice
                         }
 
                         var have = buffer[1] == 15 || buffer[1] == 16 ? 7 : buffer[1] >= 20 ? 3 : 2;
-                        ReadSerial(port, buffer, have, length - have);
+                        ModbusRtuTransport.Read(port, buffer, have, length - have);
                     }
                     catch (TimeoutException)
                     {
                         continue;
                     }
 
-                    var crc = Crc16(buffer, length - 2);
+                    var crc = ModbusRtuTransport.Crc16(buffer, length - 2);
                     if (buffer[length - 2] != (byte)crc || buffer[length - 1] != (byte)(crc >> 8))
                     {
                         Thread.Sleep(100);
@@ -217,35 +201,12 @@ namespace ModbusDevice
                     var frame = new byte[reply.Length + 3];
                     frame[0] = buffer[0];
                     reply.CopyTo(frame, 1);
-                    var replyCrc = Crc16(frame, frame.Length - 2);
+                    var replyCrc = ModbusRtuTransport.Crc16(frame, frame.Length - 2);
                     frame[frame.Length - 2] = (byte)replyCrc;
                     frame[frame.Length - 1] = (byte)(replyCrc >> 8);
                     port.Write(frame, 0, frame.Length);
                 }
             }
-        }
-
-        private static void ReadSerial(SerialPort port, byte[] buffer, int offset, int count)
-        {
-            for (var read = 0; read < count;)
-            {
-                read += port.Read(buffer, offset + read, count - read);
-            }
-        }
-
-        private static ushort Crc16(byte[] data, int length)
-        {
-            ushort crc = 0xFFFF;
-            for (var i = 0; i < length; i++)
-            {
-                crc ^= data[i];
-                for (var bit = 0; bit < 8; bit++)
-                {
-                    crc = (crc & 1) != 0 ? (ushort)((crc >> 1) ^ 0xA001) : (ushort)(crc >> 1);
-                }
-            }
-
-            return crc;
         }
 
         /// <summary>

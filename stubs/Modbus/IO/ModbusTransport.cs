@@ -98,7 +98,7 @@ namespace Modbus.IO
             }
         }
 
-        private static byte[] ReadExactly(Stream stream, int count)
+        internal static byte[] ReadExactly(Stream stream, int count)
         {
             var buffer = new byte[count];
             for (var read = 0; read < count;)
@@ -143,7 +143,7 @@ namespace Modbus.IO
 
             // Address, function and the byte after it tell how long the rest of the reply is.
             var head = new byte[3];
-            Read(head, 0, 3);
+            Read(_serialPort, head, 0, 3);
             int rest;
             if ((head[1] & 0x80) != 0)
             {
@@ -160,7 +160,7 @@ namespace Modbus.IO
 
             var reply = new byte[3 + rest];
             head.CopyTo(reply, 0);
-            Read(reply, 3, rest);
+            Read(_serialPort, reply, 3, rest);
             var replyCrc = Crc16(reply, reply.Length - 2);
             if (reply[reply.Length - 2] != (byte)replyCrc || reply[reply.Length - 1] != (byte)(replyCrc >> 8))
             {
@@ -175,15 +175,15 @@ namespace Modbus.IO
             return reply.AsSpan(1, reply.Length - 3).ToArray();
         }
 
-        private void Read(byte[] buffer, int offset, int count)
+        internal static void Read(SerialPort port, byte[] buffer, int offset, int count)
         {
             for (var read = 0; read < count;)
             {
-                read += _serialPort.Read(buffer, offset + read, count - read);
+                read += port.Read(buffer, offset + read, count - read);
             }
         }
 
-        private static ushort Crc16(byte[] data, int length)
+        internal static ushort Crc16(byte[] data, int length)
         {
             ushort crc = 0xFFFF;
             for (var i = 0; i < length; i++)
