@@ -16,6 +16,7 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.ValueTypes;
+using Jalmenex.Common.Tools.Extensions;
 using JallaDex.Types;
 using JalmenexDevice;
 using Modbus.Device;
@@ -42,7 +43,6 @@ namespace CommonFileConfigurationCommunication.Tests
 		private static int _nextPort = 10;
 		private readonly List<Process> _processes = new List<Process>();
 		private readonly List<IDisposable> _ports = new List<IDisposable>();
-		private readonly List<string> _links = new List<string>();
 		private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
 
 		public FileDevicesTests()
@@ -55,7 +55,6 @@ namespace CommonFileConfigurationCommunication.Tests
 		{
 			_ports.ForEach(port => port.Dispose());
 			_processes.ForEach(process => { process.Kill(); process.Dispose(); });
-			_links.ForEach(File.Delete);
 			Directory.Delete(_folder, true);
 		}
 
@@ -69,17 +68,11 @@ namespace CommonFileConfigurationCommunication.Tests
 		/// </summary>
 		private string Pair(out string portName)
 		{
-			portName = "COM" + Interlocked.Increment(ref _nextPort);
-			var deviceEnd = Path.Combine(_folder, portName);
-			File.Delete(portName);
-			_links.Add(portName);
-			_processes.Add(Fast(Process.Start("socat", $"pty,raw,echo=0,link={portName} pty,raw,echo=0,link={deviceEnd}")));
-			for (var i = 0; i < 50 && !(File.Exists(portName) && File.Exists(deviceEnd)); i++)
-			{
-				Thread.Sleep(100);
-			}
-
-			return deviceEnd;
+			var pair = new SerialPair(Interlocked.Increment(ref _nextPort), _folder);
+			Fast(pair.Socat);
+			_ports.Add(pair);
+			portName = pair.PortName;
+			return pair.DeviceEnd;
 		}
 
 		private Process StartModbusDevice(string registers, out string portName)
@@ -144,19 +137,13 @@ namespace CommonFileConfigurationCommunication.Tests
 		/// The Modbus checks wait 150 ms for an answer, which a busy machine misses now and then: a job
 		/// on the Modbus stand-in is tried up to three times, each on a fresh one.
 		/// </summary>
-		private static async Task Tried(Func<Task> job)
+		private static Task Tried(Func<Task> job)
 		{
-			for (var attempt = 1; ; attempt++)
+			return Retry.Do(async () =>
 			{
-				try
-				{
-					await job();
-					return;
-				}
-				catch (Exception) when (attempt < 3)
-				{
-				}
-			}
+				await job();
+				return true;
+			}, TimeSpan.Zero, 3);
 		}
 
 		/// <summary>

@@ -90,33 +90,18 @@ namespace JallaDex.Tests
         [Fact]
         public void ReadsAndWritesOverSerialPair()
         {
-            // The master opens "COM<n>", which on Linux is a path: socat links it here to one end of a pair.
-            var number = 40 + Environment.ProcessId % 50;
-            var deviceEnd = Path.GetFullPath("device" + number);
-            // Links left by an earlier run would be taken for the new pair.
-            File.Delete("COM" + number);
-            File.Delete(deviceEnd);
-            using var socat = Process.Start("socat", $"pty,raw,echo=0,link=COM{number} pty,raw,echo=0,link={deviceEnd}");
-            try
+            using var pair = new SerialPair(40 + Environment.ProcessId % 50, Environment.CurrentDirectory);
             {
-                for (var i = 0; i < 50 && !(File.Exists("COM" + number) && File.Exists(deviceEnd)); i++)
-                    Thread.Sleep(100);
-                var port = new SerialPort(deviceEnd, 9600, Parity.None, 8, StopBits.One);
+                var port = new SerialPort(pair.DeviceEnd, 9600, Parity.None, 8, StopBits.One);
                 port.Open();
                 var device = new Device(16, AddressLengthType.Bits8, ParameterTable.Load(_parameters));
                 new Thread(() => { try { device.Serve(port.BaseStream); } catch (Exception) { } }) { IsBackground = true }.Start();
 
-                _master.OpenSerialPort(number, 9600, Parity.None, 8, StopBits.One);
+                _master.OpenSerialPort(40 + Environment.ProcessId % 50, 9600, Parity.None, 8, StopBits.One);
                 _master.JalmenexWrite(16, AddressLengthType.Bits8, "r.oUt", new byte[] { 7, 8 });
                 Assert.Equal(new byte[] { 7, 8 }, _master.JalmenexRead(16, AddressLengthType.Bits8, "r.oUt"));
                 _master.CloseSerialPort();
                 port.Close();
-            }
-            finally
-            {
-                socat.Kill();
-                File.Delete("COM" + number);
-                File.Delete(deviceEnd);
             }
         }
     }
