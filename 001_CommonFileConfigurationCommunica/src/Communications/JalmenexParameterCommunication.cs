@@ -5,6 +5,7 @@ using CommonFileConfigurationCommunication.Communications.JalmenexConverters;
 using CommonFileConfigurationCommunication.Communications.Loaders;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
+using Jalmenex.CommonConfiguration.Extensions;
 
 namespace CommonFileConfigurationCommunication.Communications
 {
@@ -50,10 +51,7 @@ namespace CommonFileConfigurationCommunication.Communications
 		/// </summary>
 		public int GetIdentityHashCode(object value)
 		{
-			unchecked
-			{
-				return Converter.Convert(value).Aggregate(17, (hash, b) => hash * 31 + b);
-			}
+			return Converter.Convert(value).Select(b => (int)b).CalculateCollectionHash();
 		}
 
 		public override bool Equals(object obj)

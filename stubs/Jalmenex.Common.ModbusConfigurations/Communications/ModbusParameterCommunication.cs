@@ -8,6 +8,7 @@ using System.Threading.Tasks;
 using CommonMxCommunication.Interfaces;
 using Configurer.CommonObjects.CommunicationClasses;
 using Modbus.Device;
+using Jalmenex.CommonConfiguration.Extensions;
 
 namespace Jalmenex.Common.ModbusConfigurations.Communications
 {
@@ -77,10 +78,7 @@ namespace Jalmenex.Common.ModbusConfigurations.Communications
 		/// </summary>
 		public int GetIdentityHashCode(object value)
 		{
-			unchecked
-			{
-				return Converter.ConvertBack(value).Aggregate(17, (hash, b) => hash * 31 + b);
-			}
+			return Converter.ConvertBack(value).Select(b => (int)b).CalculateCollectionHash();
 		}
 
 		protected abstract Task<byte[]> ReadBytes(ModbusMaster master, byte slaveAddress);
