@@ -13,13 +13,12 @@ namespace JallaDex
     /// </summary>
     public class JalmenexProtocolMaster : IJalmenexProtocolMaster
     {
-        private readonly IDebugLogging _debugLogging = LogUtility.CreateLogger();
+        /// <summary>
+        /// One debug log for all masters: building it sets up an NLog file target.
+        /// </summary>
+        private static readonly Lazy<IDebugLogging> SharedDebugLogging = new Lazy<IDebugLogging>(LogUtility.CreateLogger);
 
-        public bool DisableLogging
-        {
-            get { return _debugLogging.Disable; }
-            set { _debugLogging.Disable = value; }
-        }
+        public bool DisableLogging { get; set; }
 
         public JalmenexTransport Transport { get; private set; }
 
@@ -82,7 +81,8 @@ namespace JallaDex
             }
             catch (Exception ex)
             {
-                _debugLogging.Error(ex);
+                if (!DisableLogging)
+                    SharedDebugLogging.Value.Error(ex);
                 throw;
             }
         }
