@@ -100,8 +100,7 @@ namespace CommonMxCommunication.Communications
         /// </summary>
         public IDeviceCommunication UpdateCommunication(IDeviceCommunication communication, CommunicationChannel channel)
         {
-            IEnumerable<KeyValuePair<string, IDeviceService>> services = communication is DeviceOfflineCommunication offline ? offline.PossibleDeviceServices : communication.GetServices();
-            return new MxDeviceCommunication(_settings.IpAddress, _settings.Port, _settings.ModbusAddress, services)
+            return new MxDeviceCommunication(_settings.IpAddress, _settings.Port, _settings.ModbusAddress, communication.GetServices())
             {
                 DeviceNumber = (communication as MxDeviceCommunication)?.DeviceNumber,
                 Version = communication.Version

@@ -155,27 +155,29 @@ namespace CommonMxCommunication.Communications
         /// </summary>
         public async Task<DeviceOnlineStatus> CheckIsOnline()
         {
-            string deviceNumber;
             try
             {
-                try
-                {
-                    var master = await GetModbusMaster();
-                    var deviceName = await DeviceModbusConnection.GetStringFromRegister(master, ModbusAddress, DeviceModbusConnection.DeviceNameRegistry, 16);
-                    deviceNumber = await DeviceModbusConnection.GetStringFromRegister(master, ModbusAddress, DeviceModbusConnection.DeviceFactoryNumberRegistry, 16);
-                    IdentityHash = $"{deviceName} {deviceNumber}";
-                }
-                finally
-                {
-                    ReleaseModbusMaster();
-                }
+                return await CheckIsOnline(await GetModbusMaster());
             }
             catch (Exception ex)
             {
                 JalmenexLogging.LogInfoException(typeof(MxDeviceCommunication), nameof(CheckIsOnline), Address, ex);
                 return DeviceOnlineStatus.Offline;
             }
+            finally
+            {
+                ReleaseModbusMaster();
+            }
+        }
 
+        /// <summary>
+        /// The check over a connection already taken; a device that does not answer throws.
+        /// </summary>
+        private async Task<DeviceOnlineStatus> CheckIsOnline(ModbusMaster master)
+        {
+            var deviceName = await DeviceModbusConnection.GetStringFromRegister(master, ModbusAddress, DeviceModbusConnection.DeviceNameRegistry, 16);
+            var deviceNumber = await DeviceModbusConnection.GetStringFromRegister(master, ModbusAddress, DeviceModbusConnection.DeviceFactoryNumberRegistry, 16);
+            IdentityHash = $"{deviceName} {deviceNumber}";
             if (DeviceNumber != null && DeviceNumber != deviceNumber)
             {
                 return DeviceOnlineStatus.Conflict;
@@ -257,23 +259,28 @@ namespace CommonMxCommunication.Communications
         /// </summary>
         private async Task<ReadWriteResult> Exchange(IEnumerable<Parameter> parameters, Func<ModbusMaster, Parameter, ParameterCommunication, Task> exchange)
         {
-            var status = await CheckIsOnline();
-            if (status == DeviceOnlineStatus.Conflict)
-            {
-                throw new DeviceConflictException(Address);
-            }
-
-            if (status == DeviceOnlineStatus.Offline)
-            {
-                throw new DeviceOfflineException(Address);
-            }
-
             var done = new List<Parameter>();
             var failed = new List<Parameter>();
             var message = string.Empty;
             try
             {
-                var master = await GetModbusMaster();
+                ModbusMaster master;
+                DeviceOnlineStatus status;
+                try
+                {
+                    master = await GetModbusMaster();
+                    status = await CheckIsOnline(master);
+                }
+                catch (Exception ex)
+                {
+                    throw new DeviceOfflineException(Address, ex);
+                }
+
+                if (status == DeviceOnlineStatus.Conflict)
+                {
+                    throw new DeviceConflictException(Address);
+                }
+
                 foreach (var parameter in parameters)
                 {
                     if (!(parameter.CommunicationParameters is ParameterCommunication communication) || communication.ModbusRegistry == null)
