@@ -3,6 +3,7 @@ using System.Linq;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Options;
 using Configurer.CommonObjects.ConfigurationClasses;
+using Configurer.CommonObjects.ProjectClasses;
 using Jalmenex.Common.ModbusConfigurations.Communications;
 using Jalmenex.CommonConfiguration.Extensions;
 using JallaDex.Types;
@@ -45,7 +46,7 @@ namespace CommonFileConfigurationCommunication
         /// </summary>
         public List<Parameter> ParametersWith<T>()
         {
-            return AllParameters(RootCatalogue).Where(parameter => parameter.Options.OfType<T>().Any()).ToList();
+            return Device.CollectParameters(RootCatalogue).Where(parameter => parameter.Options.OfType<T>().Any()).ToList();
         }
 
         /// <summary>
@@ -62,11 +63,6 @@ namespace CommonFileConfigurationCommunication
                         : ((ModbusParameterCommunication)parameter.CommunicationParameters).GetIdentityHashCode(parameter.Value))
                     .CalculateCollectionHash().ToString();
             }
-        }
-
-        private static IEnumerable<Parameter> AllParameters(ParameterCatalogue catalogue)
-        {
-            return catalogue.Parameters.Concat(catalogue.SubCatalogues.SelectMany(AllParameters));
         }
     }
 }

@@ -242,7 +242,10 @@ namespace Configurer.CommonObjects.ProjectClasses
 			return AllDeviceParameters.Where(parameter => parameter.CommunicationParameters != null && parameter.AccessRights != AccessRights.WriteOnly);
 		}
 
-		private static IReadOnlyList<Parameter> CollectParameters(ParameterCatalogue catalogue)
+		/// <summary>
+		/// The catalogue's own parameters first, then its sub-catalogues', in order.
+		/// </summary>
+		public static IReadOnlyList<Parameter> CollectParameters(ParameterCatalogue catalogue)
 		{
 			var parameters = new List<Parameter>();
 			if(catalogue != null)
