@@ -171,14 +171,7 @@ namespace CommonFileConfigurationCommunication.Tests
 		[Fact]
 		public void ListsConfigurationsOfTheConfigurationFolder()
 		{
-			// As MainCommunication.FindDevices: a folder per group, named by its resource.
-			var configurations = Directory.GetDirectories(Jalmenex.Configuration.Default.ModbusDevicesConfigurationPath).SelectMany(folder =>
-				Directory.GetFiles(folder).Select(file =>
-				{
-					ConfigurationReader.ReadMetaData(file, out var profileId, out var model, out var version);
-					var group = Resources.ResourceManager.GetString("GroupName" + Path.GetFileName(folder)) ?? Path.GetFileName(folder);
-					return new FileDeviceConfiguration(profileId, group, model, version, file);
-				})).OrderBy(configuration => configuration.Model).ToList();
+			var configurations = StoredConfigurations.List().OrderBy(configuration => configuration.Model).ToList();
 
 			Assert.Equal(new[] { "AI-4 1.0 " + Resources.GroupNameModulesAI, "TR-1 1.0 " + Resources.GroupNameRegulators },
 				configurations.Select(configuration => $"{configuration.Model} {configuration.Version} {configuration.Group}"));

@@ -28,14 +28,7 @@ namespace OfflineCommunication.Tests
 		private class FileCommunication : ICommunication
 		{
 			public string Title => "Modbus RTU";
-			public IReadOnlyList<IDeviceConfiguration> DeviceConfigurations { get; } = Directory
-				.GetDirectories(Path.Combine(AppContext.BaseDirectory, "ProgramData", "Jalmenex", "Configurer", "ModbusDevices"))
-				.SelectMany(Directory.GetFiles)
-				.Select(file =>
-				{
-					ConfigurationReader.ReadMetaData(file, out var profileId, out var model, out var version);
-					return new FileDeviceConfiguration(profileId, Path.GetFileName(Path.GetDirectoryName(file)), model, version, file);
-				}).ToList();
+			public IReadOnlyList<IDeviceConfiguration> DeviceConfigurations { get; } = StoredConfigurations.List();
 			public Task<Device> ReadConfiguration(IDeviceConfiguration configuration) =>
 				Task.FromResult(DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(((FileDeviceConfiguration)configuration).FilePath), Title));
 
@@ -53,11 +46,13 @@ namespace OfflineCommunication.Tests
 			public CommunicationChannel GetChannel(IDeviceCommunication communication) => throw new NotSupportedException();
 		}
 
-		private readonly FileCommunication _files = new FileCommunication();
+		private readonly FileCommunication _files;
 		private readonly IOfflineCommunication _offline;
 
 		public OfflineTests()
 		{
+			Environment.SetEnvironmentVariable(Jalmenex.Configuration.Default.ProgramDataVariable, Path.Combine(AppContext.BaseDirectory, "ProgramData"));
+			_files = new FileCommunication();
 			var container = new CompositionContainer(new TypeCatalog(typeof(MainOfflineCommunication)));
 			container.ComposeExportedValue<ICommunication>(_files);
 			_offline = container.GetExportedValue<IOfflineCommunication>();
