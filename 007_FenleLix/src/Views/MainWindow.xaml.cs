@@ -60,6 +60,11 @@ namespace FenleLix.Views
 
         private void ShowSelectedDevices()
         {
+            // A selection the list made itself comes back here unchanged.
+            if (DevicesList.SelectedItems.Cast<DeviceViewModel>().SequenceEqual(_viewModel.SelectedDevices))
+            {
+                return;
+            }
             _isSelectionSync = true;
             DevicesList.SelectedItems.Clear();
             foreach (var device in _viewModel.SelectedDevices.Where(DevicesList.Items.Contains))
