@@ -1,4 +1,4 @@
-// Stand-in for the maker's DHCP server library: a plain stand-in that keeps the state of the server and hands out no address (no DHCP traffic).
+// Stand-in for the maker's DHCP server library: a plain stand-in that hands out no address (no DHCP traffic).
 using System;
 using System.Net;
 
@@ -6,15 +6,11 @@ namespace DHCPLibrary
 {
     /// <summary>
     /// The real server answers devices asking for an address and raises the events below as their
-    /// requests go. This stand-in only keeps its running state and configuration, so the events are
+    /// requests go. This stand-in answers nobody, so the events are
     /// never raised: no device gets an address from it.
     /// </summary>
     public class DhcpController
     {
-        private readonly object _sync = new object();
-        private bool _isRunning;
-        private DhcpConfig _config;
-
         /// <summary>A device took the offered address.</summary>
         public event EventHandler<IPAddress> IpAcknowledged;
 
@@ -35,30 +31,18 @@ namespace DHCPLibrary
         /// </summary>
         public bool Start()
         {
-            lock (_sync)
-            {
-                _isRunning = true;
-                return _isRunning;
-            }
+            return true;
         }
 
         public void Stop()
         {
-            lock (_sync)
-            {
-                _isRunning = false;
-            }
         }
 
         /// <summary>
-        /// The lease offered from now on.
+        /// The lease offered from now on; the stand-in offers none.
         /// </summary>
         public void SetConfig(DhcpConfig config)
         {
-            lock (_sync)
-            {
-                _config = config;
-            }
         }
     }
 }
