@@ -54,7 +54,7 @@ namespace DevExpress.Mvvm.POCO
                 body = Expression.MemberInit((NewExpression)body, bindings);
             }
 
-            return Expression.Lambda<Func<object>>(body).Compile()();
+            return Expression.Lambda<Func<object>>(body).Compile(preferInterpretation: true)();
         }
     }
 
