@@ -11,14 +11,14 @@ namespace OPCNet.Common
 	public static class FactoryTypeValues
 	{
 		/// <summary>
-		/// ModbusRtu is the only Modbus family value handled. Any other family value throws
+		/// Modbus, Jalmenex and JalmenexCloud are handled. Any other family value throws
 		/// ArgumentException.
 		/// </summary>
 		public static ITypeValues GetInstance(TypeFamilyProtocol familyProtocol)
 		{
 			switch (familyProtocol)
 			{
-				case TypeFamilyProtocol.ModbusRtu:
+				case TypeFamilyProtocol.Modbus:
 					return new ModbusTypeValues();
 
 				case TypeFamilyProtocol.Jalmenex:

@@ -26,6 +26,8 @@ namespace OPCNet.ViewModel
         }
     }
 
+    public delegate void NotifyCollectionAdditingEventHandler(object sender, NotifyCollectionAdditingEventArgs e);
+
     public class MyObservableCollection<T> : ObservableCollection<T>
     {
         public event NotifyCollectionAdditingEventHandler CollectionAdditing;

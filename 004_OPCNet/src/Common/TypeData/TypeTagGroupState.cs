@@ -1,0 +1,9 @@
+namespace OPCNet.Common.TypeData
+{
+	public enum TypeTagGroupState
+	{
+		AllEnabled,
+		Mixed,
+		AllDisable
+	}
+}

@@ -1,0 +1,271 @@
+namespace OPCNet.Localization
+{
+    using System;
+
+
+    [global::System.CodeDom.Compiler.GeneratedCodeAttribute("System.Resources.Tools.StronglyTypedResourceBuilder", "17.0.0.0")]
+    [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+    [global::System.Runtime.CompilerServices.CompilerGeneratedAttribute()]
+    public class AppResources {
+
+        private static global::System.Resources.ResourceManager resourceMan;
+
+        private static global::System.Globalization.CultureInfo resourceCulture;
+
+        internal AppResources() {
+        }
+
+        public static global::System.Resources.ResourceManager ResourceManager {
+            get {
+                if (object.ReferenceEquals(resourceMan, null)) {
+                    global::System.Resources.ResourceManager temp = new global::System.Resources.ResourceManager("OPCNet.Localization.AppResources", typeof(AppResources).Assembly);
+                    resourceMan = temp;
+                }
+                return resourceMan;
+            }
+        }
+
+        public static global::System.Globalization.CultureInfo Culture {
+            get {
+                return resourceCulture;
+            }
+            set {
+                resourceCulture = value;
+            }
+        }
+
+        public static string OPCNet_CaptionApplication {
+            get {
+                return ResourceManager.GetString("OPCNet_CaptionApplication", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_DeviceStatusError {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_DeviceStatusError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_GropPropertyNameGeneral {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_GropPropertyNameGeneral", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameComment {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameComment", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceAddres {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceAddres", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceAddresIp {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceAddresIp", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceInitialPhase {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceInitialPhase", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDevicePollingInterval {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDevicePollingInterval", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDevicePortIp {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDevicePortIp", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceRequestsPause {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceRequestsPause", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceRetries {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceRetries", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDeviceTimeout {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDeviceTimeout", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameEnabled {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameEnabled", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameName {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameName", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TimeFormat {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TimeFormat", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleConfigAdditAppInfo {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleConfigAdditAppInfo", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleDeviceObject {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleDeviceObject", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleNodeObject {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleNodeObject", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleServerObject {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleServerObject", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleTagGroupObject {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleTagGroupObject", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TitleTagObject {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TitleTagObject", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UpdateLaunchError {
+            get {
+                return ResourceManager.GetString("OPCNet_UpdateLaunchError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UpdateLaunchErrorTitle {
+            get {
+                return ResourceManager.GetString("OPCNet_UpdateLaunchErrorTitle", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UpdaterUpdateAvailableTitle {
+            get {
+                return ResourceManager.GetString("OPCNet_UpdaterUpdateAvailableTitle", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UpdaterVersionAvailable {
+            get {
+                return ResourceManager.GetString("OPCNet_UpdaterVersionAvailable", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceAddressError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceAddressError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceAddressIpError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceAddressIpError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceAddressIpUnique {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceAddressIpUnique", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceAddressUnique {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceAddressUnique", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDevicePortIpError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDevicePortIpError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceRequestsPauseError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceRequestsPauseError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceRetriesError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceRetriesError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationDeviceTimeoutError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationDeviceTimeoutError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOver {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOver", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOver0 {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOver0", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOverHour {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOverHour", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOverHour0 {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOverHour0", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOverMinute {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOverMinute", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNumberIntervalOverMinute0 {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOverMinute0", resourceCulture);
+            }
+        }
+    }
+}
