@@ -1,0 +1,88 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using OPCNet.Common.TypeData;
+using OPCNet.Communication;
+using OPCNet.Communication.JalmenexCloud;
+using OPCNet.Communication.JalmenexCloud.Model;
+using OPCNet.Communication.Logging;
+using OPCNet.Model.Configuration;
+using OPCNet.Model.Configuration.Additional;
+using OPCNet.Model.Runtime;
+using Xunit;
+
+namespace OPCNet.Tests
+{
+    /// <summary>
+    /// The cloud protocol, made with the arguments FactoryCommunicationProtocol gives it, against the cloud stand-in
+    /// serving its sample file (cloud-devices.json) for the account operator/secret.
+    /// </summary>
+    public class CloudTests : IDisposable
+    {
+        private readonly Process _cloud;
+        private readonly string _url;
+
+        public CloudTests()
+        {
+            var free = new TcpListener(IPAddress.Loopback, 0);
+            free.Start();
+            var port = ((IPEndPoint) free.LocalEndpoint).Port;
+            free.Stop();
+            _cloud = Process.Start(new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
+            {
+                RedirectStandardOutput = true,
+                ArgumentList = { Path.Combine(AppContext.BaseDirectory, "JalmenexCloud.dll"), port.ToString(), "operator", "secret", Path.Combine(AppContext.BaseDirectory, "cloud-devices.json") }
+            });
+            Assert.StartsWith("listening", _cloud.StandardOutput.ReadLine());
+            _url = $"http://127.0.0.1:{port}/";
+        }
+
+        public void Dispose()
+        {
+            _cloud.Kill();
+            _cloud.WaitForExit();
+            _cloud.Dispose();
+        }
+
+        private static TagObject Tag(CloudParameter parameter)
+        {
+            return new TagObject(new TagElement { TypeDataValue = parameter.TypeDataValue, TagParams = new TagJalmenexCloudParams { ExtId = parameter.Id } });
+        }
+
+        [Fact]
+        public void AsksForTheLoginOnceThenImportsReadsAndWrites()
+        {
+            var log = new LoggingComm();
+            using var protocol = new JalmenexCloudCommunicationProtocol(new PackageLogging(log), _url, "operator", "wrong");
+            var asked = 0;
+            protocol.NeedUserAuth += (sender, e) => asked++;
+            var device = new DeviceObject(new DeviceElement { DeviceParams = new DeviceJalmenexCloudParams { ExtId = 1 } });
+
+            protocol.Open();
+            Assert.Equal(401, Assert.Throws<CommunicationException>(() => protocol.Read(device, Tag(new CloudParameter { Id = 12 }))).Code);
+            Assert.Equal(1, asked);
+            Assert.Contains(log.Messages, message => message.IsAlert && message.Text.Contains("401"));
+            protocol.Authentication("operator", "bad");
+            Assert.Equal(2, asked);
+            protocol.Authentication("operator", "secret");
+
+            var boiler = Assert.Single(protocol.GetDevices());
+            Assert.Equal((1, "Boiler room"), (boiler.Id, boiler.Name));
+            var setPoint = boiler.ChildNodes.OfType<CloudParameter>().Single(parameter => parameter.Name == "Set point");
+            var pump = boiler.ChildNodes.OfType<CloudGroup>().Single();
+            Assert.Equal(new[] { "Running", "Starts", "Model" }, pump.ChildNodes.Select(node => node.Name));
+            var starts = (CloudParameter) pump.ChildNodes[1];
+            Assert.Equal((TypeAccessPermissions.Read, 1), (starts.AccessPermissions, starts.TypeDataValue));
+
+            Assert.Equal(42, protocol.Read(device, Tag(starts)));
+            Assert.Equal(70f, protocol.Read(device, Tag(setPoint)));
+            protocol.Write(device, Tag(setPoint), 65.5);
+            Assert.Equal(65.5f, protocol.Read(device, Tag(setPoint)));
+            Assert.Equal(403, Assert.Throws<CommunicationException>(() => protocol.Write(device, Tag(starts), 1)).Code);
+            Assert.Equal(2, asked);
+        }
+    }
+}
