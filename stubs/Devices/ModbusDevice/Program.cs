@@ -1,4 +1,4 @@
-// Stand-in for an MX device over Modbus TCP or a Modbus RTU device on a serial line: a Modbus slave serving registers and files from a folder.
+// Stand-in for an MX device over Modbus TCP or a Modbus RTU or ASCII device on a serial line: a Modbus slave serving registers and files from a folder.
 namespace ModbusDevice
 {
     using System;
@@ -13,8 +13,8 @@ namespace ModbusDevice
     using Modbus.IO;
 
     /// <summary>
-    /// ModbusDevice tcp &lt;port&gt; &lt;folder&gt; | serial &lt;portName&gt; &lt;folder&gt; | mx &lt;folder&gt; [password]
-    /// (the last writes the sample MX device folder, see MxSample).
+    /// ModbusDevice tcp &lt;port&gt; &lt;folder&gt; | serial &lt;portName&gt; &lt;folder&gt; | ascii &lt;portName&gt; &lt;folder&gt;
+    /// | mx &lt;folder&gt; [password] (serial is RTU; the last writes the sample MX device folder, see MxSample).
     /// The folder holds registers.txt (lines "unit N", or "coil|discrete|holding|input ADDRESS VALUE..." giving
     /// consecutive addresses; numbers decimal or 0x hex; '#' starts a comment) and files XXXX.bin named by the
     /// file number in four hex digits. Writes are kept: registers as lines appended to registers.txt, files in place.
@@ -46,9 +46,9 @@ namespace ModbusDevice
                 return 0;
             }
 
-            if (args.Length != 3 || (args[0] != "tcp" && args[0] != "serial"))
+            if (args.Length != 3 || (args[0] != "tcp" && args[0] != "serial" && args[0] != "ascii"))
             {
-                Console.Error.WriteLine("usage: ModbusDevice tcp <port> <folder> | serial <portName> <folder> | mx <folder> [password]");
+                Console.Error.WriteLine("usage: ModbusDevice tcp <port> <folder> | serial <portName> <folder> | ascii <portName> <folder> | mx <folder> [password]");
                 return 2;
             }
 
@@ -80,7 +80,7 @@ namespace ModbusDevice
             }
             else
             {
-                ServeSerial(args[1]);
+                ServeSerial(args[1], args[0] == "ascii");
             }
 
             return 0;
@@ -138,75 +138,89 @@ namespace ModbusDevice
         }
 
         /// <summary>
-        /// RTU: the function code tells the request's length; a frame with a wrong CRC or an unknown
-        /// function is dropped with whatever follows it on the line.
+        /// RTU or ASCII: each request read is answered in the same framing.
         /// </summary>
-        private static void ServeSerial(string portName)
+        private static void ServeSerial(string portName, bool ascii)
         {
             using (var port = new SerialPort(portName))
             {
                 port.Open();
                 Console.WriteLine("listening on {0}", portName);
-                var buffer = new byte[260];
                 while (true)
                 {
                     port.ReadTimeout = SerialPort.InfiniteTimeout;
-                    var length = 2;
-                    ModbusRtuTransport.Read(port, buffer, 0, 1);
-                    port.ReadTimeout = 100;
+                    byte[] request;
                     try
                     {
-                        ModbusRtuTransport.Read(port, buffer, 1, 1);
-                        switch (buffer[1])
-                        {
-                            case 1: case 2: case 3: case 4: case 5: case 6:
-                                length = 8;
-                                break;
-                            case 15: case 16:
-                                ModbusRtuTransport.Read(port, buffer, 2, 5);
-                                length = 7 + 2 + buffer[6];
-                                break;
-                            case 20: case 21:
-                                ModbusRtuTransport.Read(port, buffer, 2, 1);
-                                length = 3 + 2 + buffer[2];
-                                break;
-                            default:
-                                Thread.Sleep(100);
-                                port.DiscardInBuffer();
-                                continue;
-                        }
-
-                        var have = buffer[1] == 15 || buffer[1] == 16 ? 7 : buffer[1] >= 20 ? 3 : 2;
-                        ModbusRtuTransport.Read(port, buffer, have, length - have);
+                        request = ascii ? ModbusAsciiTransport.ReadMessage(port) : ReadRtuRequest(port);
                     }
-                    catch (TimeoutException)
+                    catch (IOException) when (ascii)
                     {
+                        // A malformed ASCII frame is dropped.
                         continue;
                     }
 
-                    var crc = ModbusRtuTransport.Crc16(buffer, length - 2);
-                    if (buffer[length - 2] != (byte)crc || buffer[length - 1] != (byte)(crc >> 8))
-                    {
-                        Thread.Sleep(100);
-                        port.DiscardInBuffer();
-                        continue;
-                    }
-
-                    var reply = Handle(buffer[0], buffer.Skip(1).Take(length - 3).ToArray());
+                    var reply = request == null ? null : Handle(request[0], request.Skip(1).ToArray());
                     if (reply == null)
                     {
                         continue;
                     }
 
-                    var frame = new byte[reply.Length + 3];
-                    frame[0] = buffer[0];
-                    reply.CopyTo(frame, 1);
-                    var replyCrc = ModbusRtuTransport.Crc16(frame, frame.Length - 2);
-                    frame[frame.Length - 2] = (byte)replyCrc;
-                    frame[frame.Length - 1] = (byte)(replyCrc >> 8);
+                    var frame = ascii ? ModbusAsciiTransport.Encode(request[0], reply) : ModbusRtuTransport.Encode(request[0], reply);
                     port.Write(frame, 0, frame.Length);
                 }
             }
+        }
+
+        /// <summary>
+        /// RTU: the function code tells the request's length; a frame with a wrong CRC or an unknown
+        /// function is dropped (null) with whatever follows it on the line. Returns the unit id and PDU.
+        /// </summary>
+        private static byte[] ReadRtuRequest(SerialPort port)
+        {
+            var buffer = new byte[260];
+            var length = 2;
+            ModbusRtuTransport.Read(port, buffer, 0, 1);
+            port.ReadTimeout = 100;
+            try
+            {
+                ModbusRtuTransport.Read(port, buffer, 1, 1);
+                switch (buffer[1])
+                {
+                    case 1: case 2: case 3: case 4: case 5: case 6:
+                        length = 8;
+                        break;
+                    case 15: case 16:
+                        ModbusRtuTransport.Read(port, buffer, 2, 5);
+                        length = 7 + 2 + buffer[6];
+                        break;
+                    case 20: case 21:
+                        ModbusRtuTransport.Read(port, buffer, 2, 1);
+                        length = 3 + 2 + buffer[2];
+                        break;
+                    default:
+                        Thread.Sleep(100);
+                        port.DiscardInBuffer();
+                        return null;
+                }
+
+                var have = buffer[1] == 15 || buffer[1] == 16 ? 7 : buffer[1] >= 20 ? 3 : 2;
+                ModbusRtuTransport.Read(port, buffer, have, length - have);
+            }
+            catch (TimeoutException)
+            {
+                return null;
+            }
+
+            var crc = ModbusRtuTransport.Crc16(buffer, length - 2);
+            if (buffer[length - 2] != (byte)crc || buffer[length - 1] != (byte)(crc >> 8))
+            {
+                Thread.Sleep(100);
+                port.DiscardInBuffer();
+                return null;
+            }
+
+            return buffer.Take(length - 2).ToArray();
         }
 
         /// <summary>

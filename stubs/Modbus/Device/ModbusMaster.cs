@@ -138,7 +138,7 @@ namespace Modbus.Device
     }
 
     /// <summary>
-    /// Modbus RTU master over an open SerialPort.
+    /// Modbus RTU or ASCII master over an open SerialPort.
     /// </summary>
     public class ModbusSerialMaster : ModbusMaster
     {
@@ -149,6 +149,11 @@ namespace Modbus.Device
         public static ModbusSerialMaster CreateRtu(SerialPort serialPort)
         {
             return new ModbusSerialMaster(new ModbusRtuTransport(serialPort));
+        }
+
+        public static ModbusSerialMaster CreateAscii(SerialPort serialPort)
+        {
+            return new ModbusSerialMaster(new ModbusAsciiTransport(serialPort));
         }
     }
 }

@@ -1,10 +1,12 @@
-// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication and CommonMxCommunication: the request/reply transports (MBAP over TCP, RTU over a serial port).
+// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication and CommonMxCommunication: the request/reply transports (MBAP over TCP, RTU or ASCII over a serial port).
 namespace Modbus.IO
 {
     using System;
     using System.IO;
     using System.IO.Ports;
+    using System.Linq;
     using System.Net.Sockets;
+    using System.Text;
     using System.Threading;
     using System.Threading.Tasks;
 
@@ -117,13 +119,14 @@ namespace Modbus.IO
     }
 
     /// <summary>
-    /// Modbus RTU: slave address, PDU and CRC16 (low byte first) over a serial port that the caller opened.
+    /// A serial line framing over a port that the caller opened: the framing writes the request and reads the reply,
+    /// which must come from the slave that was asked.
     /// </summary>
-    internal sealed class ModbusRtuTransport : ModbusTransport
+    internal abstract class ModbusSerialTransport : ModbusTransport
     {
         private readonly SerialPort _serialPort;
 
-        public ModbusRtuTransport(SerialPort serialPort)
+        protected ModbusSerialTransport(SerialPort serialPort)
         {
             _serialPort = serialPort;
         }
@@ -132,18 +135,56 @@ namespace Modbus.IO
         {
             _serialPort.ReadTimeout = ReadTimeout;
             _serialPort.WriteTimeout = WriteTimeout;
-            var frame = new byte[request.Length + 3];
-            frame[0] = slaveAddress;
-            request.CopyTo(frame, 1);
-            var crc = Crc16(frame, frame.Length - 2);
-            frame[frame.Length - 2] = (byte)crc;
-            frame[frame.Length - 1] = (byte)(crc >> 8);
+            var frame = Frame(slaveAddress, request);
             _serialPort.DiscardInBuffer();
             _serialPort.Write(frame, 0, frame.Length);
+            var reply = ReadReply(_serialPort);
+            if (reply[0] != slaveAddress)
+            {
+                throw new IOException(string.Format("Modbus reply from slave {0}, request went to {1}.", reply[0], slaveAddress));
+            }
 
+            return reply.AsSpan(1).ToArray();
+        }
+
+        /// <summary>
+        /// The whole frame of the request to the slave.
+        /// </summary>
+        protected abstract byte[] Frame(byte slaveAddress, byte[] request);
+
+        /// <summary>
+        /// Reads the reply frame, checks it and returns the slave address and the PDU.
+        /// </summary>
+        protected abstract byte[] ReadReply(SerialPort serialPort);
+
+        internal static void Read(SerialPort port, byte[] buffer, int offset, int count)
+        {
+            for (var read = 0; read < count;)
+            {
+                read += port.Read(buffer, offset + read, count - read);
+            }
+        }
+    }
+
+    /// <summary>
+    /// Modbus RTU: slave address, PDU and CRC16 (low byte first).
+    /// </summary>
+    internal sealed class ModbusRtuTransport : ModbusSerialTransport
+    {
+        public ModbusRtuTransport(SerialPort serialPort) : base(serialPort)
+        {
+        }
+
+        protected override byte[] Frame(byte slaveAddress, byte[] request)
+        {
+            return Encode(slaveAddress, request);
+        }
+
+        protected override byte[] ReadReply(SerialPort serialPort)
+        {
             // Address, function and the byte after it tell how long the rest of the reply is.
             var head = new byte[3];
-            Read(_serialPort, head, 0, 3);
+            Read(serialPort, head, 0, 3);
             int rest;
             if ((head[1] & 0x80) != 0)
             {
@@ -160,27 +201,25 @@ namespace Modbus.IO
 
             var reply = new byte[3 + rest];
             head.CopyTo(reply, 0);
-            Read(_serialPort, reply, 3, rest);
+            Read(serialPort, reply, 3, rest);
             var replyCrc = Crc16(reply, reply.Length - 2);
             if (reply[reply.Length - 2] != (byte)replyCrc || reply[reply.Length - 1] != (byte)(replyCrc >> 8))
             {
                 throw new IOException("Modbus RTU reply has a wrong CRC.");
             }
 
-            if (reply[0] != slaveAddress)
-            {
-                throw new IOException(string.Format("Modbus RTU reply from slave {0}, request went to {1}.", reply[0], slaveAddress));
-            }
-
-            return reply.AsSpan(1, reply.Length - 3).ToArray();
+            return reply.AsSpan(0, reply.Length - 2).ToArray();
         }
 
-        internal static void Read(SerialPort port, byte[] buffer, int offset, int count)
+        internal static byte[] Encode(byte slaveAddress, byte[] pdu)
         {
-            for (var read = 0; read < count;)
-            {
-                read += port.Read(buffer, offset + read, count - read);
-            }
+            var frame = new byte[pdu.Length + 3];
+            frame[0] = slaveAddress;
+            pdu.CopyTo(frame, 1);
+            var crc = Crc16(frame, frame.Length - 2);
+            frame[frame.Length - 2] = (byte)crc;
+            frame[frame.Length - 1] = (byte)(crc >> 8);
+            return frame;
         }
 
         internal static ushort Crc16(byte[] data, int length)
@@ -196,6 +235,74 @@ namespace Modbus.IO
             }
 
             return crc;
+        }
+    }
+
+    /// <summary>
+    /// Modbus ASCII: ':', then slave address, PDU and LRC (the two's complement of their byte sum) in uppercase
+    /// hex digits, then CR LF.
+    /// </summary>
+    internal sealed class ModbusAsciiTransport : ModbusSerialTransport
+    {
+        public ModbusAsciiTransport(SerialPort serialPort) : base(serialPort)
+        {
+        }
+
+        protected override byte[] Frame(byte slaveAddress, byte[] request)
+        {
+            return Encode(slaveAddress, request);
+        }
+
+        protected override byte[] ReadReply(SerialPort serialPort)
+        {
+            return ReadMessage(serialPort);
+        }
+
+        internal static byte[] Encode(byte slaveAddress, byte[] pdu)
+        {
+            var message = new byte[pdu.Length + 2];
+            message[0] = slaveAddress;
+            pdu.CopyTo(message, 1);
+            message[message.Length - 1] = (byte)-message.Sum(b => b);
+            return Encoding.ASCII.GetBytes(":" + Convert.ToHexString(message) + "\r\n");
+        }
+
+        /// <summary>
+        /// Reads one frame and returns its slave address and PDU. What comes before a ':' is skipped, so a ':' starts
+        /// the frame anew; a frame that is not hex digit pairs ended by CR LF, or has a wrong LRC, raises IOException.
+        /// </summary>
+        internal static byte[] ReadMessage(SerialPort serialPort)
+        {
+            var text = new StringBuilder();
+            while (serialPort.ReadByte() != ':')
+            {
+            }
+
+            for (int c; (c = serialPort.ReadByte()) != '\n';)
+            {
+                if (c == ':')
+                {
+                    text.Clear();
+                }
+                else
+                {
+                    text.Append((char)c);
+                }
+            }
+
+            var hex = text.ToString().TrimEnd('\r');
+            if (hex.Length != text.Length - 1 || hex.Length < 6 || hex.Length % 2 != 0 || !hex.All(char.IsAsciiHexDigitUpper))
+            {
+                throw new IOException("Malformed Modbus ASCII frame.");
+            }
+
+            var message = Convert.FromHexString(hex);
+            if ((byte)message.Sum(b => b) != 0)
+            {
+                throw new IOException("Modbus ASCII frame has a wrong LRC.");
+            }
+
+            return message.AsSpan(0, message.Length - 1).ToArray();
         }
     }
 }
