@@ -1,4 +1,4 @@
-// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication and CommonMxCommunication: a slave's exception reply.
+// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication, CommonMxCommunication and OPCNet: a slave's exception reply.
 namespace Modbus
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication and CommonMxCommunication: the Modbus master and its coil, input and register functions.
+// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication, CommonMxCommunication and OPCNet: the Modbus master and its coil, input and register functions.
 namespace Modbus.Device
 {
     using System;

@@ -1,4 +1,4 @@
-// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication and CommonMxCommunication: the request/reply transports (MBAP over TCP, RTU or ASCII over a serial port).
+// Stand-in for the NModbus library surface used by CommonFileConfigurationCommunication, CommonMxCommunication and OPCNet: the request/reply transports (MBAP over TCP, RTU or ASCII over a serial port).
 namespace Modbus.IO
 {
     using System;

@@ -1,0 +1,158 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.Globalization;
+using System.IO;
+using System.IO.Ports;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using JallaDex.Types;
+using OPCNet.Common;
+using OPCNet.Common.TypeData;
+using OPCNet.Communication.Logging;
+using OPCNet.Configuration.AppSettings;
+using OPCNet.Configuration.Configurations;
+using OPCNet.Core;
+using OPCNet.Logging;
+using OPCNet.Model.Base;
+using OPCNet.Model.Configuration;
+using OPCNet.Model.Configuration.Additional;
+using OPCNet.Model.Runtime;
+using OPCNet.ViewModel.TreeObjects.Grid;
+using Xunit;
+
+namespace OPCNet.Tests
+{
+    /// <summary>
+    /// The server core polling a Modbus TCP, a Modbus RTU, a Modbus ASCII and a Jalmenex node, against the device
+    /// stand-ins (serial lines are socat pairs: COM&lt;n&gt; links in the working folder).
+    /// </summary>
+    public class RuntimeTests : IDisposable
+    {
+        private static int _nextPort = 40;
+        private readonly List<Process> _processes = new List<Process>();
+        private readonly List<IDisposable> _ports = new List<IDisposable>();
+        private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+
+        public void Dispose()
+        {
+            _processes.ForEach(process => { process.Kill(); process.Dispose(); });
+            _ports.ForEach(port => port.Dispose());
+            Directory.Delete(_folder, true);
+        }
+
+        private string Pair(out string portName)
+        {
+            var pair = new SerialPair(Interlocked.Increment(ref _nextPort), _folder);
+            _ports.Add(pair);
+            portName = pair.PortName;
+            return pair.DeviceEnd;
+        }
+
+        private Process StartModbusDevice(string mode, string line, string registers)
+        {
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            File.WriteAllText(Path.Combine(folder, "registers.txt"), registers);
+            var device = Process.Start(new ProcessStartInfo("dotnet", $"ModbusDevice.dll {mode} {line} {folder}") { RedirectStandardOutput = true });
+            _processes.Add(device);
+            Assert.StartsWith("listening", device.StandardOutput.ReadLine());
+            return device;
+        }
+
+        private void StartJalmenexDevice(string deviceEnd, params string[] parameters)
+        {
+            File.WriteAllLines(deviceEnd + ".txt", parameters);
+            var port = new SerialPort(deviceEnd);
+            port.Open();
+            _ports.Add(port);
+            var device = new JalmenexDevice.Device(16, AddressLengthType.Bits8, JalmenexDevice.ParameterTable.Load(deviceEnd + ".txt"));
+            new Thread(() => { try { device.Serve(port.BaseStream); } catch (Exception) { } }) { IsBackground = true }.Start();
+        }
+
+        private static void Wait(Func<bool> condition)
+        {
+            for (var i = 0; i < 150 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
+        }
+
+        private static DeviceElement Device(ServerElement server, TypeCommunicationProtocol protocol, Action<NodeElement> line, params (string Name, int Type, Action<TagParams> Place)[] tags)
+        {
+            var node = server.CreateNewChild<NodeElement>(protocol.ToString());
+            server.ChildElements.Add(node);
+            node.TypeProtocol = protocol;
+            line(node);
+            var device = node.CreateNewChild<DeviceElement>("");
+            node.ChildElements.Add(device);
+            device.PollingInterval = new TimeInterval(100, TypeTimeInterval.Millisecond);
+            foreach (var (name, type, place) in tags)
+            {
+                var tag = device.CreateNewChild<TagElement>(name);
+                device.ChildElements.Add(tag);
+                tag.TypeDataValue = type;
+                place(tag.TagParams);
+            }
+            return device;
+        }
+
+        private static Action<NodeElement> Serial(string portName)
+        {
+            return node => ((NodeInterfaceSerialParams) node.InterfaceParams).Port = portName;
+        }
+
+        private static Action<TagParams> Modbus(TypeModbusRegister register, int address)
+        {
+            return p => { ((TagModbusParams) p).Register = register; ((TagModbusParams) p).Address = address; };
+        }
+
+        [Fact]
+        public void ServerPollsEveryProtocolAndWritesThroughTheQueue()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var tcpPort = ((IPEndPoint) listener.LocalEndpoint).Port;
+            listener.Stop();
+            var tcpDevice = StartModbusDevice("tcp", tcpPort.ToString(), "holding 0 7 0x41C8 0\n");
+            var rtuEnd = Pair(out var rtuPort);
+            StartModbusDevice("serial", rtuEnd, "input 0 4001\n");
+            var asciiEnd = Pair(out var asciiPort);
+            StartModbusDevice("ascii", asciiEnd, "holding 1 0xFFFE\n");
+            var jalmenexEnd = Pair(out var jalmenexPort);
+            StartJalmenexDevice(jalmenexEnd, "SP 41C80000", "dev 54522D31");
+
+            var manager = new ConfiguratorManager(new ConfigurationCryptoFileStorage(_folder));
+            var server = manager.Configuration.Server;
+            var tcp = Device(server, TypeCommunicationProtocol.ModbusTcp, node => { }, ("Word", 2, Modbus(TypeModbusRegister.HoldingRegister, 0)), ("Real", 5, Modbus(TypeModbusRegister.HoldingRegister, 1)));
+            tcp.PortIp = tcpPort;
+            Device(server, TypeCommunicationProtocol.ModbusRtu, Serial(rtuPort), ("Code", 2, Modbus(TypeModbusRegister.InputRegister, 0)));
+            Device(server, TypeCommunicationProtocol.ModbusAscii, Serial(asciiPort), ("Signed", 1, Modbus(TypeModbusRegister.HoldingRegister, 1)));
+            Device(server, TypeCommunicationProtocol.Jalmenex, Serial(jalmenexPort), ("SetPoint", 0, p => ((TagJalmenexParams) p).ParameterName = "SP"), ("Name", 3, p => ((TagJalmenexParams) p).ParameterName = "dev")).Address = 16;
+
+            var core = new ServerCore(manager, new FactoryCommunicationProtocol(new AppSettings()), new FactoryDevicesPollingManager(), new LoggingComm(), LoggingSysFactory.GetInstance());
+            core.Start();
+            try
+            {
+                Func<string, object> value = name => core.Server.TagsList.Single(t => t.Name == name).Value;
+                Wait(() => core.Server.FindChildren<DeviceObject>().All(d => d.Status == TypeCommStateDevice.Ok));
+                Assert.Equal(new object[] { (ushort) 7, 25f, (ushort) 4001, (short) -2, 25f, "TR-1" }, new[] { "Word", "Real", "Code", "Signed", "SetPoint", "Name" }.Select(value));
+
+                // The running server's tag grid: the text typed in goes to the queue as the tag's type.
+                var grid = new GridTagsViewModel(core.Wrapper, core.Server.TagsList, true);
+                grid.Tags.Single(t => t.Name == "Word").Value = "1234";
+                grid.Tags.Single(t => t.Name == "SetPoint").Value = 30.5.ToString(CultureInfo.CurrentCulture);
+                Wait(() => Equals(value("Word"), (ushort) 1234) && Equals(value("SetPoint"), 30.5f));
+
+                // A device that stops answering counts its errors and shows its error status.
+                tcpDevice.Kill();
+                var polled = core.Server.FindChildren<DeviceObject>().Single(d => d.Config == tcp);
+                Wait(() => polled.ErrorCounter > 0 && polled.Status == TypeCommStateDevice.Error && !core.Server.TagsList.Single(t => t.Name == "Word").IsValid);
+            }
+            finally
+            {
+                core.Stop();
+            }
+        }
+    }
+}
