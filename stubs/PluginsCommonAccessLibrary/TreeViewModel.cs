@@ -25,6 +25,14 @@ namespace PluginsCommonAccessLibrary
             OnPropertyChanged(nameof(RootNodes));
         }
 
+        /// <summary>
+        /// Shows the given trees with their nodes expanded.
+        /// </summary>
+        public void ShowRootTreeNodes(IEnumerable<ITreeNode> rootNodes)
+        {
+            ShowRootTreeNodes(rootNodes, true);
+        }
+
         public event PropertyChangedEventHandler PropertyChanged;
 
         private void OnPropertyChanged(string propertyName)

@@ -4,14 +4,18 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using OPCNet.Common;
+using OPCNet.Common.Concrete;
 using OPCNet.Common.TypeData;
 using OPCNet.Communication;
 using OPCNet.Communication.JalmenexCloud;
 using OPCNet.Communication.JalmenexCloud.Model;
 using OPCNet.Communication.Logging;
+using OPCNet.Configuration.AppSettings;
 using OPCNet.Model.Configuration;
 using OPCNet.Model.Configuration.Additional;
 using OPCNet.Model.Runtime;
+using OPCNet.ViewModel.TreeElements;
 using Xunit;
 
 namespace OPCNet.Tests
@@ -20,6 +24,7 @@ namespace OPCNet.Tests
     /// The cloud protocol, made with the arguments FactoryCommunicationProtocol gives it, against the cloud stand-in
     /// serving its sample file (cloud-devices.json) for the account operator/secret.
     /// </summary>
+    [Collection("Messenger")]
     public class CloudTests : IDisposable
     {
         private readonly Process _cloud;
@@ -83,6 +88,30 @@ namespace OPCNet.Tests
             Assert.Equal(65.5f, protocol.Read(device, Tag(setPoint)));
             Assert.Equal(403, Assert.Throws<CommunicationException>(() => protocol.Write(device, Tag(starts), 1)).Code);
             Assert.Equal(2, asked);
+        }
+    
+        [Fact]
+        public void CloudDeviceIsImportedIntoACloudNodeWithItsGroupsAndTags()
+        {
+            using var protocol = new JalmenexCloudCommunicationProtocol(new PackageLogging(new LoggingComm()), new AppSettings { JalmenexCloudUrl = _url });
+            protocol.NeedUserAuth += (sender, e) => protocol.Authentication("operator", "secret");
+            protocol.Open();
+            var node = new NodeElement { Name = "Cloud" };
+            new ServerElement().ChildElements.Add(node);
+            node.TypeProtocol = TypeCommunicationProtocol.JalmenexCloud;
+            var nodeViewModel = new NodeElementViewModel(node, new UndoManager(), new CopyPasteManager(), null, null);
+
+            var device = (DeviceElementViewModel) nodeViewModel.AddChildFromJalmenexCloud(protocol.GetDevices().Single());
+
+            Assert.Equal(1, ((DeviceJalmenexCloudParams) ((DeviceElement) device.Element).DeviceParams).ExtId);
+            var tags = device.Element.FindChildren<TagElement>();
+            Assert.Equal(new[] { "Cloud.Boiler room.Supply temperature", "Cloud.Boiler room.Set point", "Cloud.Boiler room.Pump.Running", "Cloud.Boiler room.Pump.Starts", "Cloud.Boiler room.Pump.Model" },
+                tags.Select(t => t.FullName));
+            Assert.Equal(new[] { 11, 12, 21, 22, 23 }, tags.Select(t => ((TagJalmenexCloudParams) t.TagParams).ExtId));
+            Assert.Equal((TypeAccessPermissions.Read, 1), (tags[3].AccessPermissions, tags[3].TypeDataValue));
+            // A cloud node's devices, groups and tags come only from the cloud.
+            Assert.False(nodeViewModel.AddNewChildCommand.CanExecute(null));
+            Assert.False(device.AddNewTagCommand.CanExecute(null));
         }
     }
 }

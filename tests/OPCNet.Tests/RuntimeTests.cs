@@ -8,6 +8,7 @@ using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
 using JallaDex.Types;
 using OPCNet.Common;
 using OPCNet.Common.TypeData;
@@ -20,7 +21,7 @@ using OPCNet.Model.Base;
 using OPCNet.Model.Configuration;
 using OPCNet.Model.Configuration.Additional;
 using OPCNet.Model.Runtime;
-using OPCNet.ViewModel.TreeObjects.Grid;
+using OPCNet.ViewModel;
 using Xunit;
 
 namespace OPCNet.Tests
@@ -29,12 +30,18 @@ namespace OPCNet.Tests
     /// The server core polling a Modbus TCP, a Modbus RTU, a Modbus ASCII and a Jalmenex node, against the device
     /// stand-ins (serial lines are socat pairs: COM&lt;n&gt; links in the working folder).
     /// </summary>
+    [Collection("Messenger")]
     public class RuntimeTests : IDisposable
     {
         private static int _nextPort = 40;
         private readonly List<Process> _processes = new List<Process>();
         private readonly List<IDisposable> _ports = new List<IDisposable>();
         private readonly string _folder = Directory.CreateTempSubdirectory().FullName;
+
+        public RuntimeTests()
+        {
+            Messenger.Reset();
+        }
 
         public void Dispose()
         {
@@ -138,16 +145,23 @@ namespace OPCNet.Tests
                 Wait(() => core.Server.FindChildren<DeviceObject>().All(d => d.Status == TypeCommStateDevice.Ok));
                 Assert.Equal(new object[] { (ushort) 7, 25f, (ushort) 4001, (short) -2, 25f, "TR-1" }, new[] { "Word", "Real", "Code", "Signed", "SetPoint", "Name" }.Select(value));
 
-                // The running server's tag grid: the text typed in goes to the queue as the tag's type.
-                var grid = new GridTagsViewModel(core.Wrapper, core.Server.TagsList, true);
-                grid.Tags.Single(t => t.Name == "Word").Value = "1234";
-                grid.Tags.Single(t => t.Name == "SetPoint").Value = 30.5.ToString(CultureInfo.CurrentCulture);
+                // The runtime tree sends its selection to the working area, whose tag grid takes values typed in
+                // and queues them as the tag's type; the device list shows each device's state.
+                var area = new RuntimeWorkingAreaViewModel(core, LoggingSysFactory.GetInstance(), true);
+                var tree = new RuntimeTreeAreaViewModel(manager.Configuration, core.Server, new[] { tcp.Id, server.FindChildren<DeviceElement>()[3].Id }, null);
+                Assert.Equal("Устройство", area.CurrentObjectTitle);
+                var grid = area.SelectedElementTagsGrid;
+                Assert.Equal(new[] { "Word", "Real", "SetPoint", "Name" }, grid.Tags.Select(t => t.Name));
+                grid.Tags[0].Value = "1234";
+                grid.Tags[2].Value = 30.5.ToString(CultureInfo.CurrentCulture);
+                Assert.Equal(new[] { "OK", "OK", "OK", "OK" }, area.Devices.Devices.Select(d => d.Status));
                 Wait(() => Equals(value("Word"), (ushort) 1234) && Equals(value("SetPoint"), 30.5f));
 
                 // A device that stops answering counts its errors and shows its error status.
                 tcpDevice.Kill();
                 var polled = core.Server.FindChildren<DeviceObject>().Single(d => d.Config == tcp);
                 Wait(() => polled.ErrorCounter > 0 && polled.Status == TypeCommStateDevice.Error && !core.Server.TagsList.Single(t => t.Name == "Word").IsValid);
+                Assert.Equal("Ошибка (-1)", area.Devices.Devices.First().Status);
             }
             finally
             {

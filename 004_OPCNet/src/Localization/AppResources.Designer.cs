@@ -40,6 +40,30 @@ namespace OPCNet.Localization
             }
         }
 
+        public static string OPCNet_UI_ActionAddDevice {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ActionAddDevice", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ActionAddDeviceFromTemplate {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ActionAddDeviceFromTemplate", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ActionAddTag {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ActionAddTag", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ActionAddTagGroup {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ActionAddTagGroup", resourceCulture);
+            }
+        }
+
         public static string OPCNet_UI_DeviceStatusError {
             get {
                 return ResourceManager.GetString("OPCNet_UI_DeviceStatusError", resourceCulture);
@@ -52,9 +76,39 @@ namespace OPCNet.Localization
             }
         }
 
+        public static string OPCNet_UI_GropPropertyNameInterface {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_GropPropertyNameInterface", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_GropPropertyNameProtocol {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_GropPropertyNameProtocol", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameBaudRate {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameBaudRate", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameCloudId {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameCloudId", resourceCulture);
+            }
+        }
+
         public static string OPCNet_UI_PropertyNameComment {
             get {
                 return ResourceManager.GetString("OPCNet_UI_PropertyNameComment", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameDataBits {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameDataBits", resourceCulture);
             }
         }
 
@@ -112,9 +166,93 @@ namespace OPCNet.Localization
             }
         }
 
+        public static string OPCNet_UI_PropertyNameLengthAddress {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameLengthAddress", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameLogin {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameLogin", resourceCulture);
+            }
+        }
+
         public static string OPCNet_UI_PropertyNameName {
             get {
                 return ResourceManager.GetString("OPCNet_UI_PropertyNameName", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameParity {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameParity", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNamePassword {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNamePassword", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameProtocol {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameProtocol", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameReverseWordOrder {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameReverseWordOrder", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameSerialPort {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameSerialPort", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameStopBits {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameStopBits", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagAccess {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagAccess", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagAddress {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagAddress", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagIndex {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagIndex", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagParameter {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagParameter", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagRegister {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagRegister", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_PropertyNameTagType {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_PropertyNameTagType", resourceCulture);
             }
         }
 
@@ -232,6 +370,18 @@ namespace OPCNet.Localization
             }
         }
 
+        public static string OPCNet_ValidationNameMissing {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNameMissing", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationNameUnique {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationNameUnique", resourceCulture);
+            }
+        }
+
         public static string OPCNet_ValidationNumberIntervalOver {
             get {
                 return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOver", resourceCulture);
@@ -265,6 +415,18 @@ namespace OPCNet.Localization
         public static string OPCNet_ValidationNumberIntervalOverMinute0 {
             get {
                 return ResourceManager.GetString("OPCNet_ValidationNumberIntervalOverMinute0", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationTagAddressError {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationTagAddressError", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_ValidationTagParameterMissing {
+            get {
+                return ResourceManager.GetString("OPCNet_ValidationTagParameterMissing", resourceCulture);
             }
         }
     }

@@ -10,7 +10,6 @@ using OPCNet.Common;
 using OPCNet.Logging;
 using OPCNet.Model.Configuration;
 using OPCNet.ViewModel.Base;
-using OPCNet.ViewModel.Messager;
 using OPCNet.ViewModel.TreeElements;
 using OPCNet.ViewModel.TreeElements.Grid;
 using PluginsCommonAccessLibrary;

@@ -7,7 +7,6 @@ using DevExpress.Xpf.CodeView;
 using OPCNet.Model.Configuration;
 using OPCNet.Model.Runtime;
 using OPCNet.ViewModel.Base;
-using OPCNet.ViewModel.Messager;
 using OPCNet.ViewModel.TreeObjects;
 
 namespace OPCNet.ViewModel

@@ -56,7 +56,7 @@ namespace PluginsCommonAccessLibrary.BaseValueTypes
     /// A value the tree view edits as text: FromText makes a new value of the same type, or throws
     /// when the text does not fit it.
     /// </summary>
-    internal interface ITextValue
+    public interface ITextValue
     {
         ITypableValue FromText(string text);
     }

@@ -34,20 +34,25 @@ namespace OPCNet.Model.Configuration
 		public T CreateNewChild<T>(string name) where T : BaseElement, new()
 		{
 			var child = new T();
-			if (string.IsNullOrEmpty(name))
-			{
-				var prefix = typeof(T).Name.Replace("Element", string.Empty);
-				var number = 1;
-				while (ChildElements.Any(c => c.Name == prefix + number)) number++;
-				name = prefix + number;
-			}
-			child.Name = name;
+			child.Name = string.IsNullOrEmpty(name) ? GetFreeChildName(typeof(T).Name.Replace("Element", string.Empty)) : name;
 			var node = FindParent<NodeElement>();
 			if (node != null)
 			{
 				child.AdaptToProtocol(node.TypeProtocol.ToFamily());
 			}
 			return child;
+		}
+
+		/// <summary>
+		/// Первое имя prefix1, prefix2... которого нет среди дочерних элементов; цифры в конце prefix отбрасываются
+		/// (копия "Device1" - "Device2").
+		/// </summary>
+		public string GetFreeChildName(string prefix)
+		{
+			prefix = prefix.TrimEnd("0123456789".ToCharArray());
+			var number = 1;
+			while (ChildElements.Any(c => c.Name == prefix + number)) number++;
+			return prefix + number;
 		}
 
 		/// <summary>

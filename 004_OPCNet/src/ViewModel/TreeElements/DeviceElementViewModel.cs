@@ -13,7 +13,6 @@ using OPCNet.Localization;
 using OPCNet.Model.Base;
 using OPCNet.Model.Configuration;
 using OPCNet.Model.Configuration.Additional;
-using OPCNet.PropertyEditor;
 using OPCNet.TreeViewModule.TypableValue;
 using OPCNet.TreeViewModule.ViewModel;
 using OPCNet.ViewModel.AdditionalActions;
@@ -298,57 +297,6 @@ namespace OPCNet.ViewModel.TreeElements
 
         protected override void AddNewChild()
         {
-        }
-
-        public override BaseElementViewModel AddChildFromJalmenexCloud(BaseCloudNode cloudNode)
-        {
-            var group = cloudNode as CloudGroup;
-            if (group != null)
-                return AddGroupFromJalmenexCloud(group);
-
-            var parameter = cloudNode as CloudParameter;
-            if (parameter != null)
-                return AddTagFromJalmenexCloud(parameter);
-
-            // Only CloudGroup and CloudParameter are handled; any other node type is rejected. A
-            // null cloudNode would throw NullReferenceException from GetType before the
-            // ArgumentException is built.
-            throw new ArgumentException($@"Invalid argument type: {cloudNode.GetType()}", nameof(cloudNode));
-        }
-
-        private BaseElementViewModel AddGroupFromJalmenexCloud(CloudGroup node)
-        {
-            var el = _devConfig.CreateNewChild<GroupElement>(node.Name);
-            _devConfig.ChildElements.Add(el);
-            // The element is added to the collection first and then registered with the undo
-            // manager against the same collection, so undo can remove it from there.
-            UndoManager.AddElement(_devConfig.ChildElements, el);
-            UpdateChildElements();
-            // The new group's view model is taken as the last TagGroupElementViewModel after the
-            // rebuild, which assumes UpdateChildElements keeps ChildElements in
-            // _devConfig.ChildElements order. Cloud children are only added if that lookup finds
-            // one; a null is returned otherwise.
-            var childVm = ChildElements.OfType<TagGroupElementViewModel>().LastOrDefault();
-            if (childVm != null)
-                foreach (var childCloudNode in node.ChildNodes)
-                    childVm.AddChildFromJalmenexCloud(childCloudNode);
-            return childVm;
-        }
-
-        private BaseElementViewModel AddTagFromJalmenexCloud(CloudParameter node)
-        {
-            var el = _devConfig.CreateNewChild<TagElement>(node.Name);
-            el.AccessPermissions = node.AccessPermissions;
-            el.TypeDataValue = node.TypeDataValue;
-            var tagParams = el.TagParams as TagJalmenexCloudParams;
-            if (tagParams != null)
-                tagParams.ExtId = node.Id;
-
-            _devConfig.ChildElements.Add(el);
-            UndoManager.AddElement(_devConfig.ChildElements, el);
-            // Tags have no child view model to hand back, so callers get null for a tag and a view
-            // model only for a group.
-            return null;
         }
 
         #region CommandAddNewChild

@@ -1,0 +1,13 @@
+using System.Collections.Generic;
+using PluginsCommonAccessLibrary;
+
+namespace OPCNet.TreeViewModule
+{
+    /// <summary>
+    /// Элемент, параметры которого показываются деревом каталогов.
+    /// </summary>
+    public interface ITreeNodeParameters
+    {
+        IEnumerable<ITreeNode> TreeNodeCatalogs { get; }
+    }
+}

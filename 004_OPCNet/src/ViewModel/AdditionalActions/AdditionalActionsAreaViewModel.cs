@@ -1,0 +1,91 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Windows.Input;
+using GalaSoft.MvvmLight;
+using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.Messaging;
+using OPCNet.Common;
+using OPCNet.ViewModel.AdditionalActions.Factory;
+using OPCNet.ViewModel.TreeElements;
+using PluginsCommonAccessLibrary;
+
+namespace OPCNet.ViewModel.AdditionalActions
+{
+    /// <summary>
+    /// Область дополнительных действий: после добавления элемента показывает его главные параметры и что можно
+    /// сделать дальше; закрывается командой или следующим сообщением.
+    /// </summary>
+    public class AdditionalActionsAreaViewModel : ViewModelBase
+    {
+        private readonly IFactoryAdditionalActions _factoryActions;
+        private readonly IFactoryAdditionalActionParameters _factoryParameters;
+        private readonly ITreeViewModule _treePlugin;
+        private IEnumerable<ITreeNode> _parameters = new List<ITreeNode>();
+        private ITreeView _parametersView;
+
+        public AdditionalActionsAreaViewModel(IFactoryAdditionalActions factoryActions, IFactoryAdditionalActionParameters factoryParameters, ITreeViewModule treePlugin)
+        {
+            _factoryActions = factoryActions;
+            _factoryParameters = factoryParameters;
+            _treePlugin = treePlugin;
+            Actions = new List<AdditionalActionViewModel>();
+            CloseCommand = new RelayCommand(Close);
+            Messenger.Default.Register<AdditionalActionMessage>(this, Show);
+        }
+
+        public BaseElementViewModel Element { get; private set; }
+
+        public string Title => Element == null ? string.Empty : $"{HelperTypeViewModelElement.ToTitle(Element)}: {Element.Name}";
+
+        public List<AdditionalActionViewModel> Actions { get; private set; }
+
+        public bool IsVisible => Element != null;
+
+        /// <summary>
+        /// Показ параметров элемента (создаётся, когда его запрашивают).
+        /// </summary>
+        public ITreeView ParametersView
+        {
+            get
+            {
+                if (_parametersView == null && Element != null)
+                {
+                    _parametersView = _treePlugin.CreateView();
+                    _parametersView.ViewModel.ShowRootTreeNodes(_parameters);
+                }
+                return _parametersView;
+            }
+        }
+
+        public ICommand CloseCommand { get; }
+
+        private void Show(AdditionalActionMessage message)
+        {
+            Close();
+            Element = message.Element;
+            Actions = _factoryActions.GetActions(message.Element, message.Action).ToList();
+            _parameters = _factoryParameters.GetParameters(message.Element, message.Action).ToList();
+            Raise();
+        }
+
+        private void Close()
+        {
+            _parameters.ToList().ForEach(n => (n as IDisposable)?.Dispose());
+            _parameters = new List<ITreeNode>();
+            _parametersView = null;
+            Element = null;
+            Actions = new List<AdditionalActionViewModel>();
+            Raise();
+        }
+
+        private void Raise()
+        {
+            RaisePropertyChanged(nameof(Element));
+            RaisePropertyChanged(nameof(Title));
+            RaisePropertyChanged(nameof(Actions));
+            RaisePropertyChanged(nameof(IsVisible));
+            RaisePropertyChanged(nameof(ParametersView));
+        }
+    }
+}
