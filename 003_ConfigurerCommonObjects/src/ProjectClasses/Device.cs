@@ -23,7 +23,7 @@ namespace Configurer.CommonObjects.ProjectClasses
 		/// <summary>
 		/// Access rights under which a parameter's value is written to the device.
 		/// </summary>
-		private static readonly AccessRights[] WriteRights =
+		public static readonly AccessRights[] WriteRights =
 		{
 			AccessRights.WriteOnly, AccessRights.ReadWrite, AccessRights.ReadWriteByPassword,
 			AccessRights.OperatorWrite, AccessRights.ManufacturerWrite, AccessRights.TuningReadTuningWrite

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Linq.Expressions;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
@@ -120,21 +121,11 @@ namespace FenleLix.ViewModels.TreeViewModels
         }
 
         /// <summary>
-        /// Editable only for OperatorWrite and ManufacturerWrite; any other right, including new
-        /// ones, is read-only.
+        /// Editable for the rights under which a device writes a value (Device.WriteRights).
         /// </summary>
         public bool IsEnabled
         {
-            get
-            {
-                switch (Attribute.AccessRights)
-                {
-                    case AccessRights.OperatorWrite:
-                    case AccessRights.ManufacturerWrite:
-                        return true;
-                }
-                return false;
-            }
+            get { return Device.WriteRights.Contains(Attribute.AccessRights); }
         }
 
         /// <summary>

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
+using System.Linq;
 using System.Linq.Expressions;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.ProjectClasses;
@@ -132,16 +133,7 @@ namespace FenleLix.ViewModels.TreeViewModels
 
         public bool IsEnabled
         {
-            get
-            {
-                switch (Parameter.AccessRights)
-                {
-                    case AccessRights.OperatorWrite:
-                    case AccessRights.ManufacturerWrite:
-                        return true;
-                }
-                return false;
-            }
+            get { return Device.WriteRights.Contains(Parameter.AccessRights); }
         }
 
         public bool CompareType(ITreeNode node)
