@@ -25,14 +25,15 @@ namespace FenleLix.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
         {
-            // A non-int edit yields a copy of the source mask instead of a new value.
-            if (!(value is int))
+            // An edit that is no whole number (as int or as text) yields a copy of the source mask
+            // instead of a new value.
+            if (!int.TryParse(System.Convert.ToString(value, culture), out var mask))
             {
                 return SourceValue.Clone();
             }
 
-            // Builds the new mask from the int and the source mask.
-            return new BitMaskViewModel((int)value, SourceValue);
+            // Builds the new mask from the number and the source mask.
+            return new BitMaskViewModel(mask, SourceValue);
         }
     }
 }
