@@ -66,9 +66,10 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         {
             if (SelectedDevice != null)
             {
-                // A warning status marks a device that needs a password to be read. Selecting it
-                // opens the password popup.
-                if (SelectedDevice.Device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.Warning))
+                // A warning or critical status (an MX device reports "password required" as
+                // critical) marks a device that may need a password to be read. Selecting it opens
+                // the password popup.
+                if (SelectedDevice.Device.Statuses.Any(st => st.ErrorLevel == ErrorLevel.Warning || st.ErrorLevel == ErrorLevel.Critical))
                 {
                     IsPasswordPopupOpen = true;
                     return;
