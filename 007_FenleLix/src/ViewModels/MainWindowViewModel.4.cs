@@ -406,7 +406,12 @@ namespace FenleLix.ViewModels
                 // The same password is tried on every locked device. Devices it fits stay unlocked
                 // even if others reject it.
                 if (device.VerifyPassword(DevicePassword))
+                {
                     device.IsLocked = false;
+                    // As on replacing a communication: the device's services work with the session
+                    // password from now on (a device with no password service has none to take it).
+                    device.Device.DeviceCommunication.GetService<IPasswordService>()?.CurrentSessionPassword = DevicePassword;
+                }
             }
             // The popup closes and the view is rebuilt only when every selected device is
             // unlocked; otherwise the incorrect-password flag is set and the password text is
