@@ -293,10 +293,9 @@ namespace FenleLix.ViewModels
 
             //==============================================
             //Кнопки меню утилит для устройств=====================================
-            Func<bool> isTimeSynchronisable = () => SelectedDevices.Count > 0 && SelectedDevices.All(device => (device.IsConflicted == false && device.IsLocked == false));
             SyncTime = ViewModelSource.Create(() => new MenuButtonViewModel()
             {
-                Command = new DelegateCommand(SyncTimeCommand, isTimeSynchronisable, true),
+                Command = new DelegateCommand(SyncTimeCommand, CanSetDeviceTime, true),
                 Title = MainResources.TimeSettingsTxt,
                 EnabledTooltip = string.Format("{0} \n{1}", MainResources.TimeSettingsTxt,
                     MainResources.TimeSettingsTooltip),
