@@ -4,11 +4,14 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Factories;
+using CommonFileConfigurationCommunication.ViewModels;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
@@ -16,6 +19,7 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.ValueTypes;
+using FileConfigurationCommunication.Communications;
 using Jalmenex.Common.Tools.Extensions;
 using JallaDex.Types;
 using JalmenexDevice;
@@ -163,6 +167,18 @@ namespace CommonFileConfigurationCommunication.Tests
 			return process;
 		}
 
+		/// <summary>
+		/// The plug-in (005) as the program has it, without the WPF views that its constructor builds:
+		/// the line settings come from its view model (9600 8N1 and the address given).
+		/// </summary>
+		private static MainCommunication Plugin(int address)
+		{
+			var plugin = (MainCommunication)RuntimeHelpers.GetUninitializedObject(typeof(MainCommunication));
+			typeof(MainCommunication).GetField("_commonViewModel", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(plugin, new CommonProtocolViewModel { DeviceAddress = address });
+			return plugin;
+		}
+
 		private static Parameter Named(Device device, string name)
 		{
 			return device.AllDeviceParameters.Single(parameter => parameter.Name == name);
@@ -176,6 +192,17 @@ namespace CommonFileConfigurationCommunication.Tests
 			Assert.Equal(new[] { "AI-4 1.0 " + Resources.GroupNameModulesAI, "TR-1 1.0 " + Resources.GroupNameRegulators },
 				configurations.Select(configuration => $"{configuration.Model} {configuration.Version} {configuration.Group}"));
 			Assert.NotEqual(configurations[0].IdentityHash, configurations[1].IdentityHash);
+		}
+
+		[Fact]
+		public void DevicesNameThePluginThatOffersThemAsTheirProtocol()
+		{
+			// Replacing a communication offers the plug-ins whose Title is the device's protocol name.
+			var settings = new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, "COM1");
+			foreach (var path in new[] { ConfigurationPath("ModulesAI", "AI-4"), ConfigurationPath("Regulators", "TR-1") })
+			{
+				Assert.Equal(Plugin(1).Title, DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(path), settings, null).DeviceCommunication.ProtocolName);
+			}
 		}
 
 		[Fact]

@@ -37,7 +37,11 @@ namespace CommonFileConfigurationCommunication.Communications
 			_availableServices = services?.ToDictionary(pair => pair.Key, pair => pair.Value) ?? new Dictionary<string, IDeviceService>();
 		}
 
-		public string ProtocolName => Resources.ModbusRtu;
+		/// <summary>
+		/// The name of the plug-in that offers these devices, as a Jalmenex device reports it too; the line's
+		/// protocol (Modbus RTU) is told by the protocol info service.
+		/// </summary>
+		public string ProtocolName => FenleLix.Localization.Properties.Resources.OwenProtocol;
 
 		[DataMember]
 		public string Address { get; private set; }
