@@ -11,6 +11,7 @@ using System.Threading.Tasks;
 using CommonFileConfigurationCommunication;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Factories;
+using CommonFileConfigurationCommunication.Services;
 using CommonFileConfigurationCommunication.ViewModels;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
@@ -203,6 +204,18 @@ namespace CommonFileConfigurationCommunication.Tests
 			{
 				Assert.Equal(Plugin(1).Title, DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(path), settings, null).DeviceCommunication.ProtocolName);
 			}
+		}
+
+		[Fact]
+		public void ModbusDeviceKeepsItsLineWhereConflictResolutionLooksForIt()
+		{
+			// 005's GetChannel takes the conflicting device's port from its first service that needs the line.
+			var settings = new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, "COM3");
+			var device = DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(ConfigurationPath("ModulesAI", "AI-4")), settings, null);
+
+			var service = device.DeviceCommunication.GetServices().Values.OfType<ICommunicationRequiredService>().First();
+
+			Assert.Equal("COM3", service.Loader.CommunicationSettings.SerialPort);
 		}
 
 		[Fact]

@@ -55,7 +55,7 @@ namespace CommonFileConfigurationCommunication.Factories
 
         private static Dictionary<string, IDeviceService> CreateServices(DeviceConfiguration configuration, SerialPortDeviceCommunicationSettings settings)
         {
-            var services = new Dictionary<string, IDeviceService> { { nameof(IReadWriteService), new ReadWriteService() } };
+            var services = new Dictionary<string, IDeviceService> { { nameof(IReadWriteService), new ReadWriteService { CommunicationSettings = settings } } };
             // A check service with no parameters would let every answer pass, so there is none then.
             var onlineCheckParameters = configuration.ParametersWith<OnlineCheckOption>();
             if (onlineCheckParameters.Any())
