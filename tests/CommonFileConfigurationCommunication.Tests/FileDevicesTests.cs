@@ -103,7 +103,7 @@ namespace CommonFileConfigurationCommunication.Tests
 			return device;
 		}
 
-		private ParameterTable StartJalmenexDevice(string[] parameters, out string portName)
+		private ParameterTable StartJalmenexDevice(string[] parameters, out string portName, AddressLengthType addressLength = AddressLengthType.Bits8)
 		{
 			var deviceEnd = Pair(out portName);
 			File.WriteAllLines(deviceEnd + ".txt", parameters);
@@ -111,7 +111,7 @@ namespace CommonFileConfigurationCommunication.Tests
 			var port = new SerialPort(deviceEnd);
 			port.Open();
 			_ports.Add(port);
-			var device = new JalmenexDevice.Device(16, AddressLengthType.Bits8, table);
+			var device = new JalmenexDevice.Device(16, addressLength, table);
 			new Thread(() => { try { device.Serve(port.BaseStream); } catch (Exception) { } }) { IsBackground = true }.Start();
 			return table;
 		}
@@ -297,6 +297,25 @@ namespace CommonFileConfigurationCommunication.Tests
 				Assert.Equal(Convert.FromHexString("42C80000"), table.Values.Single(value => value.Name == "SP").Data);
 				Assert.False(Named(jalmenex, "Уставка").IsChanged);
 			});
+		}
+
+		[Fact]
+		public async Task JalmenexDeviceGivenALineGetsItsJalmenexCommunication()
+		{
+			StartJalmenexDevice(JalmenexParameters, out var portName, AddressLengthType.Bits11);
+			var path = Path.Combine(_folder, "TR-1.xml");
+			File.WriteAllText(path, File.ReadAllText(ConfigurationPath("Regulators", "TR-1")).Replace("addressLength=\"8\"", "addressLength=\"11\""));
+			// With no connection, as the plug-in reads it for conflict resolution and the offline plug-in adds it.
+			var device = DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(path), Plugin(16).Title);
+			var channel = new SerialPortChannel(portName, 255);
+
+			device.DeviceCommunication = Plugin(16).UpdateCommunication(device.DeviceCommunication, channel);
+
+			Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
+			Assert.Equal(new DateTime(2024, 3, 5, 10, 15, 30), (await device.DeviceCommunication.GetService<ITimeService>().GetTimeInfo()).DateTime);
+			// Replaced again, now from its Jalmenex communication.
+			device.DeviceCommunication = Plugin(16).UpdateCommunication(device.DeviceCommunication, channel);
+			Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
 		}
 
 		[Fact]

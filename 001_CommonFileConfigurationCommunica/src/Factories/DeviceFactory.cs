@@ -46,11 +46,12 @@ namespace CommonFileConfigurationCommunication.Factories
 
         /// <summary>
         /// A device with no connection yet; its services get their connection settings once a
-        /// communication is chosen for it.
+        /// communication is chosen for it. Until then those of a Jalmenex device hold only its address length.
         /// </summary>
         public static Device CreateDevice(DeviceConfiguration configuration, string protocolName)
         {
-            return new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, null), protocolName, configuration.Version), configuration.Model);
+            var settings = configuration.IsJalmenex ? new OwenSerialPortDeviceCommunicationSettings(null, 0, default, 0, default, null, configuration.AddressLength) : null;
+            return new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, settings), protocolName, configuration.Version), configuration.Model);
         }
 
         private static Dictionary<string, IDeviceService> CreateServices(DeviceConfiguration configuration, SerialPortDeviceCommunicationSettings settings)

@@ -245,7 +245,18 @@ namespace FileConfigurationCommunication.Communications
                 (StopBits) _commonViewModel.StopBitSettings.SelectedValue.Value,
                 ((SerialPortChannel) channel).PortName);
 
-            // Only offline and Modbus serial communications can be rebuilt; any other type throws.
+            // A Jalmenex device's services keep its address length with their line (see DeviceFactory),
+            // so that it gets a Jalmenex communication on the new line.
+            var addressLength = communication.GetServices().Values.OfType<ICommunicationRequiredService>()
+                .Select(service => service.Loader.CommunicationSettings).OfType<OwenSerialPortDeviceCommunicationSettings>()
+                .FirstOrDefault()?.AddressLengthType;
+            if (addressLength != null)
+            {
+                settings = new OwenSerialPortDeviceCommunicationSettings(settings.Address, settings.BaudRate, settings.Parity,
+                    settings.DataBits, settings.StopBits, settings.SerialPort, addressLength.Value);
+            }
+
+            // Only offline, Jalmenex and Modbus serial communications can be rebuilt; any other type throws.
             switch (communication)
             {
                 case DeviceOfflineCommunication deviceOfflineCommunication:
@@ -258,6 +269,12 @@ namespace FileConfigurationCommunication.Communications
                         service.Loader.CommunicationSettings = settings;
                     }
 
+                    if (settings is OwenSerialPortDeviceCommunicationSettings jalmenexSettings)
+                    {
+                        return new DeviceOwenCommunication(jalmenexSettings, deviceOfflineCommunication.Version,
+                            deviceOfflineCommunication.AdditionalInfo, deviceOfflineCommunication.PossibleDeviceServices);
+                    }
+
                     // byte.Parse limits the device address to 0..255; a larger value throws
                     // OverflowException.
                     return new DeviceModbusSerialCommunication(byte.Parse(settings.Address),
@@ -267,6 +284,8 @@ namespace FileConfigurationCommunication.Communications
                         settings.StopBits, settings.SerialPort,
                         deviceOfflineCommunication.PossibleDeviceServices);
                 }
+                case DeviceOwenCommunication deviceOwenCommunication:
+                    return new DeviceOwenCommunication((OwenSerialPortDeviceCommunicationSettings) settings, deviceOwenCommunication);
                 case DeviceModbusSerialCommunication deviceModbusSerialCommunication:
                     return new DeviceModbusSerialCommunication(deviceModbusSerialCommunication,
                         settings);
