@@ -7,14 +7,17 @@ using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonMxCommunication.Communications;
+using CommonMxCommunication.Services;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.Interfaces;
 using Configurer.CommonObjects.ProjectClasses;
 using DevExpress.Mvvm;
 using DevExpress.Mvvm.POCO;
 using FenleLix.Factories;
+using FenleLix.Tools;
 using FenleLix.ViewModels.AddDevicesViewModels;
 using FenleLix.ViewModels.TreeViewModels;
+using FenleLix.ViewModels.UpdateFirmwareViewModels;
 using Xunit;
 using MxSample = device::ModbusDevice.MxSample;
 using ConfigurationAttribute = Configurer.CommonObjects.ConfigurationClasses.Attribute;
@@ -102,6 +105,18 @@ namespace FenleLix.Tests
 			Assert.True(found.IsSelected);
 			Assert.NotEmpty(found.Device.AllDeviceParameters);
 			Assert.True(found.Device.VerifyPassword("secret"));
+		}
+
+		[Fact]
+		public void ConflictResolutionByFlashingAnMxDeviceLetsTheFirmwareFileBePicked()
+		{
+			var communication = new MxDeviceCommunication("127.0.0.1", MxDeviceCommunication.DefaultPort, 1);
+			var device = new Device(null, communication, "MX210");
+
+			var wizard = ViewModelSource.Create(() => new UpdateFirmwareViewModel(new FirmwareUpdateService(communication), null, device, UpdateFirmwareMode.ConflictResolution));
+			wizard.Initialize();
+
+			Assert.IsAssignableFrom<FirmwareSelectionViewModel>(wizard.CurrentPage);
 		}
 	}
 }

@@ -102,9 +102,10 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 			_final = ViewModelSource.Create(() =>
 				new FirmwaveFinalPageViewModel(this, _service.UpdateFinalMessage, _service.AdditionalCommands));
 
-			if (mode == Tools.UpdateFirmwareMode.ConflictResolution)
+			if (mode == Tools.UpdateFirmwareMode.ConflictResolution && _service.ContentFirmwareUpdate != null)
 			{
-				// Conflict resolution skips the selection page, so the firmware already checked in
+				// Conflict resolution skips the selection page where there is a firmware catalogue
+				// (a firmware file still has to be picked there), so the firmware already checked in
 				// the list becomes the selected one. This is null when none is checked.
 				_service.ContentFirmwareUpdate.SelectedFirmware =
 					_service.ContentFirmwareUpdate.Firmwares.FirstOrDefault(e => e.IsChecked);
