@@ -192,7 +192,7 @@ namespace CommonMxCommunication.Tests
         }
 
         [Fact]
-        public async Task FirmwareUploadReachesTheDeviceWithProgress()
+        public async Task FirmwareUploadReachesTheDeviceWithProgressAndTheDeviceRestarts()
         {
             StartDevice();
             var update = (await FindDevice()).DeviceCommunication.GetService<IFirmwareUpdateService>();
@@ -205,6 +205,10 @@ namespace CommonMxCommunication.Tests
 
             Assert.Equal(firmware, DeviceFile("0090.bin"));
             Assert.Equal(new[] { 24, 48, 72, 96, 100 }, progress.Values);
+
+            // The wizard's final page then offers the restart.
+            await update.AdditionalCommands.Single().Command();
+            Assert.Equal("I will restart the device now!", Encoding.ASCII.GetString(DeviceFile("DEAD.bin")));
         }
 
         [Fact]

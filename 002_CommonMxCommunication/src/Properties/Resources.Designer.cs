@@ -427,6 +427,24 @@ namespace CommonMxCommunication.Properties {
             }
         }
         
+        public static string RestartDevice {
+            get {
+                return ResourceManager.GetString("RestartDevice", resourceCulture);
+            }
+        }
+        
+        public static string RestartDeviceError {
+            get {
+                return ResourceManager.GetString("RestartDeviceError", resourceCulture);
+            }
+        }
+        
+        public static string RestartDeviceErrorTitle {
+            get {
+                return ResourceManager.GetString("RestartDeviceErrorTitle", resourceCulture);
+            }
+        }
+        
         public static string SerialNumberInfo {
             get {
                 return ResourceManager.GetString("SerialNumberInfo", resourceCulture);

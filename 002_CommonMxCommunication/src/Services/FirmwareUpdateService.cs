@@ -122,12 +122,15 @@ namespace CommonMxCommunication.Services
         }
 
         /// <summary>
-        /// Called from the constructor and after deserialization so AdditionalCommands and the lazy
-        /// updater are never null.
+        /// Called from the constructor and after deserialization so AdditionalCommands (the restart
+        /// that the wizard's final page offers) and the lazy updater are never null.
         /// </summary>
         private void Initialize()
         {
-            AdditionalCommands = new List<AdditionalUpdateServiceCommand>();
+            AdditionalCommands = new List<AdditionalUpdateServiceCommand>
+            {
+                new AdditionalUpdateServiceCommand(SendRestartMessage, Resources.RestartDevice, Resources.RestartDeviceError, Resources.RestartDeviceErrorTitle)
+            };
             _firmwareFileUpdate = new Lazy<FirmwareFileUpdate>(() => new FirmwareFileUpdate(_mxDeviceCommunication));
         }
 
