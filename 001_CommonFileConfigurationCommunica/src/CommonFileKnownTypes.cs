@@ -34,6 +34,7 @@ namespace CommonFileConfigurationCommunication
             typeof(OnlineCheckService),
             typeof(ConflictCheckService),
             typeof(ReadWriteService),
+            typeof(InfoService),
             typeof(ModbusProtocolInfo),
             typeof(JalmenexProtocolInfo),
             typeof(JalmenexTimeService),

@@ -319,6 +319,17 @@ namespace CommonFileConfigurationCommunication.Tests
 		}
 
 		[Fact]
+		public async Task DeviceInfoReadsTheInfoParameters()
+		{
+			StartJalmenexDevice(JalmenexParameters, out var portName);
+			var device = await FindDevice(ConfigurationPath("Regulators", "TR-1"), "16", portName, new List<AdditionalStatus>());
+
+			var info = await device.DeviceCommunication.GetService<IInfoService>().GetDeviceInfo();
+
+			Assert.Equal(new[] { Tuple.Create("Имя прибора", "TR-1", (string)null), Tuple.Create("Версия ПО", "1.0", (string)null) }, info.MainInfo);
+		}
+
+		[Fact]
 		public async Task ReadsAndSetsJalmenexTime()
 		{
 			var table = StartJalmenexDevice(JalmenexParameters, out var portName);

@@ -41,7 +41,7 @@ namespace CommonFileConfigurationCommunication.Factories
                     settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, CreateServices(configuration, settings));
             }
 
-            return new Device(configuration.RootCatalogue, communication, configuration.Model, additionalStatuses);
+            return WithInfo(new Device(configuration.RootCatalogue, communication, configuration.Model, additionalStatuses));
         }
 
         /// <summary>
@@ -51,7 +51,16 @@ namespace CommonFileConfigurationCommunication.Factories
         public static Device CreateDevice(DeviceConfiguration configuration, string protocolName)
         {
             var settings = configuration.IsJalmenex ? new OwenSerialPortDeviceCommunicationSettings(null, 0, default, 0, default, null, configuration.AddressLength) : null;
-            return new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, settings), protocolName, configuration.Version), configuration.Model);
+            return WithInfo(new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, settings), protocolName, configuration.Version), configuration.Model));
+        }
+
+        /// <summary>
+        /// The information service reads through whatever communication the device has at the time.
+        /// </summary>
+        private static Device WithInfo(Device device)
+        {
+            device.DeviceCommunication.GetServices().Values.OfType<InfoService>().FirstOrDefault()?.Device = device;
+            return device;
         }
 
         private static Dictionary<string, IDeviceService> CreateServices(DeviceConfiguration configuration, SerialPortDeviceCommunicationSettings settings)
@@ -68,6 +77,12 @@ namespace CommonFileConfigurationCommunication.Factories
             if (conflictCheckParameters.Any())
             {
                 services.Add(nameof(ConflictCheckService), new ConflictCheckService(conflictCheckParameters));
+            }
+
+            var infoParameters = configuration.ParametersWith<DeviceInfoOption>();
+            if (infoParameters.Any())
+            {
+                services.Add(nameof(IInfoService), new InfoService(infoParameters));
             }
 
             if (!configuration.IsJalmenex)
