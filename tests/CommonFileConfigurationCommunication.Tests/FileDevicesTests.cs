@@ -4,11 +4,15 @@ using System.Diagnostics;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using CommonFileConfigurationCommunication;
 using CommonFileConfigurationCommunication.Communications;
 using CommonFileConfigurationCommunication.Factories;
+using CommonFileConfigurationCommunication.Services;
+using CommonFileConfigurationCommunication.ViewModels;
 using Configurer.CommonObjects.CommunicationClasses;
 using Configurer.CommonObjects.ConfigurationClasses;
 using Configurer.CommonObjects.DeviceInfoClasses;
@@ -16,6 +20,7 @@ using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
 using Configurer.CommonObjects.ValueTypes;
+using FileConfigurationCommunication.Communications;
 using Jalmenex.Common.Tools.Extensions;
 using JallaDex.Types;
 using JalmenexDevice;
@@ -98,7 +103,7 @@ namespace CommonFileConfigurationCommunication.Tests
 			return device;
 		}
 
-		private ParameterTable StartJalmenexDevice(string[] parameters, out string portName)
+		private ParameterTable StartJalmenexDevice(string[] parameters, out string portName, AddressLengthType addressLength = AddressLengthType.Bits8)
 		{
 			var deviceEnd = Pair(out portName);
 			File.WriteAllLines(deviceEnd + ".txt", parameters);
@@ -106,7 +111,7 @@ namespace CommonFileConfigurationCommunication.Tests
 			var port = new SerialPort(deviceEnd);
 			port.Open();
 			_ports.Add(port);
-			var device = new JalmenexDevice.Device(16, AddressLengthType.Bits8, table);
+			var device = new JalmenexDevice.Device(16, addressLength, table);
 			new Thread(() => { try { device.Serve(port.BaseStream); } catch (Exception) { } }) { IsBackground = true }.Start();
 			return table;
 		}
@@ -163,6 +168,18 @@ namespace CommonFileConfigurationCommunication.Tests
 			return process;
 		}
 
+		/// <summary>
+		/// The plug-in (005) as the program has it, without the WPF views that its constructor builds:
+		/// the line settings come from its view model (9600 8N1 and the address given).
+		/// </summary>
+		private static MainCommunication Plugin(int address)
+		{
+			var plugin = (MainCommunication)RuntimeHelpers.GetUninitializedObject(typeof(MainCommunication));
+			typeof(MainCommunication).GetField("_commonViewModel", BindingFlags.NonPublic | BindingFlags.Instance)
+				.SetValue(plugin, new CommonProtocolViewModel { DeviceAddress = address });
+			return plugin;
+		}
+
 		private static Parameter Named(Device device, string name)
 		{
 			return device.AllDeviceParameters.Single(parameter => parameter.Name == name);
@@ -176,6 +193,29 @@ namespace CommonFileConfigurationCommunication.Tests
 			Assert.Equal(new[] { "AI-4 1.0 " + Resources.GroupNameModulesAI, "TR-1 1.0 " + Resources.GroupNameRegulators },
 				configurations.Select(configuration => $"{configuration.Model} {configuration.Version} {configuration.Group}"));
 			Assert.NotEqual(configurations[0].IdentityHash, configurations[1].IdentityHash);
+		}
+
+		[Fact]
+		public void DevicesNameThePluginThatOffersThemAsTheirProtocol()
+		{
+			// Replacing a communication offers the plug-ins whose Title is the device's protocol name.
+			var settings = new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, "COM1");
+			foreach (var path in new[] { ConfigurationPath("ModulesAI", "AI-4"), ConfigurationPath("Regulators", "TR-1") })
+			{
+				Assert.Equal(Plugin(1).Title, DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(path), settings, null).DeviceCommunication.ProtocolName);
+			}
+		}
+
+		[Fact]
+		public void ModbusDeviceKeepsItsLineWhereConflictResolutionLooksForIt()
+		{
+			// 005's GetChannel takes the conflicting device's port from its first service that needs the line.
+			var settings = new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, "COM3");
+			var device = DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(ConfigurationPath("ModulesAI", "AI-4")), settings, null);
+
+			var service = device.DeviceCommunication.GetServices().Values.OfType<ICommunicationRequiredService>().First();
+
+			Assert.Equal("COM3", service.Loader.CommunicationSettings.SerialPort);
 		}
 
 		[Fact]
@@ -257,6 +297,36 @@ namespace CommonFileConfigurationCommunication.Tests
 				Assert.Equal(Convert.FromHexString("42C80000"), table.Values.Single(value => value.Name == "SP").Data);
 				Assert.False(Named(jalmenex, "Уставка").IsChanged);
 			});
+		}
+
+		[Fact]
+		public async Task JalmenexDeviceGivenALineGetsItsJalmenexCommunication()
+		{
+			StartJalmenexDevice(JalmenexParameters, out var portName, AddressLengthType.Bits11);
+			var path = Path.Combine(_folder, "TR-1.xml");
+			File.WriteAllText(path, File.ReadAllText(ConfigurationPath("Regulators", "TR-1")).Replace("addressLength=\"8\"", "addressLength=\"11\""));
+			// With no connection, as the plug-in reads it for conflict resolution and the offline plug-in adds it.
+			var device = DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(path), Plugin(16).Title);
+			var channel = new SerialPortChannel(portName, 255);
+
+			device.DeviceCommunication = Plugin(16).UpdateCommunication(device.DeviceCommunication, channel);
+
+			Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
+			Assert.Equal(new DateTime(2024, 3, 5, 10, 15, 30), (await device.DeviceCommunication.GetService<ITimeService>().GetTimeInfo()).DateTime);
+			// Replaced again, now from its Jalmenex communication.
+			device.DeviceCommunication = Plugin(16).UpdateCommunication(device.DeviceCommunication, channel);
+			Assert.Equal(DeviceOnlineStatus.Online, await device.DeviceCommunication.CheckIsOnline());
+		}
+
+		[Fact]
+		public async Task DeviceInfoReadsTheInfoParameters()
+		{
+			StartJalmenexDevice(JalmenexParameters, out var portName);
+			var device = await FindDevice(ConfigurationPath("Regulators", "TR-1"), "16", portName, new List<AdditionalStatus>());
+
+			var info = await device.DeviceCommunication.GetService<IInfoService>().GetDeviceInfo();
+
+			Assert.Equal(new[] { Tuple.Create("Имя прибора", "TR-1", (string)null), Tuple.Create("Версия ПО", "1.0", (string)null) }, info.MainInfo);
 		}
 
 		[Fact]

@@ -41,21 +41,31 @@ namespace CommonFileConfigurationCommunication.Factories
                     settings.Parity, settings.DataBits, settings.StopBits, settings.SerialPort, CreateServices(configuration, settings));
             }
 
-            return new Device(configuration.RootCatalogue, communication, configuration.Model, additionalStatuses);
+            return WithInfo(new Device(configuration.RootCatalogue, communication, configuration.Model, additionalStatuses));
         }
 
         /// <summary>
         /// A device with no connection yet; its services get their connection settings once a
-        /// communication is chosen for it.
+        /// communication is chosen for it. Until then those of a Jalmenex device hold only its address length.
         /// </summary>
         public static Device CreateDevice(DeviceConfiguration configuration, string protocolName)
         {
-            return new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, null), protocolName, configuration.Version), configuration.Model);
+            var settings = configuration.IsJalmenex ? new OwenSerialPortDeviceCommunicationSettings(null, 0, default, 0, default, null, configuration.AddressLength) : null;
+            return WithInfo(new Device(configuration.RootCatalogue, new DeviceOfflineCommunication(CreateServices(configuration, settings), protocolName, configuration.Version), configuration.Model));
+        }
+
+        /// <summary>
+        /// The information service reads through whatever communication the device has at the time.
+        /// </summary>
+        private static Device WithInfo(Device device)
+        {
+            device.DeviceCommunication.GetServices().Values.OfType<InfoService>().FirstOrDefault()?.Device = device;
+            return device;
         }
 
         private static Dictionary<string, IDeviceService> CreateServices(DeviceConfiguration configuration, SerialPortDeviceCommunicationSettings settings)
         {
-            var services = new Dictionary<string, IDeviceService> { { nameof(IReadWriteService), new ReadWriteService() } };
+            var services = new Dictionary<string, IDeviceService> { { nameof(IReadWriteService), new ReadWriteService { CommunicationSettings = settings } } };
             // A check service with no parameters would let every answer pass, so there is none then.
             var onlineCheckParameters = configuration.ParametersWith<OnlineCheckOption>();
             if (onlineCheckParameters.Any())
@@ -67,6 +77,12 @@ namespace CommonFileConfigurationCommunication.Factories
             if (conflictCheckParameters.Any())
             {
                 services.Add(nameof(ConflictCheckService), new ConflictCheckService(conflictCheckParameters));
+            }
+
+            var infoParameters = configuration.ParametersWith<DeviceInfoOption>();
+            if (infoParameters.Any())
+            {
+                services.Add(nameof(IInfoService), new InfoService(infoParameters));
             }
 
             if (!configuration.IsJalmenex)
