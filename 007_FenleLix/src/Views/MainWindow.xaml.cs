@@ -6,6 +6,8 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DevExpress.Mvvm;
+using DevExpress.Mvvm.UI;
+using DevExpress.Xpf.Core;
 using FenleLix.Service;
 using FenleLix.ViewModels;
 
@@ -27,7 +29,7 @@ namespace FenleLix.Views
             DataContext = viewModel;
 
             var services = viewModel.ServiceContainer;
-            services.RegisterService(new MessageBoxService(this));
+            services.RegisterService(new DXMessageBoxService());
             services.RegisterService(new NotificationService());
             services.RegisterService(new OpenFileDialogService());
             services.RegisterService(new SaveFileDialogService());

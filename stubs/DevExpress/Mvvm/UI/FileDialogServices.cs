@@ -1,8 +1,8 @@
+// Stand-in for the DevExpress MVVM/XAML surface used by the parts: the file and folder dialog services, over the WPF dialogs.
 using System.IO;
-using DevExpress.Mvvm;
 using Microsoft.Win32;
 
-namespace FenleLix.Service
+namespace DevExpress.Mvvm.UI
 {
     /// <summary>
     /// Диалог открытия файла для IOpenFileDialogService.
@@ -11,11 +11,13 @@ namespace FenleLix.Service
     {
         public string Filter { get; set; }
 
+        public bool Multiselect { get; set; }
+
         public FileInfo File { get; private set; }
 
         public bool ShowDialog()
         {
-            var dialog = new OpenFileDialog { Filter = Filter };
+            var dialog = new OpenFileDialog { Filter = Filter, Multiselect = Multiselect };
             if (dialog.ShowDialog() != true)
             {
                 return false;

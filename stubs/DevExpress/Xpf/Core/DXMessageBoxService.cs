@@ -1,24 +1,15 @@
+// Stand-in for the DevExpress MVVM/XAML surface used by the parts: the message box service, a WPF message box over the main window.
 using System.Windows;
 using DevExpress.Mvvm;
 
-namespace FenleLix.Service
+namespace DevExpress.Xpf.Core
 {
-    /// <summary>
-    /// Окно сообщения WPF для IMessageBoxService.
-    /// </summary>
-    public class MessageBoxService : IMessageBoxService
+    public class DXMessageBoxService : IMessageBoxService
     {
-        private readonly Window _owner;
-
-        public MessageBoxService(Window owner)
-        {
-            _owner = owner;
-        }
-
         public MessageResult Show(string messageBoxText, string caption, MessageButton button = MessageButton.OK,
             MessageIcon icon = MessageIcon.None, MessageResult defaultResult = MessageResult.None)
         {
-            var result = MessageBox.Show(_owner, messageBoxText, caption, ToButton(button), ToImage(icon), ToResult(defaultResult));
+            var result = MessageBox.Show(Application.Current.MainWindow, messageBoxText, caption, ToButton(button), ToImage(icon), ToResult(defaultResult));
             switch (result)
             {
                 case MessageBoxResult.OK:
