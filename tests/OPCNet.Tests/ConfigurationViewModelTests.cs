@@ -37,7 +37,7 @@ namespace OPCNet.Tests
         public ConfigurationViewModelTests()
         {
             Messenger.Reset();
-            _actions = new AdditionalActionsAreaViewModel(new FactoryAdditionalActions(), new FactoryAdditionalActionParameters(), null);
+            _actions = new AdditionalActionsAreaViewModel(new FactoryAdditionalActions(), new FactoryAdditionalActionParameters());
             _tree = new ConfigTreeAreaViewModel(_config, _undo, new CopyPasteManager(), new StandartDeviceManager(new StandartDevicesFileStorage(), new CodesysDevicesStorage()));
         }
 

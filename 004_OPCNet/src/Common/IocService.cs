@@ -1,5 +1,5 @@
 using CommonServiceLocator.NinjectAdapter.Unofficial;
-using Microsoft.Practices.ServiceLocation;
+using CommonServiceLocator;
 using Ninject;
 
 namespace OPCNet.Common

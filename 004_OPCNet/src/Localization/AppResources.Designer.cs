@@ -64,6 +64,204 @@ namespace OPCNet.Localization
             }
         }
 
+        public static string OPCNet_UI_CloudLoginTitle {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CloudLoginTitle", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnComment {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnComment", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnCycle {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnCycle", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnErrors {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnErrors", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnName {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnName", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnSource {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnSource", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnStatus {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnStatus", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnText {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnText", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnTime {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnTime", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnType {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnType", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnValid {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnValid", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ColumnValue {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ColumnValue", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandAdd {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandAdd", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandCancel {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandCancel", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandClear {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandClear", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandClose {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandClose", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandCopy {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandCopy", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandCut {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandCut", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandDelete {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandDelete", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandImport {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandImport", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandImportFromCloud {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandImportFromCloud", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandNew {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandNew", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandOk {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandOk", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandOpen {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandOpen", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandPaste {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandPaste", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandSave {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandSave", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandSaveAs {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandSaveAs", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandStart {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandStart", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandStop {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandStop", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandUndo {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandUndo", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_CommandUpdate {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_CommandUpdate", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ConfigurationInvalid {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ConfigurationInvalid", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_ConfigurationOpenError {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_ConfigurationOpenError", resourceCulture);
+            }
+        }
+
         public static string OPCNet_UI_DeviceStatusError {
             get {
                 return ResourceManager.GetString("OPCNet_UI_DeviceStatusError", resourceCulture);
@@ -253,6 +451,36 @@ namespace OPCNet.Localization
         public static string OPCNet_UI_PropertyNameTagType {
             get {
                 return ResourceManager.GetString("OPCNet_UI_PropertyNameTagType", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TabAlerts {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TabAlerts", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TabDevices {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TabDevices", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TabMessages {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TabMessages", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TabProperties {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TabProperties", resourceCulture);
+            }
+        }
+
+        public static string OPCNet_UI_TabTags {
+            get {
+                return ResourceManager.GetString("OPCNet_UI_TabTags", resourceCulture);
             }
         }
 

@@ -4,7 +4,7 @@ using System.Linq;
 using System.Windows.Input;
 using DevExpress.Xpf.CodeView;
 using GalaSoft.MvvmLight;
-using GalaSoft.MvvmLight.Command;
+using GalaSoft.MvvmLight.CommandWpf;
 using GalaSoft.MvvmLight.Messaging;
 using OPCNet.Common.Interfaces;
 using OPCNet.Configuration.Devices;

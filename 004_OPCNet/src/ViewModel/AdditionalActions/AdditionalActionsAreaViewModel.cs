@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
+using CommonServiceLocator;
 using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
@@ -20,15 +21,13 @@ namespace OPCNet.ViewModel.AdditionalActions
     {
         private readonly IFactoryAdditionalActions _factoryActions;
         private readonly IFactoryAdditionalActionParameters _factoryParameters;
-        private readonly ITreeViewModule _treePlugin;
         private IEnumerable<ITreeNode> _parameters = new List<ITreeNode>();
         private ITreeView _parametersView;
 
-        public AdditionalActionsAreaViewModel(IFactoryAdditionalActions factoryActions, IFactoryAdditionalActionParameters factoryParameters, ITreeViewModule treePlugin)
+        public AdditionalActionsAreaViewModel(IFactoryAdditionalActions factoryActions, IFactoryAdditionalActionParameters factoryParameters)
         {
             _factoryActions = factoryActions;
             _factoryParameters = factoryParameters;
-            _treePlugin = treePlugin;
             Actions = new List<AdditionalActionViewModel>();
             CloseCommand = new RelayCommand(Close);
             Messenger.Default.Register<AdditionalActionMessage>(this, Show);
@@ -43,7 +42,7 @@ namespace OPCNet.ViewModel.AdditionalActions
         public bool IsVisible => Element != null;
 
         /// <summary>
-        /// Показ параметров элемента (создаётся, когда его запрашивают).
+        /// Показ параметров элемента: создаётся, когда его запрашивают, модулем дерева из локатора служб.
         /// </summary>
         public ITreeView ParametersView
         {
@@ -51,7 +50,7 @@ namespace OPCNet.ViewModel.AdditionalActions
             {
                 if (_parametersView == null && Element != null)
                 {
-                    _parametersView = _treePlugin.CreateView();
+                    _parametersView = ServiceLocator.Current.GetInstance<ITreeViewModule>().CreateView();
                     _parametersView.ViewModel.ShowRootTreeNodes(_parameters);
                 }
                 return _parametersView;

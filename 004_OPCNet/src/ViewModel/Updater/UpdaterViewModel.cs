@@ -11,6 +11,7 @@ using OPCNet.Common;
 using OPCNet.Localization;
 using OPCNet.Logging;
 using Jalmenex.Updater;
+using ViewModelBase = GalaSoft.MvvmLight.ViewModelBase;
 
 namespace OPCNet.ViewModel.Updater
 {
