@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using OPCNet.Common;
 using OPCNet.Common.Concrete;
 using OPCNet.Common.TypeData;
@@ -32,10 +30,7 @@ namespace OPCNet.Tests
 
         public CloudTests()
         {
-            var free = new TcpListener(IPAddress.Loopback, 0);
-            free.Start();
-            var port = ((IPEndPoint) free.LocalEndpoint).Port;
-            free.Stop();
+            var port = StandIns.FreePort();
             _cloud = Process.Start(new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
                 RedirectStandardOutput = true,

@@ -2,8 +2,6 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using Ninject;
@@ -48,13 +46,8 @@ namespace OPCNet.Tests
         /// </summary>
         private string SavedConfiguration()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var port = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
-            File.WriteAllText(Path.Combine(_folder, "registers.txt"), "holding 0 7\n");
-            _device = Process.Start(new ProcessStartInfo("dotnet", $"ModbusDevice.dll tcp {port} {_folder}") { RedirectStandardOutput = true });
-            Assert.StartsWith("listening", _device.StandardOutput.ReadLine());
+            var port = StandIns.FreePort();
+            _device = StandIns.StartModbusDevice("tcp", port.ToString(), "holding 0 7\n");
 
             var configuration = new ConfigurationServer();
             var node = configuration.Server.CreateNewChild<NodeElement>("");

@@ -5,8 +5,6 @@ using System.Globalization;
 using System.IO;
 using System.IO.Ports;
 using System.Linq;
-using System.Net;
-using System.Net.Sockets;
 using System.Threading;
 using GalaSoft.MvvmLight.Messaging;
 using JallaDex.Types;
@@ -60,11 +58,8 @@ namespace OPCNet.Tests
 
         private Process StartModbusDevice(string mode, string line, string registers)
         {
-            var folder = Directory.CreateTempSubdirectory().FullName;
-            File.WriteAllText(Path.Combine(folder, "registers.txt"), registers);
-            var device = Process.Start(new ProcessStartInfo("dotnet", $"ModbusDevice.dll {mode} {line} {folder}") { RedirectStandardOutput = true });
+            var device = StandIns.StartModbusDevice(mode, line, registers);
             _processes.Add(device);
-            Assert.StartsWith("listening", device.StandardOutput.ReadLine());
             return device;
         }
 
@@ -117,10 +112,7 @@ namespace OPCNet.Tests
         [Fact]
         public void ServerPollsEveryProtocolAndWritesThroughTheQueue()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            var tcpPort = ((IPEndPoint) listener.LocalEndpoint).Port;
-            listener.Stop();
+            var tcpPort = StandIns.FreePort();
             var tcpDevice = StartModbusDevice("tcp", tcpPort.ToString(), "holding 0 7 0x41C8 0\n");
             var rtuEnd = Pair(out var rtuPort);
             StartModbusDevice("serial", rtuEnd, "input 0 4001\n");
