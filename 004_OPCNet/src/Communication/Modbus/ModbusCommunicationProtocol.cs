@@ -54,12 +54,8 @@ namespace OPCNet.Communication.Modbus
 
 		public object Read(ICommunicationDevice device, TagObject tag)
 		{
-			var tagParams = (TagModbusParams) tag.Config.TagParams;
-			var type = TypeValues.GetValueType(tag.Config.TypeDataValue);
-			var unit = (byte) device.Config.Address;
-			var address = (ushort) tagParams.Address;
-			var master = Master(device);
-			switch (tagParams.Register)
+			var (register, type, unit, address, master) = Target(device, tag);
+			switch (register)
 			{
 				case TypeModbusRegister.Coil:
 					return Convert.ChangeType(ReadBit(unit, 1, address, () => master.ReadCoilsAsync(unit, address, 1)), type);
@@ -74,12 +70,8 @@ namespace OPCNet.Communication.Modbus
 
 		public void Write(ICommunicationDevice device, TagObject tag, object value)
 		{
-			var tagParams = (TagModbusParams) tag.Config.TagParams;
-			var type = TypeValues.GetValueType(tag.Config.TypeDataValue);
-			var unit = (byte) device.Config.Address;
-			var address = (ushort) tagParams.Address;
-			var master = Master(device);
-			switch (tagParams.Register)
+			var (register, type, unit, address, master) = Target(device, tag);
+			switch (register)
 			{
 				case TypeModbusRegister.Coil:
 					var bit = Convert.ToBoolean(value);
@@ -92,15 +84,19 @@ namespace OPCNet.Communication.Modbus
 						async () => { await master.WriteMultipleRegistersAsync(unit, address, registers); return new ushort[0]; });
 					break;
 				default:
-					throw new InvalidOperationException($"Modbus {tagParams.Register} can't be written");
+					throw new InvalidOperationException($"Modbus {register} can't be written");
 			}
 		}
 
-		private ModbusMaster Master(ICommunicationDevice device)
+		/// <summary>
+		/// Область памяти и тип тега, адрес устройства и тега, мастер со временем ожидания устройства.
+		/// </summary>
+		private (TypeModbusRegister Register, Type Type, byte Unit, ushort Address, ModbusMaster Master) Target(ICommunicationDevice device, TagObject tag)
 		{
 			var master = _master ?? throw new InvalidOperationException("Modbus connection is not open");
 			master.Transport.ReadTimeout = master.Transport.WriteTimeout = device.Config.TimeOut;
-			return master;
+			var tagParams = (TagModbusParams) tag.Config.TagParams;
+			return (tagParams.Register, TypeValues.GetValueType(tag.Config.TypeDataValue), (byte) device.Config.Address, (ushort) tagParams.Address, master);
 		}
 
 		private static ushort RegisterCount(Type type)

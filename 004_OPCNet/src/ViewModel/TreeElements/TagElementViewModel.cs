@@ -36,13 +36,12 @@ namespace OPCNet.ViewModel.TreeElements
                     () => new EnumerationValue(_tagConfig.TypeDataValue, typeValues.Types), null, null, () => !IsUnderCloudNode)));
             TreeNodes.Add(new TreeNodeCatalogViewModel(ViewModelConst.ProtocolCatalogKey + _tagConfig.TypeFamilyProtocol, AppResources.OPCNet_UI_GropPropertyNameProtocol,
                 GetProtocolParameters(), null));
-            TypeValue = typeValues.Types[_tagConfig.TypeDataValue];
         }
 
         /// <summary>
         /// Название типа данных тега.
         /// </summary>
-        public string TypeValue { get; private set; }
+        public string TypeValue => FactoryTypeValues.GetInstance(_tagConfig.TypeFamilyProtocol).Types[_tagConfig.TypeDataValue];
 
         protected override IEnumerable<BaseElementViewModel> GetChildElements()
         {
@@ -63,7 +62,6 @@ namespace OPCNet.ViewModel.TreeElements
             base.OnElementPropertyChanged(propertyName);
             if (propertyName == nameof(TagElement.TypeDataValue))
             {
-                TypeValue = FactoryTypeValues.GetInstance(_tagConfig.TypeFamilyProtocol).Types[_tagConfig.TypeDataValue];
                 RaisePropertyChanged(nameof(TypeValue));
             }
         }
