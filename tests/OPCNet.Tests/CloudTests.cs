@@ -2,17 +2,25 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Threading;
+using GalaSoft.MvvmLight.Messaging;
+using Ninject;
 using OPCNet.Common;
 using OPCNet.Common.Concrete;
+using OPCNet.Common.Interfaces;
 using OPCNet.Common.TypeData;
 using OPCNet.Communication;
 using OPCNet.Communication.JalmenexCloud;
 using OPCNet.Communication.JalmenexCloud.Model;
 using OPCNet.Communication.Logging;
 using OPCNet.Configuration.AppSettings;
+using OPCNet.Configuration.Configurations;
+using OPCNet.Core;
+using OPCNet.Model.Base;
 using OPCNet.Model.Configuration;
 using OPCNet.Model.Configuration.Additional;
 using OPCNet.Model.Runtime;
+using OPCNet.ViewModel;
 using OPCNet.ViewModel.TreeElements;
 using Xunit;
 
@@ -30,6 +38,7 @@ namespace OPCNet.Tests
 
         public CloudTests()
         {
+            Messenger.Reset();
             var port = StandIns.FreePort();
             _cloud = Process.Start(new ProcessStartInfo(Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") ?? "dotnet")
             {
@@ -107,6 +116,52 @@ namespace OPCNet.Tests
             // A cloud node's devices, groups and tags come only from the cloud.
             Assert.False(nodeViewModel.AddNewChildCommand.CanExecute(null));
             Assert.False(device.AddNewTagCommand.CanExecute(null));
+        }
+
+        [Fact]
+        public void CloudNodesWithNoStoredLoginAskForItAtRuntimeOneAfterTheOther()
+        {
+            var kernel = IocService.Instance.Kernel;
+            ((AppSettings) kernel.Get<IAppSettings>()).JalmenexCloudUrl = _url;
+            var main = kernel.Get<MainViewModel>();
+            var manager = kernel.Get<IConfiguratorManager>();
+            manager.New();
+            foreach (var name in new[] { "Cloud1", "Cloud2" })
+            {
+                var node = manager.Configuration.Server.CreateNewChild<NodeElement>(name);
+                manager.Configuration.Server.ChildElements.Add(node);
+                node.TypeProtocol = TypeCommunicationProtocol.JalmenexCloud;
+                var device = node.CreateNewChild<DeviceElement>("Boiler room");
+                node.ChildElements.Add(device);
+                ((DeviceJalmenexCloudParams) device.DeviceParams).ExtId = 1;
+                device.PollingInterval = new TimeInterval(100, TypeTimeInterval.Millisecond);
+                var tag = device.CreateNewChild<TagElement>("Set point");
+                device.ChildElements.Add(tag);
+                ((TagJalmenexCloudParams) tag.TagParams).ExtId = 12;
+            }
+
+            main.StartCommand.Execute(null);
+            try
+            {
+                StandIns.Wait(() => main.IsCloudLoginVisible);
+                // Both nodes ask before the first answer; each gets its own.
+                Thread.Sleep(500);
+                for (var i = 0; i < 2; i++)
+                {
+                    Assert.True(main.IsCloudLoginVisible);
+                    main.CloudLogin = "operator";
+                    main.CloudPassword = "secret";
+                    main.CloudLoginCommand.Execute(null);
+                }
+                Assert.False(main.IsCloudLoginVisible);
+                var server = kernel.Get<ServerCore>().Server;
+                StandIns.Wait(() => server.FindChildren<DeviceObject>().All(d => d.Status == TypeCommStateDevice.Ok));
+                Assert.All(server.TagsList, tag => Assert.Equal(70f, tag.Value));
+            }
+            finally
+            {
+                main.StopCommand.Execute(null);
+            }
         }
     }
 }

@@ -103,12 +103,24 @@ namespace OPCNet.Tests
         }
 
         [Fact]
+        public void FollowUpPanelClosesWhenTheConfigurationChanges()
+        {
+            var kernel = IocService.Instance.Kernel;
+            var main = kernel.Get<MainViewModel>();
+            ((ConfigTreeAreaViewModel) main.TreeArea).AddNewChildCommand.Execute(null);
+            Assert.True(main.AdditionalActions.IsVisible);
+            kernel.Get<IConfiguratorManager>().New();
+            Assert.False(main.AdditionalActions.IsVisible);
+        }
+
+        [Fact]
         public void CloudLoginIsAskedThroughTheMessageAndHandedOn()
         {
             var main = IocService.Instance.Kernel.Get<MainViewModel>();
             UserAuthParam answer = null;
             Messenger.Default.Send(new NotificationMessageAction<UserAuthParam>("GetJalmenexCloudAuth", auth => answer = auth));
-            Assert.True(main.IsCloudLoginVisible);
+            // The request reaches the prompt through the synchronization context that the view model was made in.
+            StandIns.Wait(() => main.IsCloudLoginVisible);
             main.CloudLogin = "operator";
             main.CloudPassword = "secret";
             main.CloudLoginCommand.Execute(null);

@@ -73,13 +73,6 @@ namespace OPCNet.Tests
             new Thread(() => { try { device.Serve(port.BaseStream); } catch (Exception) { } }) { IsBackground = true }.Start();
         }
 
-        private static void Wait(Func<bool> condition)
-        {
-            for (var i = 0; i < 150 && !condition(); i++)
-                Thread.Sleep(100);
-            Assert.True(condition());
-        }
-
         private static DeviceElement Device(ServerElement server, TypeCommunicationProtocol protocol, Action<NodeElement> line, params (string Name, int Type, Action<TagParams> Place)[] tags)
         {
             var node = server.CreateNewChild<NodeElement>(protocol.ToString());
@@ -134,7 +127,7 @@ namespace OPCNet.Tests
             try
             {
                 Func<string, object> value = name => core.Server.TagsList.Single(t => t.Name == name).Value;
-                Wait(() => core.Server.FindChildren<DeviceObject>().All(d => d.Status == TypeCommStateDevice.Ok));
+                StandIns.Wait(() => core.Server.FindChildren<DeviceObject>().All(d => d.Status == TypeCommStateDevice.Ok));
                 Assert.Equal(new object[] { (ushort) 7, 25f, (ushort) 4001, (short) -2, 25f, "TR-1" }, new[] { "Word", "Real", "Code", "Signed", "SetPoint", "Name" }.Select(value));
 
                 // The runtime tree sends its selection to the working area, whose tag grid takes values typed in
@@ -147,12 +140,12 @@ namespace OPCNet.Tests
                 grid.Tags[0].Value = "1234";
                 grid.Tags[2].Value = 30.5.ToString(CultureInfo.CurrentCulture);
                 Assert.Equal(new[] { "OK", "OK", "OK", "OK" }, area.Devices.Devices.Select(d => d.Status));
-                Wait(() => Equals(value("Word"), (ushort) 1234) && Equals(value("SetPoint"), 30.5f));
+                StandIns.Wait(() => Equals(value("Word"), (ushort) 1234) && Equals(value("SetPoint"), 30.5f));
 
                 // A device that stops answering counts its errors and shows its error status.
                 tcpDevice.Kill();
                 var polled = core.Server.FindChildren<DeviceObject>().Single(d => d.Config == tcp);
-                Wait(() => polled.ErrorCounter > 0 && polled.Status == TypeCommStateDevice.Error && !core.Server.TagsList.Single(t => t.Name == "Word").IsValid);
+                StandIns.Wait(() => polled.ErrorCounter > 0 && polled.Status == TypeCommStateDevice.Error && !core.Server.TagsList.Single(t => t.Name == "Word").IsValid);
                 Assert.Equal("Ошибка (-1)", area.Devices.Devices.First().Status);
             }
             finally

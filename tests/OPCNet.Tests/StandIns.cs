@@ -1,13 +1,15 @@
+using System;
 using System.Diagnostics;
 using System.IO;
 using System.Net;
 using System.Net.Sockets;
+using System.Threading;
 using Xunit;
 
 namespace OPCNet.Tests
 {
     /// <summary>
-    /// Starting the device and cloud stand-ins the suites run against.
+    /// Starting the device and cloud stand-ins the suites run against, and waiting for what the polling makes of them.
     /// </summary>
     internal static class StandIns
     {
@@ -34,6 +36,13 @@ namespace OPCNet.Tests
             var device = Process.Start(new ProcessStartInfo("dotnet", $"ModbusDevice.dll {mode} {line} {folder}") { RedirectStandardOutput = true });
             Assert.StartsWith("listening", device.StandardOutput.ReadLine());
             return device;
+        }
+
+        public static void Wait(Func<bool> condition)
+        {
+            for (var i = 0; i < 150 && !condition(); i++)
+                Thread.Sleep(100);
+            Assert.True(condition());
         }
     }
 }

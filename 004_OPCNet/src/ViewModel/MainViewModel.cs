@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
 using System.Threading;
@@ -49,9 +50,9 @@ namespace OPCNet.ViewModel
         private readonly ISaveFileDialogService _saveFileDialogService;
         private readonly IJalmenexCloudCommunicationProtocol _cloudProtocol;
         private readonly SynchronizationContext _context = SynchronizationContext.Current;
+        private readonly ConcurrentQueue<NotificationMessageAction<UserAuthParam>> _cloudAuth = new ConcurrentQueue<NotificationMessageAction<UserAuthParam>>();
         private BaseWorkingAreaViewModel _workingArea;
         private TaskCompletionSource<NotificationResult> _notification;
-        private NotificationMessageAction<UserAuthParam> _cloudAuth;
 
         public MainViewModel(IConfiguratorManager configuratorManager, ServerCore core, IUndoManager undoManager, ICopyPasteManager copyPasteManager,
             IStandartDevicesManager standartDevicesManager, ILoggingComm loggingComm, ILoggingSys loggingSys,
@@ -88,6 +89,7 @@ namespace OPCNet.ViewModel
             {
                 _undoManager.Clear();
                 _copyPasteManager.Clear();
+                AdditionalActions.CloseCommand.Execute(null);
                 ShowConfiguration(null, null);
             };
             Messenger.Default.Register<NotificationMessageAction<UserAuthParam>>(this, AskCloudLogin);
@@ -183,7 +185,7 @@ namespace OPCNet.ViewModel
 
         #region Cloud login
 
-        public bool IsCloudLoginVisible => _cloudAuth != null;
+        public bool IsCloudLoginVisible => !_cloudAuth.IsEmpty;
 
         public string CloudLogin { get; set; }
 
@@ -194,24 +196,24 @@ namespace OPCNet.ViewModel
         public ICommand CloudLoginCancelCommand { get; }
 
         /// <summary>
-        /// Узел облака (при опросе) или импорт просит логин и пароль; запрос приходит и из потока опроса.
+        /// Узел облака (при опросе) или импорт просит логин и пароль; запрос приходит и из потока опроса. Запросы
+        /// ждут ответа один за другим.
         /// </summary>
         private void AskCloudLogin(NotificationMessageAction<UserAuthParam> message)
         {
             if (message.Notification != "GetJalmenexCloudAuth") return;
             Post(() =>
             {
-                _cloudAuth = message;
+                _cloudAuth.Enqueue(message);
                 RaisePropertyChanged(nameof(IsCloudLoginVisible));
             });
         }
 
         private void AnswerCloudLogin(UserAuthParam auth)
         {
-            var message = _cloudAuth;
-            _cloudAuth = null;
+            if (!_cloudAuth.TryDequeue(out var message)) return;
             RaisePropertyChanged(nameof(IsCloudLoginVisible));
-            message?.Execute(auth);
+            message.Execute(auth);
         }
 
         #endregion

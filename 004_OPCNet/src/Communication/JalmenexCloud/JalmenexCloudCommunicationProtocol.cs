@@ -145,11 +145,12 @@ namespace OPCNet.Communication.JalmenexCloud
 		}
 
 		/// <summary>
-		/// NeedUserAuth - один раз до следующего Open или Authentication, а не на каждый опрос.
+		/// NeedUserAuth - один раз до следующего Open или Authentication, а не на каждый опрос; запрос, который никто
+		/// не слушает (опрос начался раньше, чем дерево среды исполнения), повторяется при следующем опросе.
 		/// </summary>
 		private void RequestUserAuth()
 		{
-			if (_userAuthRequested) return;
+			if (_userAuthRequested || NeedUserAuth == null) return;
 			_userAuthRequested = true;
 			NeedUserAuth?.Invoke(this, EventArgs.Empty);
 		}
