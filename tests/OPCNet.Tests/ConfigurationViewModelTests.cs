@@ -77,6 +77,10 @@ namespace OPCNet.Tests
             _tree.AddNewChildCommand.Execute(null);
             var node = (NodeElementViewModel) Selected;
             Assert.Equal(new[] { "Добавить устройство", "Добавить устройство AI-4", "Добавить устройство PLC" }, _actions.Actions.Select(a => a.Title));
+            // The actions follow the node's protocol family.
+            Choose(Parameter(node, "Протокол"), TypeCommunicationProtocol.Jalmenex);
+            Assert.Equal(new[] { "Добавить устройство", "Добавить устройство TR-1" }, _actions.Actions.Select(a => a.Title));
+            _tree.UndoCommand.Execute(null);
 
             _actions.Actions[1].Command.Execute(_actions.Actions[1].CommandParameter);
             var device = (DeviceElementViewModel) Selected;
@@ -183,6 +187,59 @@ namespace OPCNet.Tests
             _tree.UndoCommand.Execute(null);
             Assert.Equal(new[] { "Device1", "Device2" }, second.ChildElements.Select(d => d.Name));
             Assert.Equal(new[] { "Device1" }, first.ChildElements.Select(d => d.Name));
+        }
+
+        [Fact]
+        public void TagsAreAddedToADeviceLaterAndAnUndoneAddLeavesTheSelection()
+        {
+            _tree.AddNewChildCommand.Execute(null);
+            var device = AddDevice((NodeElementViewModel) Selected);
+            _tree.SelectedElement = _tree.Server[0];
+            _tree.AddNewChildCommand.Execute(null);
+
+            // The toolbar Add does nothing on a device; the device's own commands add groups and tags.
+            _tree.SelectedElement = device;
+            Assert.False(_tree.AddNewChildCommand.CanExecute(null));
+            device.AddNewTagGroupCommand.Execute(null);
+            var group = (TagGroupElementViewModel) Selected;
+            _tree.AddNewChildCommand.Execute(null);
+            Assert.Equal("Node1.Device1.Group1.Tag1", _config.Server.FindChildren<TagElement>().Single().FullName);
+
+            _tree.UndoCommand.Execute(null);
+            Assert.Same(group, Selected);
+            _tree.UndoCommand.Execute(null);
+            Assert.Same(device, Selected);
+            _tree.DeleteCommand.Execute(null);
+            Assert.Empty(_config.Server.FindChildren<DeviceElement>());
+        }
+
+        [Fact]
+        public void UndoingAProtocolChangeBringsBackTheLineAndTagSettings()
+        {
+            _tree.AddNewChildCommand.Execute(null);
+            var node = (NodeElementViewModel) Selected;
+            var nodeConfig = (NodeElement) node.Element;
+            var line = (NodeInterfaceSerialParams) nodeConfig.InterfaceParams;
+            line.Port = "COM9";
+            line.BaudRate = 38400;
+            AddDevice(node).AddNewTagCommand.Execute(null);
+            var tag = (TagElement) Selected.Element;
+            var place = (TagModbusParams) tag.TagParams;
+            tag.TypeDataValue = 5;
+            place.Register = TypeModbusRegister.InputRegister;
+            place.Address = 20;
+
+            // A new line (Modbus TCP), then new tag params (Jalmenex): each undone in one step.
+            foreach (var protocol in new[] { TypeCommunicationProtocol.ModbusTcp, TypeCommunicationProtocol.Jalmenex })
+            {
+                Choose(Parameter(node, "Протокол"), protocol);
+                _tree.UndoCommand.Execute(null);
+                Assert.Equal(TypeCommunicationProtocol.ModbusRtu, nodeConfig.TypeProtocol);
+                Assert.Same(line, nodeConfig.InterfaceParams);
+                Assert.Equal(("COM9", 38400u), (line.Port, line.BaudRate));
+                Assert.Same(place, tag.TagParams);
+                Assert.Equal((5, TypeModbusRegister.InputRegister, 20), (tag.TypeDataValue, place.Register, place.Address));
+            }
         }
     }
 }

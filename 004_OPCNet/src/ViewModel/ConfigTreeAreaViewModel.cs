@@ -51,6 +51,7 @@ namespace OPCNet.ViewModel
             PasteCommand = new RelayCommand(() => Selected.Single().Paste(), () => Selected.Count() == 1 && Selected.Single().CanPaste());
             UndoCommand = new RelayCommand(_undoManager.Undo, () => _undoManager.CanUndo);
             Messenger.Default.Register<GenericMessage<Guid>>(this, ViewModelConst.SelectElementToken, m => Select(m.Content));
+            _undoManager.Changed += UndoManagerChanged;
         }
 
         public List<BaseElementViewModel> Server { get; }
@@ -117,8 +118,25 @@ namespace OPCNet.ViewModel
             SelectedElements.AddRange(found);
         }
 
+        /// <summary>
+        /// Выбранные элементы, которых после изменения (например, отмены добавления) нет в дереве, уступают выбор
+        /// ближайшему оставшемуся предку.
+        /// </summary>
+        private void UndoManagerChanged(object sender, EventArgs e)
+        {
+            var shown = FindElements(element => true).ToList();
+            foreach (var removed in Selected.Where(s => !shown.Contains(s)).ToList())
+            {
+                var parent = removed.Parent;
+                while (!shown.Contains(parent)) parent = parent.Parent;
+                SelectedElements.Remove(removed);
+                if (!SelectedElements.Contains(parent)) SelectedElements.Add(parent);
+            }
+        }
+
         public void Dispose()
         {
+            _undoManager.Changed -= UndoManagerChanged;
             Server[0].Dispose();
             Cleanup();
         }

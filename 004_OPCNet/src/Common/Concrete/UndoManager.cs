@@ -23,10 +23,14 @@ namespace OPCNet.Common.Concrete
 			Push(() => collection.Insert(Math.Min(index, collection.Count), element));
 		}
 
-		public void ChangeProperty(object target, string propertyName, object oldValue)
+		public void ChangeProperty(object target, string propertyName, object oldValue, Action restoreReplaced = null)
 		{
 			var property = target.GetType().GetProperty(propertyName);
-			Push(() => property.SetValue(target, oldValue));
+			Push(() =>
+			{
+				restoreReplaced?.Invoke();
+				property.SetValue(target, oldValue);
+			});
 		}
 
 		public void Undo()

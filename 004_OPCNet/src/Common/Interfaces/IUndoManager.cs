@@ -21,9 +21,10 @@ namespace OPCNet.Common.Interfaces
 		void RemoveElement(IList collection, object element, int index);
 
 		/// <summary>
-		/// Свойство объекта изменено; отмена возвращает прежнее значение.
+		/// Свойство объекта изменено; отмена возвращает прежнее значение, а перед ним - то, что смена свойства заменила
+		/// (restoreReplaced).
 		/// </summary>
-		void ChangeProperty(object target, string propertyName, object oldValue);
+		void ChangeProperty(object target, string propertyName, object oldValue, Action restoreReplaced = null);
 
 		void Undo();
 

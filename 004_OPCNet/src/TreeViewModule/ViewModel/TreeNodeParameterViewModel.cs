@@ -13,7 +13,8 @@ namespace OPCNet.TreeViewModule.ViewModel
     /// <summary>
     /// Параметр дерева, который показывает и меняет свойство propertyName объекта source. Новое значение записывается
     /// в свойство (значение модели приводится к типу свойства), изменение - в журнал отмены; затем вызывается onChange
-    /// (старое и новое значения). Статус: Error, если validate вернула текст ошибки, Edited - если параметр изменён.
+    /// (старое и новое значения). Что запись свойства заменит сверх него, запоминает saveReplaced: отмена возвращает и это.
+    /// Статус: Error, если validate вернула текст ошибки, Edited - если параметр изменён.
     /// </summary>
     public class TreeNodeParameterViewModel : ViewModelBase, ITreeNodeParameter, IDisposable
     {
@@ -26,12 +27,13 @@ namespace OPCNet.TreeViewModule.ViewModel
         private readonly Func<bool> _isVisible;
         private readonly Func<bool> _isEnabled;
         private readonly Func<string> _validate;
+        private readonly Func<Action> _saveReplaced;
         private bool _isChanged;
 
         public TreeNodeParameterViewModel(Guid id, string name, object source, string propertyName, IUndoManager undoManager,
             bool isChanged, Action<object, bool> setChanged, string dataTemplate, Func<ITypableValue> getValue,
             Action<ITypableValue, ITypableValue> onChange = null, IEnumerable<IContextCommand> contextCommands = null,
-            Func<bool> isVisible = null, Func<bool> isEnabled = null, Func<string> validate = null)
+            Func<bool> isVisible = null, Func<bool> isEnabled = null, Func<string> validate = null, Func<Action> saveReplaced = null)
         {
             Id = id;
             Name = name;
@@ -47,6 +49,7 @@ namespace OPCNet.TreeViewModule.ViewModel
             _isVisible = isVisible;
             _isEnabled = isEnabled;
             _validate = validate;
+            _saveReplaced = saveReplaced;
             if (_source is INotifyPropertyChanged notifying)
             {
                 notifying.PropertyChanged += SourcePropertyChanged;
@@ -81,6 +84,7 @@ namespace OPCNet.TreeViewModule.ViewModel
             {
                 var oldValue = _getValue();
                 var oldModelValue = _property.GetValue(_source);
+                var restoreReplaced = _saveReplaced?.Invoke();
                 var modelValue = value.ModelValue;
                 var type = _property.PropertyType;
                 if (type.IsEnum)
@@ -92,7 +96,7 @@ namespace OPCNet.TreeViewModule.ViewModel
                     modelValue = Convert.ChangeType(modelValue, type);
                 }
                 _property.SetValue(_source, modelValue);
-                _undoManager.ChangeProperty(_source, _property.Name, oldModelValue);
+                _undoManager.ChangeProperty(_source, _property.Name, oldModelValue, restoreReplaced);
                 _isChanged = true;
                 _setChanged(this, true);
                 _onChange?.Invoke(oldValue, value);

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using CommonServiceLocator;
@@ -7,6 +8,7 @@ using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Command;
 using GalaSoft.MvvmLight.Messaging;
 using OPCNet.Common;
+using OPCNet.Common.TypeData;
 using OPCNet.ViewModel.AdditionalActions.Factory;
 using OPCNet.ViewModel.TreeElements;
 using PluginsCommonAccessLibrary;
@@ -15,7 +17,8 @@ namespace OPCNet.ViewModel.AdditionalActions
 {
     /// <summary>
     /// Область дополнительных действий: после добавления элемента показывает его главные параметры и что можно
-    /// сделать дальше; закрывается командой или следующим сообщением.
+    /// сделать дальше (действия следуют за элементом: у узла - шаблоны его протокола); закрывается командой или
+    /// следующим сообщением.
     /// </summary>
     public class AdditionalActionsAreaViewModel : ViewModelBase
     {
@@ -23,6 +26,7 @@ namespace OPCNet.ViewModel.AdditionalActions
         private readonly IFactoryAdditionalActionParameters _factoryParameters;
         private IEnumerable<ITreeNode> _parameters = new List<ITreeNode>();
         private ITreeView _parametersView;
+        private TypeActionOnElement _action;
 
         public AdditionalActionsAreaViewModel(IFactoryAdditionalActions factoryActions, IFactoryAdditionalActionParameters factoryParameters)
         {
@@ -63,6 +67,8 @@ namespace OPCNet.ViewModel.AdditionalActions
         {
             Close();
             Element = message.Element;
+            _action = message.Action;
+            Element.PropertyChanged += ElementPropertyChanged;
             Actions = _factoryActions.GetActions(message.Element, message.Action).ToList();
             _parameters = _factoryParameters.GetParameters(message.Element, message.Action).ToList();
             Raise();
@@ -70,12 +76,20 @@ namespace OPCNet.ViewModel.AdditionalActions
 
         private void Close()
         {
+            if (Element != null) Element.PropertyChanged -= ElementPropertyChanged;
             _parameters.ToList().ForEach(n => (n as IDisposable)?.Dispose());
             _parameters = new List<ITreeNode>();
             _parametersView = null;
             Element = null;
             Actions = new List<AdditionalActionViewModel>();
             Raise();
+        }
+
+        private void ElementPropertyChanged(object sender, PropertyChangedEventArgs e)
+        {
+            if (e.PropertyName != nameof(NodeElementViewModel.DeviceTemplates)) return;
+            Actions = _factoryActions.GetActions(Element, _action).ToList();
+            RaisePropertyChanged(nameof(Actions));
         }
 
         private void Raise()

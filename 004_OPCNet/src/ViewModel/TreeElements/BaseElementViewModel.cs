@@ -321,10 +321,11 @@ namespace OPCNet.ViewModel.TreeElements
         /// Параметр дерева для свойства propertyName объекта source (элемента или его параметров протокола).
         /// </summary>
         protected TreeNodeParameterViewModel Parameter(string title, object source, string propertyName, string dataTemplate, Func<ITypableValue> getValue,
-            Action<ITypableValue, ITypableValue> onChange = null, Func<bool> isVisible = null, Func<bool> isEnabled = null, Func<string> validate = null)
+            Action<ITypableValue, ITypableValue> onChange = null, Func<bool> isVisible = null, Func<bool> isEnabled = null, Func<string> validate = null,
+            Func<Action> saveReplaced = null)
         {
             return new TreeNodeParameterViewModel(Guid.NewGuid(), title, source, propertyName, UndoManager, GetChanged(propertyName),
-                (s, b) => SetChanged(propertyName, b), dataTemplate, getValue, onChange, null, isVisible, isEnabled, validate);
+                (s, b) => SetChanged(propertyName, b), dataTemplate, getValue, onChange, null, isVisible, isEnabled, validate, saveReplaced);
         }
 
         /// <summary>

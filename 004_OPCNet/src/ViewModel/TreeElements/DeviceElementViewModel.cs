@@ -299,6 +299,15 @@ namespace OPCNet.ViewModel.TreeElements
         {
         }
 
+        /// <summary>
+        /// Groups and tags are added by AddNewTagGroupCommand and AddNewTagCommand; the general Add does nothing on a
+        /// device, so it is never enabled.
+        /// </summary>
+        protected override bool CanAddNewChild()
+        {
+            return false;
+        }
+
         #region CommandAddNewChild
 
         private ICommand _addNewTagGroupCommand;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.IO.Ports;
 using System.Linq;
@@ -31,7 +32,7 @@ namespace OPCNet.ViewModel.TreeElements
             _nodeConfig = nodeConfig;
             TreeNodes.Add(GeneralCatalog(null,
                 Parameter(AppResources.OPCNet_UI_PropertyNameProtocol, _nodeConfig, nameof(NodeElement.TypeProtocol), @"EnumTemplate",
-                    () => Enumeration(_nodeConfig.TypeProtocol))));
+                    () => Enumeration(_nodeConfig.TypeProtocol), saveReplaced: SaveProtocolParams)));
             TreeNodes.Add(GetInterfaceCatalog());
         }
 
@@ -90,6 +91,27 @@ namespace OPCNet.ViewModel.TreeElements
                 deviceVm.AddChildFromJalmenexCloud(child);
             }
             return deviceVm;
+        }
+
+        /// <summary>
+        /// Смена протокола заменяет параметры линии узла, параметры его устройств и тегов и тип данных тегов: отмена
+        /// возвращает их прежними.
+        /// </summary>
+        private Action SaveProtocolParams()
+        {
+            var interfaceParams = _nodeConfig.InterfaceParams;
+            var devices = _nodeConfig.FindChildren<DeviceElement>().Select(d => (Device: d, d.DeviceParams)).ToList();
+            var tags = _nodeConfig.FindChildren<TagElement>().Select(t => (Tag: t, t.TagParams, t.TypeDataValue)).ToList();
+            return () =>
+            {
+                _nodeConfig.InterfaceParams = interfaceParams;
+                devices.ForEach(d => d.Device.DeviceParams = d.DeviceParams);
+                tags.ForEach(t =>
+                {
+                    t.Tag.TagParams = t.TagParams;
+                    t.Tag.TypeDataValue = t.TypeDataValue;
+                });
+            };
         }
 
         private int NextAddress()
