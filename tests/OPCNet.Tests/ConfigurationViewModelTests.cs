@@ -240,6 +240,18 @@ namespace OPCNet.Tests
                 Assert.Same(place, tag.TagParams);
                 Assert.Equal((5, TypeModbusRegister.InputRegister, 20), (tag.TypeDataValue, place.Register, place.Address));
             }
+
+            // The rows that the tree's binding re-reads when the node resets them edit the new protocol's params.
+            BaseElementViewModel row = null, tagRow = null;
+            node.PropertyChanged += (s, e) =>
+            {
+                if (e.PropertyName != nameof(node.ChildElements)) return;
+                row = node.ChildElements.Single();
+                tagRow = row.ChildElements.Single();
+            };
+            Choose(Parameter(node, "Протокол"), TypeCommunicationProtocol.Jalmenex);
+            Assert.NotNull(Parameter(row, "Длина адреса"));
+            Assert.NotNull(Parameter(tagRow, "Параметр прибора"));
         }
     }
 }

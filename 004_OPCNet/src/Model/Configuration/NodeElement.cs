@@ -13,19 +13,19 @@ namespace OPCNet.Model.Configuration
 
 		/// <summary>
 		/// Смена протокола даёт узлу параметры линии этого протокола (если прежние не подходят),
-		/// а устройствам и тегам - параметры нового семейства протоколов.
+		/// а устройствам и тегам - параметры нового семейства протоколов; об этом сообщается уже после замены параметров.
 		/// </summary>
 		public TypeCommunicationProtocol TypeProtocol
 		{
 			get { return _typeProtocol; }
 			set
 			{
-				Set(ref _typeProtocol, value);
 				if (!InterfaceParams.IsApplicable(value))
 				{
 					InterfaceParams = NodeInterfaceParams.Create(value);
 				}
 				AdaptToProtocol(value.ToFamily());
+				Set(ref _typeProtocol, value);
 			}
 		}
 
