@@ -66,6 +66,10 @@ namespace Configurer.CommonObjects.Tests
 			Assert.Equal(new object[] { new FixPoint(-1234, -2), project.Devices.First().AllDeviceParameters[1].Value, 32ul, "Boiler" },
 				first.AllDeviceParameters.Select(p => p.Value));
 			Assert.Equal("First.Network.Address", first.AllDeviceParameters[2].FullName);
+			// Neither a new attribute nor a loaded one counts as changed.
+			Assert.False(project.Devices.First().AllDeviceParameters[0].Attributes.Single().IsChanged);
+			Assert.Equal("°C", first.AllDeviceParameters[0].Attributes.Single().Value);
+			Assert.False(first.AllDeviceParameters[0].Attributes.Single().IsChanged);
 			Assert.Equal("partial read", first.Statuses.Single().Message);
 			Assert.Same(first, first.DeviceCommunication.CurrentDevice);
 			Assert.Equal("Modbus RTU", first.DeviceCommunication.ProtocolName);

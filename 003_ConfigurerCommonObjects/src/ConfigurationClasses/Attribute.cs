@@ -12,9 +12,10 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 		#region Private fields
 
 		/// <summary>
-		/// The value is serialised through the Value property; loading goes through the setter and
-		/// sets IsChanged.
+		/// The value is serialised under the name Value through this field, so loading does not go
+		/// through the setter and does not set IsChanged.
 		/// </summary>
+		[DataMember(Name = "Value")]
 		private object _value;
 
 		[DataMember(IsRequired = false)]
@@ -30,7 +31,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 		public Attribute(string name, object value, AccessRights readWriteRights, ElementType attributeType)
 		{
 			Name = name;
-			Value = value;
+			_value = value;
 			AccessRights = readWriteRights;
 			AttributeType = attributeType;
 		}
@@ -56,14 +57,13 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 		/// <summary>
 		///     Значение атрибута
 		/// </summary>
-		[DataMember]
 		public object Value
 		{
 			get { return _value; }
 			set
 			{
 				// Any assignment, even of the same value, marks the attribute as changed; the
-				// constructor does too.
+				// constructor and loading set the field and do not.
 				_value = value;
 
 				IsChanged = true;

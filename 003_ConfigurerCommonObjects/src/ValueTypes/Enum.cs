@@ -85,9 +85,9 @@ namespace Configurer.CommonObjects.ValueTypes
 
 		public override int GetHashCode()
 		{
-			// Hashes the list reference and ignores the selection, so instances that are equal by
-			// content may hash differently.
-			return (ElementPossibleValues != null ? ElementPossibleValues.GetHashCode() : 0)*397;
+			// Hashes the number of options, which instances that are equal by content share; the
+			// selection, which may change, is left out.
+			return (ElementPossibleValues != null ? ElementPossibleValues.Count : 0)*397;
 		}
 	}
 }
