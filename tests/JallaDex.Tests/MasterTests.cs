@@ -88,6 +88,25 @@ namespace JallaDex.Tests
         }
 
         [Fact]
+        public void ConnectThatTimesOutLeavesNoConnectionBehind()
+        {
+            // A listener whose queue is full drops new connects, so the master's connect times out.
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start(1);
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            using var first = new TcpClient("127.0.0.1", port);
+            using var second = new TcpClient("127.0.0.1", port);
+            _master.OpenTcpPort("127.0.0.1", port, 300);
+
+            // Once the queue has room, a connect still pending would be taken at its next try.
+            listener.AcceptTcpClient().Dispose();
+            listener.AcceptTcpClient().Dispose();
+            Thread.Sleep(2500);
+            Assert.False(listener.Pending());
+            listener.Stop();
+        }
+
+        [Fact]
         public void ReadsAndWritesOverSerialPair()
         {
             using var pair = new SerialPair(40 + Environment.ProcessId % 50, Environment.CurrentDirectory);

@@ -140,6 +140,8 @@ namespace JallaDex.IO
             {
                 try
                 {
+                    // An attempt that fails before its reply is read logs no frame, not the last one.
+                    response = null;
                     // The lock covers writing and reading so that another thread cannot take this
                     // exchange's reply; the validation, logging and pause come after the lock is
                     // released.

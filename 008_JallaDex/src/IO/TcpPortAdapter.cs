@@ -238,11 +238,12 @@ namespace JallaDex.IO
                     client.ReceiveTimeout = _rt;
                     client.SendTimeout = _wt;
                     // Waits at most _connectionTimeout ms. If the connect is still pending the
-                    // client stays unconnected and is not stored, though the task may still finish
-                    // in the background.
+                    // client is closed, which ends the connect, and is not stored.
                     Task.Factory.StartNew(() => { client.Connect(_endPoint.Address, _endPoint.Port); }).Wait(_connectionTimeout);
                     if (client.Connected)
                         _tcpClient = client;
+                    else
+                        client.Close();
                 }
                 catch (Exception)
                 {
