@@ -351,7 +351,19 @@ namespace CommonFileConfigurationCommunication.Tests
 			var content = firmwareService.ContentFirmwareUpdate;
 			var progress = new List<int>();
 
-			content.SelectedFirmware = Assert.Single(content.Firmwares);
+			// A read-only catalogue is still listed; root passes over the read-only mode, not over the immutable flag.
+			var catalogue = Path.Combine(Jalmenex.Configuration.Default.JalmenexFirmwareLocalConfigsPath, "TR-1.json");
+			File.SetAttributes(catalogue, FileAttributes.ReadOnly);
+			Process.Start("chattr", new[] { "+i", catalogue }).WaitForExit();
+			try
+			{
+				content.SelectedFirmware = Assert.Single(content.Firmwares);
+			}
+			finally
+			{
+				Process.Start("chattr", new[] { "-i", catalogue }).WaitForExit();
+				File.SetAttributes(catalogue, FileAttributes.Normal);
+			}
 			Assert.True(await firmwareService.UpdateFirmware(new SyncProgress(progress)));
 
 			var image = File.ReadAllBytes(Path.Combine(Jalmenex.Configuration.Default.JalmenexFirmwareFilesPath, "TR-1_1.1.bin"));

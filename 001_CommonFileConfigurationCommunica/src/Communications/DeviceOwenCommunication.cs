@@ -219,14 +219,14 @@ namespace CommonFileConfigurationCommunication.Communications
 		            // A lost connection ends the loop: the current parameter and every one not yet
 		            // read are marked failed, since further reads on the same line are not
 		            // attempted.
-		            failed.AddRange(enumerableParams.Except(sucessful));
+		            failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
 		            message = CommonResources.ReadParamsDisconnectError;
 		            break;
 		        }
 		        catch (IOException ex)
 		        {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                    failed.AddRange(enumerableParams.Except(sucessful));
+                    failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
@@ -302,14 +302,14 @@ namespace CommonFileConfigurationCommunication.Communications
 		        catch (InvalidOperationException ex)
 		        {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-		            failed.AddRange(enumerableParams.Except(sucessful));
+		            failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
 		            message = CommonResources.ReadParamsDisconnectError;
 		            break;
 		        }
 		        catch (IOException ex)
 		        {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                    failed.AddRange(enumerableParams.Except(sucessful));
+                    failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
@@ -358,17 +358,17 @@ namespace CommonFileConfigurationCommunication.Communications
                     catch (InvalidOperationException ex)
                     {
                         JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                        // Everything not yet written, including the parameter that just failed,
-                        // joins the failed list, and writing stops because the connection is
+                        // Everything not yet written or failed, including the parameter that just
+                        // failed, joins the failed list, and writing stops because the connection is
                         // treated as lost.
-                        failed = failed.Concat(parameters.Except(sucessful)).ToList();
+                        failed = failed.Concat(parameters.Except(sucessful).Except(failed)).ToList();
                         message = CommonResources.WriteParamsDisconnectError;
                         break;
                     }
                     catch (IOException ex)
                     {
                         JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                        failed = failed.Concat(parameters.Except(sucessful)).ToList();
+                        failed = failed.Concat(parameters.Except(sucessful).Except(failed)).ToList();
                         message = CommonResources.WriteParamsDisconnectError;
                         break;
 		            }

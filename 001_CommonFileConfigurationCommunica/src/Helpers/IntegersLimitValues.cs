@@ -18,15 +18,14 @@ namespace CommonFileConfigurationCommunication.Helpers
         /// <returns>Максимальное значение</returns>
         public static long GetSignedMaxValue(int byteCount)
         {
-            // At 8 bytes the double result cannot be cast back to long exactly, so the constant is
-            // returned instead.
+            // At 8 bytes the shift would run past the sign bit, so the constant is returned instead.
             if (byteCount >= 8)
             {
                 return long.MaxValue;
             }
 
             // For 2 bytes: 2^15 - 1 = 32767.
-            return (long)(Math.Pow(2, byteCount * 8 - 1) - 1);
+            return (1L << (byteCount * 8 - 1)) - 1;
         }
 
 
@@ -51,15 +50,14 @@ namespace CommonFileConfigurationCommunication.Helpers
         /// <returns> Максимальное значение</returns> 
         public static ulong GetUnsignedMaxValue(int byteCount)
         {
-            // At 8 bytes 2^64 - 1 cannot be held exactly in a double, so the constant is returned
-            // instead.
+            // At 8 bytes the shift would wrap to 1 << 0, so the constant is returned instead.
             if (byteCount >= 8)
             {
                 return ulong.MaxValue;
             }
 
             // For 2 bytes: 2^16 - 1 = 65535.
-            return (ulong) (Math.Pow(2, byteCount * 8) - 1);
+            return (1UL << (byteCount * 8)) - 1;
         }
     }
 }

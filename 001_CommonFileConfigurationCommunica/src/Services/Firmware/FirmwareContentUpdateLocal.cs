@@ -95,7 +95,7 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
                     var contentSerializer = new DataContractJsonSerializer(typeof(List<IFirmwareContent>), knownTypes);
                     // The catalog file name is resolved under the local configs folder; a missing
                     // file throws and falls to the catch.
-                    using (var fs = new FileStream(Path.Combine(Default.JalmenexFirmwareLocalConfigsPath, _firmwareInfoFileName), FileMode.Open))
+                    using (var fs = new FileStream(Path.Combine(Default.JalmenexFirmwareLocalConfigsPath, _firmwareInfoFileName), FileMode.Open, FileAccess.Read))
                     {
                         return new ObservableCollection<IFirmwareContent>((List<IFirmwareContent>)contentSerializer.ReadObject(fs));
                     }

@@ -91,9 +91,7 @@ namespace CommonFileConfigurationCommunication.Services.Firmware
             }
             catch (Exception e)
             {
-                // The handler reads SelectedFirmware.Title without a null check, so a missing
-                // selection throws again from here.
-                JalmenexLogging.LogErrorException(typeof(FirmwareLocalUpdateService), nameof(UpdateFirmware), $"Config:{_firmwareContentUpdateLocal?.FirmwareInfoFileName}, SelectedFirmware:{_firmwareContentUpdateLocal?.SelectedFirmware.Title}", e);
+                JalmenexLogging.LogErrorException(typeof(FirmwareLocalUpdateService), nameof(UpdateFirmware), $"Config:{_firmwareContentUpdateLocal?.FirmwareInfoFileName}, SelectedFirmware:{_firmwareContentUpdateLocal?.SelectedFirmware?.Title}", e);
                 // The error is rethrown after logging, so callers still see the failure instead of
                 // a false result.
                 throw;
