@@ -235,6 +235,11 @@ namespace CommonMxCommunication
                 JalmenexLogging.LogErrorException(ownType, method, ex.Message, ex);
                 additionalStatuses.Add(new AdditionalStatus(ErrorLevel.Error, Properties.Resources.DeviceDisconnectedError));
             }
+            catch (OperationCanceledException)
+            {
+                // A cancelled read reaches the caller as cancelled.
+                throw;
+            }
             catch (Exception ex)
             {
                 // Catches everything not matched above, including failures in the analysts. C#

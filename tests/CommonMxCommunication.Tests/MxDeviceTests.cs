@@ -19,6 +19,7 @@ using Configurer.CommonObjects.DeviceInfoClasses;
 using Configurer.CommonObjects.Exceptions;
 using Configurer.CommonObjects.ProjectClasses;
 using Configurer.CommonObjects.Services;
+using Configurer.CommonObjects.ValueTypes;
 using Xunit;
 using MxSample = device::ModbusDevice.MxSample;
 
@@ -89,6 +90,17 @@ namespace CommonMxCommunication.Tests
             return CryptoHelper.Decrypt(File.ReadAllBytes(FilePath(name)), password);
         }
 
+        /// <summary>
+        /// Sets one byte of the plain program (FFF0) and mends the CRC of what follows its 12-byte head.
+        /// </summary>
+        private void ChangeProgram(int offset, byte value)
+        {
+            var program = DeviceFile("FFF0.bin");
+            program[offset] = value;
+            BitConverter.GetBytes(CrcGenerator.Compute(0xEDB88320u, uint.MaxValue, program.Skip(12).ToArray())).CopyTo(program, 8);
+            File.WriteAllBytes(FilePath("FFF0.bin"), CryptoHelper.Encrypt(program, string.Empty));
+        }
+
         private sealed class Steps : IProgress<int>
         {
             public List<int> Values { get; } = new List<int>();
@@ -119,6 +131,44 @@ namespace CommonMxCommunication.Tests
             Assert.NotNull(communication.GetService<ITimeService>());
             Assert.NotNull(communication.GetService<IArchiveService>());
             Assert.Equal(DeviceOnlineStatus.Online, await communication.CheckIsOnline());
+        }
+
+        [Fact]
+        public async Task EnumEntriesAreTheDeviceValues()
+        {
+            // Property 4 (Mode, Apply) becomes a 2-bit enum, 0..3; Mode holds 3, Apply 0.
+            StartDevice(change: () =>
+            {
+                ChangeProgram(146, 0x24);
+                File.AppendAllLines(FilePath("registers.txt"), new[] { "holding 102 3" });
+            });
+
+            var device = await FindDevice();
+
+            var mode = (EnumValue)Parameter(device, "Mode").Value;
+            Assert.Equal(new[] { "0", "1", "2", "3" }, mode.ElementPossibleValues.Select(entry => entry.Title));
+            Assert.Equal(("3", 3), (mode.SelectedValue.Title, mode.SelectedValue.Value));
+            var apply = Parameter(device, "Apply");
+            Assert.Equal(new byte[] { 0 }, ((ParameterCommunication)apply.CommunicationParameters).Converter.ConvertBack(apply.Value));
+        }
+
+        [Fact]
+        public async Task NodeWithoutDescriptorIsNamedByItsPlace()
+        {
+            // Mode's descriptor byte (node area at 168, Mode at 10) says it has none.
+            StartDevice(change: () => ChangeProgram(180, 0xFF));
+
+            var device = await FindDevice();
+
+            Assert.Equal(new[] { "Setpoint", "2", "Name", "Address" }, device.RootParameterCatalogue.SubCatalogues[0].Parameters.Select(parameter => parameter.Name));
+        }
+
+        [Fact]
+        public async Task CancelledReadIsCancelled()
+        {
+            StartDevice();
+
+            await Assert.ThrowsAnyAsync<OperationCanceledException>(() => new MxDeviceCommunication("127.0.0.1", _port, 1).RereadDevice(string.Empty, new CancellationToken(true)));
         }
 
         [Fact]

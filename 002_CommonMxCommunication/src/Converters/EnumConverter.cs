@@ -66,11 +66,11 @@ namespace CommonMxCommunication.Converters
 		public object Convert(byte[] rawValue)
 		{
 			var possibleEnumValues = new List<Enum>();
-			// Builds max-min entries, at least one, with values numbered from 1; an out-of-range
-			// device value selects the first entry.
-			for (int i = 0; i < Math.Max(_maximumValue - _minimumValue, 1); i++)
+			// Builds max-min+1 entries, at least one, whose values are the device values from the
+			// minimum on; an out-of-range device value selects the first entry.
+			for (int i = 0; i < Math.Max(_maximumValue - _minimumValue + 1, 1); i++)
 			{
-				possibleEnumValues.Add(new Enum(_strings != null ? _strings[(int)(i)] : i.ToString(), i + 1));
+				possibleEnumValues.Add(new Enum(_strings != null ? _strings[(int)(i)] : (i + _minimumValue).ToString(), (int)(i + _minimumValue)));
 			}
 			var converter=new UnsignedModbusConverter(rawValue.Length);
 			long index = System.Convert.ToInt32(converter.Convert(rawValue)) - _minimumValue;

@@ -19,7 +19,7 @@ namespace CommonMxCommunication.DeviceStructs
 		public List<Node> Children { get; private set; }
 		public NodeProperty Property { get; set; }
 		public int CurrentNodeNumber { get; private set; }
-		public IEnumerable<NodeModificator> Modificators { get; private set; }
+		public IEnumerable<NodeModificator> Modificators { get; private set; } = Enumerable.Empty<NodeModificator>();
 		public object Value { get; set; }
 
 		public Node(NodeProperty property, byte[] nodePropertyRow, byte[] descriptorRaw, byte[] value, Node parent, List<NodeDescriptor> descriptors, int currentNodeNumber, int index)
@@ -38,7 +38,7 @@ namespace CommonMxCommunication.DeviceStructs
 		private void InitializeDescriptor(List<NodeDescriptor> descriptors)
 		{
 			// A descriptor field of all 0xFF bytes means the node has no descriptor; Modificators
-			// then stays null.
+			// then stays empty.
 			if (_nodeDescriptorRaw.All((propertieByte => propertieByte == 0xFF))) return;
 			_descriptor = descriptors[NodeDescriptorNumber];
 			Modificators = InitializeModificators();

@@ -43,8 +43,8 @@ namespace CommonMxCommunication.DeviceStructs
 
 		public int FullValue
 		{
-			// Puts the third byte above the 16-bit short, giving a 24-bit value.
-			get { return _typeSizePackedAndEmpty + (_valueAddresAndAlwaysOne << 16); }
+			// Puts the third byte above the first two read unsigned, giving a 24-bit value.
+			get { return (ushort)_typeSizePackedAndEmpty + (_valueAddresAndAlwaysOne << 16); }
 		}
 
 		public long ValueSize
