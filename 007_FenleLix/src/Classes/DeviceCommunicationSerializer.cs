@@ -7,7 +7,8 @@ using System.Text;
 namespace FenleLix.Classes {
     /// <summary>
     /// Writes a title line, one name;value line per protocol entry, a header of column names, then
-    /// one line per table row, all separated by semicolons.
+    /// one line per table row, all separated by semicolons. A field holding a semicolon, a quote or a
+    /// line break is put in quotes, its quotes doubled.
     /// </summary>
     public class DeviceCommunicationSerializer {
         private const string Separator = ";";
@@ -20,17 +21,16 @@ namespace FenleLix.Classes {
 
         public byte[] Serialize() {
             StringBuilder builder = new StringBuilder();
-            builder.AppendLine(_title);
+            builder.AppendLine(Quote(_title));
             
             foreach(var info in _protocolInfo)
-                builder.AppendLine($"{info.Item1}{Separator}{info.Item2}");
+                builder.AppendLine($"{Quote(info.Item1)}{Separator}{Quote(info.Item2)}");
 
-            var columns = _table.Columns.Cast<DataColumn>().Select(column => column.ColumnName);
+            var columns = _table.Columns.Cast<DataColumn>().Select(column => Quote(column.ColumnName));
             builder.AppendLine(string.Join(Separator,columns));
 
             foreach (DataRow row in _table.Rows) {
-                // Field text is written as is, with no quoting or escaping of separators.
-                IEnumerable<string> converted = row.ItemArray.Select(field => field.ToString());
+                IEnumerable<string> converted = row.ItemArray.Select(field => Quote(field.ToString()));
                 builder.AppendLine(string.Join(Separator, converted));
             }
 
@@ -38,6 +38,10 @@ namespace FenleLix.Classes {
             var range = Encoding.UTF8.GetBytes(text);
             // The UTF-8 byte order mark is prefixed so spreadsheet programs detect the encoding.
             return Encoding.UTF8.GetPreamble().Concat(range).ToArray();
+        }
+
+        private static string Quote(string field) {
+            return string.IsNullOrEmpty(field) || field.IndexOfAny(new[] { ';', '"', '\r', '\n' }) < 0 ? field : $"\"{field.Replace("\"", "\"\"")}\"";
         }
 
         public DeviceCommunicationSerializer(string title, IEnumerable<Tuple<string, string>> protocolInfo, DataTable table) {

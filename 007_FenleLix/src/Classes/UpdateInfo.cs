@@ -11,6 +11,11 @@ namespace FenleLix.Classes
             IsAutoCheckEnabled = true;
         }
 
+        [OnDeserializing]
+        private void OnDeserializing(StreamingContext context) {
+            IsAutoCheckEnabled = true;
+        }
+
         [DataMember]
         public bool IsAutoCheckEnabled { get; private set; }
     }

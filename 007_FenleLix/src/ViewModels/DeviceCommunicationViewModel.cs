@@ -45,9 +45,9 @@ namespace FenleLix.ViewModels
             try
             {
                 var serializer = new DeviceCommunicationSerializer(DeviceName, DeviceProtocolInformation, ParamatersCommunications);
-                // The colon is added because it is valid in a path but not in a file name, so a
-                // device name containing one would otherwise give a bad default file name.
-                var charList = Path.GetInvalidPathChars().ToList();
+                // Characters invalid in a file name, the colon among them, are replaced, so a
+                // device name containing one does not give a bad default file name.
+                var charList = Path.GetInvalidFileNameChars().ToList();
                 charList.Add(':');
                 SaveFileDialogService.DefaultFileName = $"{MainResources.DeviceCommunicationDefaultFileName} {DeviceName.ReplaceAll(charList.ToArray(), " ")}";
                 SaveFileDialogService.Filter = serializer.Filter;

@@ -124,6 +124,7 @@ namespace FenleLix.ViewModels
 
                 this.RaisePropertyChanged(vm => vm.MainInfo);
                 this.RaisePropertyChanged(vm => vm.MainInfoVisibility);
+                this.RaisePropertyChanged(vm => vm.AdditionalInfoTitle);
                 this.RaisePropertyChanged(vm => vm.AdditionalInfo);
                 this.RaisePropertyChanged(vm => vm.AdditionalInfoVisibility);
                 // A successful read marks the device online.

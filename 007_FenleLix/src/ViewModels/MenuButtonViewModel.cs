@@ -98,10 +98,10 @@ namespace FenleLix.ViewModels
             }
         }
         /// <summary>
-        /// Keeps the tooltip in step with whether the command can run with a null parameter.
+        /// Keeps the tooltip in step with whether the command can run with the button's parameter.
         /// </summary>
         protected void CommandOnCanExecuteChanged(object sender, EventArgs eventArgs) {
-            Tooltip = ((ICommand)Command).CanExecute(null) ? EnabledTooltip: DisabledTooltip; }
+            Tooltip = ((ICommand)Command).CanExecute(CommandParameter) ? EnabledTooltip: DisabledTooltip; }
 
         /// <summary>
         /// Called through the POCO ImplementINotifyPropertyChanging naming convention before

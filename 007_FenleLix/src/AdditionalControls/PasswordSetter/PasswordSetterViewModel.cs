@@ -320,6 +320,11 @@ namespace FenleLix.AdditionalControls.PasswordSetter
                 this._passwordChecker = value;
                 this._error = value != NewPassword ? MainResources.PasswordMatchError : String.Empty;
 
+                if (!string.IsNullOrEmpty(NewPassword))
+                {
+                    RaisePropertyChanged(() => NewPassword);
+                }
+
                 CanChangeVerify();
             }
         }

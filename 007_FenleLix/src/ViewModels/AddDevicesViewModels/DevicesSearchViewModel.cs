@@ -315,8 +315,8 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         {
             try
             {
-                // Any failure, including cancellation, counts as "nothing found", so a cancelled
-                // scan also shows the search error text.
+                // A failure is logged and counts as "nothing found"; a cancellation goes on to
+                // the caller, so an aborted scan shows no search error text.
                 IEnumerable<Device> devices = await SelectedProtocol.ScanNetworkAsync(SelectedChannel, password, _progressSearch, _cancellationTokenSource.Token);
                 if (devices.Any())
                 {
@@ -325,8 +325,9 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
 
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
+                JalmenexLogging.LogErrorException(GetType(), nameof(ScanDevices), string.Empty, ex);
                 return false;
             }
         }
@@ -345,8 +346,9 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
 
                 return false;
             }
-            catch (Exception)
+            catch (Exception ex) when (!(ex is OperationCanceledException))
             {
+                JalmenexLogging.LogErrorException(GetType(), nameof(FindDevice), string.Empty, ex);
                 return false;
             }
         }

@@ -125,7 +125,7 @@ namespace FenleLix.ViewModels.ArchiveViewModels
 					// The colon is added because the "s" date format contains colons, which are
 					// not allowed in file names. For example, 2020-01-02T10:20:30 becomes
 					// 2020-01-02T10 20 30.
-					var invalidChars = Path.GetInvalidPathChars().ToList();
+					var invalidChars = Path.GetInvalidFileNameChars().ToList();
 					invalidChars.Add(':');
 					var fin = Path.Combine(FolderService.ResultPath,
 						$"{archive.Source}_{DateTime.Now.ToString("s")}".ReplaceAll(invalidChars.ToArray(), " "));

@@ -99,9 +99,9 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
             var res = OpenFileDialogService.ShowDialog();
             if (!res) return;
 
-            // Exact, case-sensitive compare against the extension including its dot, for example
+            // Case-insensitive compare against the extension including its dot, for example
             // ".bin"; the filter alone does not stop another file being typed in.
-            if (_fileService.AllowedFileFormats.All(form => form != Path.GetExtension(OpenFileDialogService.File.Name)))
+            if (_fileService.AllowedFileFormats.All(form => !string.Equals(form, Path.GetExtension(OpenFileDialogService.File.Name), StringComparison.OrdinalIgnoreCase)))
             {
                 // Not awaited; the step stays open so another file can be picked.
                 NotificationService.CreateCustomNotification(new NotificationViewModel(MainResources.UpdateFirmwareOpenErrorTitle, MainResources.OpenFileWrongExtensionTxt, false)).ShowAsync();
