@@ -1,6 +1,8 @@
 using System;
+using System.Collections.Specialized;
 using System.Linq;
 using System.Net;
+using GalaSoft.MvvmLight;
 using GalaSoft.MvvmLight.Messaging;
 using OPCNet.Common;
 using OPCNet.Common.Concrete;
@@ -252,6 +254,30 @@ namespace OPCNet.Tests
             Choose(Parameter(node, "Протокол"), TypeCommunicationProtocol.Jalmenex);
             Assert.NotNull(Parameter(row, "Длина адреса"));
             Assert.NotNull(Parameter(tagRow, "Параметр прибора"));
+        }
+
+        [Fact]
+        public void ASelectionOfSeveralElementsIsClearedAsACollectionViewFollowsIt()
+        {
+            _tree.AddNewChildCommand.Execute(null);
+            var node = Selected;
+            _tree.SelectedElements.Add(_tree.Server[0]);
+            // As a collection view: its own copy, changed only by one item at its index, once the item has left.
+            var shown = _tree.SelectedElements.ToList();
+            _tree.SelectedElements.CollectionChanged += (s, e) =>
+            {
+                if (e.Action == NotifyCollectionChangedAction.Add)
+                {
+                    shown.Insert(e.NewStartingIndex, (ViewModelBase) e.NewItems[0]);
+                    return;
+                }
+                Assert.Equal(NotifyCollectionChangedAction.Remove, e.Action);
+                Assert.Same(shown[e.OldStartingIndex], Assert.Single(e.OldItems));
+                shown.RemoveAt(e.OldStartingIndex);
+                Assert.Equal(shown, _tree.SelectedElements);
+            };
+            _tree.SelectedElement = node;
+            Assert.Equal(new ViewModelBase[] { node }, shown);
         }
     }
 }

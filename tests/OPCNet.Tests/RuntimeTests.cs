@@ -20,6 +20,7 @@ using OPCNet.Model.Configuration;
 using OPCNet.Model.Configuration.Additional;
 using OPCNet.Model.Runtime;
 using OPCNet.ViewModel;
+using OPCNet.ViewModel.TreeObjects;
 using Xunit;
 
 namespace OPCNet.Tests
@@ -152,6 +153,22 @@ namespace OPCNet.Tests
             {
                 core.Stop();
             }
+        }
+
+        [Fact]
+        public void ATagGridReadAgainForTheViewReleasesTheOneBefore()
+        {
+            var config = Device(new ConfigurationServer().Server, TypeCommunicationProtocol.ModbusTcp, node => { }, ("Word", 2, Modbus(TypeModbusRegister.HoldingRegister, 0)));
+            var tag = new TagObject((TagElement) config.ChildElements[0]);
+            var area = new RuntimeWorkingAreaViewModel(new ServerCore(null, null, null, new LoggingComm(), null), LoggingSysFactory.GetInstance(), true, new[] { new TagObjectViewModel(tag) });
+            var before = area.SelectedElementTagsGrid.Tags[0];
+            var shown = area.SelectedElementTagsGrid.Tags[0];
+            var raised = new List<object>();
+            before.PropertyChanged += (s, e) => raised.Add(s);
+            shown.PropertyChanged += (s, e) => raised.Add(s);
+            tag.Value = (ushort) 5;
+            Assert.Equal(new object[] { shown }, raised);
+            area.Dispose();
         }
     }
 }

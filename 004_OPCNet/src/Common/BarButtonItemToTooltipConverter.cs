@@ -30,7 +30,7 @@ namespace OPCNet.Common
 
 			// An explicit tooltip wins unless it equals the composed message.
 			if (item.ToolTip == null) return message;
-			if (((string) item.ToolTip) == message) return message;
+			if ((item.ToolTip as string) == message) return message;
 			return item.ToolTip;
 		}
 

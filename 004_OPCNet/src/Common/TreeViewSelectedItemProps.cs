@@ -1,4 +1,4 @@
-using System.Collections.Generic;
+using System.Runtime.CompilerServices;
 using System.Windows;
 using System.Windows.Controls;
 
@@ -11,10 +11,10 @@ namespace OPCNet.Common
 		   new UIPropertyMetadata(null, OnSelectedItemChanged));
 
 		/// <summary>
-		/// The behaviour is created once per TreeView and kept strongly referenced, so a view is
-		/// never removed from this dictionary.
+		/// The behaviour is created once per TreeView and kept only as long as the view lives, so a
+		/// closed view can be collected.
 		/// </summary>
-		private static readonly Dictionary<DependencyObject, TreeViewSelectedItemBehavior> Behaviors = new Dictionary<DependencyObject, TreeViewSelectedItemBehavior>();
+		private static readonly ConditionalWeakTable<DependencyObject, TreeViewSelectedItemBehavior> Behaviors = new ConditionalWeakTable<DependencyObject, TreeViewSelectedItemBehavior>();
 
 		public static object GetSelectedItem(DependencyObject obj)
 		{
@@ -31,10 +31,10 @@ namespace OPCNet.Common
 			// The property is honoured only on a TreeView. Other elements ignore it.
 			if (!(d is TreeView)) return;
 
-			if (!Behaviors.ContainsKey(d))
-				Behaviors.Add(d, new TreeViewSelectedItemBehavior(d as TreeView));
+			if (!Behaviors.TryGetValue(d, out var behavior))
+				Behaviors.Add(d, behavior = new TreeViewSelectedItemBehavior(d as TreeView));
 
-			Behaviors[d].ChangeSelectedItem(args.NewValue);
+			behavior.ChangeSelectedItem(args.NewValue);
 		}
 
 		private class TreeViewSelectedItemBehavior

@@ -304,8 +304,8 @@ namespace OPCNet.ViewModel
         }
 
         /// <summary>
-        /// Detaches from the selected elements so they do not keep this view model alive; only the
-        /// general log is disposed here.
+        /// Detaches from the selected elements so they do not keep this view model alive; the nodes
+        /// of the plugin view and the logs are disposed here.
         /// </summary>
         protected override void Disposing()
         {
@@ -313,7 +313,9 @@ namespace OPCNet.ViewModel
             {
                 o.PropertyChanged -= SelectedElementPropertyChanged;
             }
+            if (_treeNodes != null) DisposeTreeNodes(_treeNodes);
             _logMessages?.Dispose();
+            _logMessagesAlert?.Dispose();
             base.Disposing();
         }
 

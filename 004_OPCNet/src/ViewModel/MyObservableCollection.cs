@@ -33,9 +33,9 @@ namespace OPCNet.ViewModel
         public event NotifyCollectionAdditingEventHandler CollectionAdditing;
         
         /// <summary>
-        /// Clearing raises Remove with the old items instead of the usual Reset, so listeners learn
-        /// which items left. The list is copied before Clear, because the event args would
-        /// otherwise hold a list that is emptied.
+        /// Clearing raises a Remove with its index for each item, once it has left, instead of the
+        /// usual Reset, so listeners learn which items left; collection views accept only such
+        /// single-item removes. The items are removed from the last one, so the earlier indexes hold.
         /// </summary>
         protected override void ClearItems()
         {
@@ -43,8 +43,11 @@ namespace OPCNet.ViewModel
             // collection.
             CheckReentrancy();
             var changedItems = this.Items.ToList();
-            OnCollectionChanged(NotifyCollectionChangedAction.Remove, changedItems);          
-            this.Items.Clear();
+            for (var index = changedItems.Count - 1; index >= 0; index--)
+            {
+                this.Items.RemoveAt(index);
+                OnCollectionChanged(NotifyCollectionChangedAction.Remove, changedItems[index], index);
+            }
             OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Count"));
             OnPropertyChanged(new System.ComponentModel.PropertyChangedEventArgs("Item[]"));
         }

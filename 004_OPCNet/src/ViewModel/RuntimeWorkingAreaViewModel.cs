@@ -68,8 +68,8 @@ namespace OPCNet.ViewModel
                 if ((SelectedElements != null) && SelectedElements.All(e => e is BaseObjectViewModel))
                 {
                     var tags = SelectedElements.SelectMany(e => (e as BaseObjectViewModel)?.Object.TagsList).ToList();
-                    // The grid built by the previous read is replaced without being disposed; only
-                    // the branch that returns null disposes the last one.
+                    // The grid built by the previous read is disposed, as the view shows the new one.
+                    _selectedElementTagsGrid?.Dispose();
                     _selectedElementTagsGrid = new GridTagsViewModel(_core.Wrapper, tags, _canModifyTags);
                     return _selectedElementTagsGrid;
                 }
@@ -148,12 +148,14 @@ namespace OPCNet.ViewModel
         }
 
         /// <summary>
-        /// Only the device list and the general log are disposed here.
+        /// The last device list, logs and tag grid are disposed here.
         /// </summary>
         protected override void Disposing()
         {
             _devices?.Dispose();
             _logMessages?.Dispose();
+            _logMessagesAlert?.Dispose();
+            _selectedElementTagsGrid?.Dispose();
             base.Disposing();
         }
     }

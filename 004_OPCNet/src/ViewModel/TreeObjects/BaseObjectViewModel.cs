@@ -91,6 +91,7 @@ namespace OPCNet.ViewModel.TreeObjects
         protected virtual void Disposing()
         { 
             if (Object != null) Object.PropertyChanged -= new PropertyChangedEventHandler(DevicePropertyChanged);
+            _childObjects?.ForEach(c => c.Dispose());
         }
     }
 }
