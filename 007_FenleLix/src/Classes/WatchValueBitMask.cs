@@ -14,15 +14,15 @@ namespace FenleLix.Classes {
                 var maxValue = maxAttr?.Value;
                 // Bit count comes from the MaxValue attribute, 0 when absent.
                 MaxLength = maxValue != null ? this.NumberOfBits(Convert.ToUInt64(maxValue)): 0;
-            } catch (InvalidCastException) {
+            } catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException) {
                 ModelValue = 0;
                 MaxLength = 0;
             }
         }
 
         public WatchValueBitMask(int value, int length) {
-            // Negative ints throw an OverflowException from Convert.ToUInt64.
-            ModelValue = Convert.ToUInt64(value);
+            // The bits of the number are kept, so a negative int stands for a mask with bit 31 set.
+            ModelValue = (ulong)(uint)value;
             MaxLength = length;
         }
 

@@ -27,10 +27,15 @@ namespace FenleLix.Converters
             }
 
             var fixPoint = (FixpointViewModel)value;
-            // Value scaled by 10^PointPosition and printed with -PointPosition decimals, then
-            // trailing zeros cut; e.g. Value 1500, PointPosition -3 gives "1.500" then "1.5".
+            // Value scaled by 10^PointPosition and printed in the binding culture with
+            // -PointPosition decimals, then trailing zeros of the decimals cut; e.g. Value 1500,
+            // PointPosition -3 gives "1.500" then "1.5", while PointPosition 0 keeps "1500".
             var str = (fixPoint.FixPointModel.Value * Math.Pow(10, fixPoint.FixPointModel.PointPosition)).ToString(
-                $"F{-fixPoint.FixPointModel.PointPosition}").TrimEnd('0');
+                $"F{-fixPoint.FixPointModel.PointPosition}", culture);
+            if (fixPoint.FixPointModel.PointPosition < 0)
+            {
+                str = str.TrimEnd('0');
+            }
 
             // Trimming "2.000" leaves "2.", but an integer-only result such as "15" gains a
             // trailing separator here so the text always carries one.

@@ -22,9 +22,13 @@ namespace FenleLix.Converters {
 			}
 
 			var fixPoint = (WatchValueFixPoint)value;
-			// Same formatting as FixPointFloatConverter: e.g. 1500 at position -3 shows as "1.5".
+			// Same formatting as FixPointFloatConverter: e.g. 1500 at position -3 shows as "1.5", at
+			// position 0 as "1500".
 			var str = (fixPoint.FixPointValue.Value * Math.Pow(10, fixPoint.FixPointValue.PointPosition)).ToString(
-				$"F{-fixPoint.FixPointValue.PointPosition}").TrimEnd('0');
+				$"F{-fixPoint.FixPointValue.PointPosition}", culture);
+			if (fixPoint.FixPointValue.PointPosition < 0) {
+				str = str.TrimEnd('0');
+			}
 
 			// Keeps a separator present even for whole values.
 			if (str.IndexOf(culture.NumberFormat.NumberDecimalSeparator, StringComparison.Ordinal) == -1) {

@@ -82,6 +82,7 @@ namespace FenleLix.ViewModels
 						button.IsEnabled = true;
 				}
 			    this.RaisePropertyChanged(vm => vm.IsLocked);
+			    this.RaisePropertyChanged(vm => vm.TopStatus);
 			    this.RaisePropertyChanged(vm => vm.PluginContentControl);
 		    }
 	    }
@@ -223,23 +224,27 @@ namespace FenleLix.ViewModels
 
 
 		/// <summary>
-		/// Parameter status changes may be raised off the UI thread, so the TopStatus notification
-		/// is dispatched.
+		/// Parameter status changes may be raised off the UI thread, so the device statuses, which
+		/// the UI thread reads, are completed there along with the TopStatus notification.
 		/// </summary>
 		private void OnParameterStatusChanged(object sender, EventArgs eventArgs)
 		{
 			List<IStatus> statuses = new List<IStatus>();
-			if (IsLocked)
-				DeviceStatuses.Add(new LockedStatus());
-			if (IsConflicted)
-				DeviceStatuses.Add(new ConflictStatus());
 
 			statuses.AddRange(Device.AllDeviceParameters.Select(parameter => parameter.Status)
 				.Where(status => status != null));
 			// The parameter statuses are rebuilt in full from every parameter, not patched, so the
 			// list always matches the current parameter states.
 			ParametersStatuses = statuses;
-			Application.Current.Dispatcher.Invoke(() => this.RaisePropertyChanged(vm => vm.TopStatus));
+			Application.Current.Dispatcher.Invoke(() =>
+			{
+				// A locked or conflicted device gets its status once, however many parameters change.
+				if (IsLocked && DeviceStatuses.All(stat => stat?.GetType() != typeof(LockedStatus)))
+					DeviceStatuses.Add(new LockedStatus());
+				if (IsConflicted && DeviceStatuses.All(stat => stat?.GetType() != typeof(ConflictStatus)))
+					DeviceStatuses.Add(new ConflictStatus());
+				this.RaisePropertyChanged(vm => vm.TopStatus);
+			});
 		}
 
 		public async Task ReadParameters()

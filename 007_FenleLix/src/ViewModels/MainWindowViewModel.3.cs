@@ -95,14 +95,16 @@ namespace FenleLix.ViewModels
                 var list = selectedDevice.Device.AllDeviceParameters
                     .Where(par => par.IsOperative && par.CommunicationParameters != null)
                     .ToList();
-                // The first selected device with no such parameters ends the whole method, so
-                // later devices are skipped and the window is not opened from here.
-                if (!list.Any()) return;
+                // A selected device with no such parameters is skipped; the others are still added.
+                if (!list.Any()) continue;
                 _watchViewModel.AddParameters(list, selectedDevice.Device);
             }
-            // This call re-enters ShowWatchWindow; the watch list is no longer empty at that
-            // point, which keeps the two methods from calling each other again.
-            ShowWatchWindow();
+            // This call re-enters ShowWatchWindow only when the watch list is no longer empty,
+            // which keeps the two methods from calling each other again.
+            if (Model.Watch.CurrentWatchables.Any())
+            {
+                ShowWatchWindow();
+            }
         }
         #endregion
 
@@ -302,16 +304,15 @@ namespace FenleLix.ViewModels
                 try
                 {
                     _model.SaveProject(_model.ProjectFilePath);
-
+                    // The baseline moves only once the project is written, so a failed save
+                    // still counts as unsaved changes.
+                    _lastProjectChangesTime = _model.Project.LastChagnesTime;
                 }
                 catch (Exception)
                 {
                     MessageBoxService.Show(MainResources.ProjectSerializationError, MainResources.ProjectSerializationCaptionError);
                 }
             }
-            // The baseline is updated even when serialization failed, so a failed save is
-            // afterwards treated as unchanged.
-            _lastProjectChangesTime = _model.Project.LastChagnesTime;
         }
 
         private void SaveProjecAs()
@@ -323,6 +324,9 @@ namespace FenleLix.ViewModels
                 {
                     _model.SaveProject(Path.Combine(SaveFileDialogService.File.DirectoryName,
                         SaveFileDialogService.File.Name));
+                    // Only a written project resets the baseline; a cancelled dialog or a failed
+                    // save keeps the changes unsaved.
+                    _lastProjectChangesTime = _project.LastChagnesTime;
                     
                     this.RaisePropertyChanged(vm => vm.WindowTitle);
                 }
@@ -332,9 +336,6 @@ namespace FenleLix.ViewModels
                         MessageIcon.Error);
                 }
             }
-            // Runs whether the dialog was cancelled or saving failed, resetting the baseline to
-            // the current change time.
-            _lastProjectChangesTime = _project.LastChagnesTime;
         }
 
         /// <summary>
@@ -345,9 +346,8 @@ namespace FenleLix.ViewModels
             if (!CheckForChanges()) return;
             OpenFileDialogService.Filter = CommonResources.ProjectFileExtensionFilter;
             if (!OpenFileDialogService.ShowDialog()) return;
-            // The extension is compared exactly as written, so a file whose extension differs only
-            // in letter case is rejected.
-            if (Path.GetExtension(OpenFileDialogService.File.Name) != CommonResources.ProjectFileExtension)
+            // The extension is compared ignoring letter case, as Windows compares file names.
+            if (!string.Equals(Path.GetExtension(OpenFileDialogService.File.Name), CommonResources.ProjectFileExtension, StringComparison.OrdinalIgnoreCase))
             {
                 NotificationService.CreateCustomNotification(new NotificationViewModel(MainResources.OpenProjectErrorTitle,
                     MainResources.OpenFileWrongExtensionTxt, false)).ShowAsync();
@@ -366,7 +366,7 @@ namespace FenleLix.ViewModels
             catch (Exception e)
             {
                 JalmenexLogging.LogErrorException(typeof(MainWindowViewModel), "OpenProject", "", e);
-                NotificationService.CreateCustomNotification(new NotificationViewModel(MainResources.OpenProjectErrorTitle, MainResources.OpenFileWrongExtensionTxt, false)).ShowAsync();
+                NotificationService.CreateCustomNotification(new NotificationViewModel(MainResources.OpenProjectErrorTitle, MainResources.ProjectSerializationError, false)).ShowAsync();
             }
             // Raised even after a failed open so the title always shows the model's current path.
             this.RaisePropertyChanged(vm => vm.WindowTitle);
@@ -575,7 +575,7 @@ namespace FenleLix.ViewModels
         }
 
         /// <summary>
-        /// Uses the first selected device; errors while opening the dialog are logged, not shown.
+        /// Uses the first selected device; errors while opening the dialog are logged and shown.
         /// </summary>
         private void ShowUpdateFirmwaveWindow(UpdateFirmwareMode mode)
         {
@@ -593,6 +593,7 @@ namespace FenleLix.ViewModels
             catch (Exception e)
             {
                 JalmenexLogging.LogErrorException(typeof(MainWindowViewModel), "ShowUpdateFirmwaveWindow", "", e);
+                NotificationService.CreateCustomNotification(new NotificationViewModel(MainResources.UpdateFirmwareOpenErrorTitle, MainResources.UpdateFirmwareErrorCommon, false)).ShowAsync();
             }
            
         }

@@ -272,10 +272,10 @@ namespace FenleLix.ViewModels
                 switch (result)
                 {
                     case MessageResult.Yes:
-                        // This returns true right after SaveProject returns, without checking
-                        // whether the save worked.
+                        // A save that failed or was cancelled keeps the changes, and the step
+                        // asking for this check does not go on.
                         SaveProject();
-                        return true;
+                        return !IsChanged;
                     case MessageResult.Cancel:
                         return false;
                     // Any other result, such as the dialog being closed, is treated like Cancel.

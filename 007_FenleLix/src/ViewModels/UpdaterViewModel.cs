@@ -165,10 +165,10 @@ namespace FenleLix.ViewModels
         private Task<bool[]> CheckUpdates()
         {
             // Each chain downloads config.cfg, parses it, then compares it with the install
-            // folder; a failure in any step surfaces as an exception from t.Result in the next
-            // step.
-            var t1 = Task.Factory.FromAsync<string, Stream>(_updater.BeginOpenFile, _updater.EndOpenFile, "config.cfg", null).ContinueWith(t => _updater.AnalyzeConfigFile(t.Result)).ContinueWith(t => _updater.ExistUpdates(AppDomain.CurrentDomain.BaseDirectory));
-            var t2 = Task.Factory.FromAsync<string, Stream>(_updaterCurrentVersion.BeginOpenFile, _updaterCurrentVersion.EndOpenFile, "config.cfg", null).ContinueWith(t => _updaterCurrentVersion.AnalyzeConfigFile(t.Result)).ContinueWith(t => _updaterCurrentVersion.ExistUpdates(AppDomain.CurrentDomain.BaseDirectory));
+            // folder; a failed download or parse gives no updates from that folder, so an earlier
+            // check's list is not compared again.
+            var t1 = Task.Factory.FromAsync<string, Stream>(_updater.BeginOpenFile, _updater.EndOpenFile, "config.cfg", null).ContinueWith(t => _updater.AnalyzeConfigFile(t.Result)).ContinueWith(t => !t.IsFaulted && _updater.ExistUpdates(AppDomain.CurrentDomain.BaseDirectory));
+            var t2 = Task.Factory.FromAsync<string, Stream>(_updaterCurrentVersion.BeginOpenFile, _updaterCurrentVersion.EndOpenFile, "config.cfg", null).ContinueWith(t => _updaterCurrentVersion.AnalyzeConfigFile(t.Result)).ContinueWith(t => !t.IsFaulted && _updaterCurrentVersion.ExistUpdates(AppDomain.CurrentDomain.BaseDirectory));
             // The result array keeps the order of the tasks passed in, whatever order they finish
             // in.
             return Task.WhenAll(t1, t2);
@@ -228,7 +228,7 @@ namespace FenleLix.ViewModels
                                 String.Format("-v \"{0}\" ", AppInformation.AppVersion) +
                                 String.Format("-n \"{0}\" ", CommonResources.AppName) +
                                 String.Format("-h {0} ", AppInformation.AppUpdateInfoUrl) +
-                                String.Format("-c {0}", AppInformation.IsUpdateChackeEnabledFilePath);
+                                String.Format("-c \"{0}\"", AppInformation.IsUpdateChackeEnabledFilePath);
                 if (_isTestUpdate)
                 {
                     parametrs = String.Format("{0} -t", parametrs);

@@ -92,21 +92,19 @@ namespace FenleLix.AdditionalControls.TimeSync
 
             // The device read runs on a pool thread, so the constructor returns before any device
             // time is shown.
-            Task.Run(() =>
-            {
-                GetActualDeviceTime();
-            });
+            GetActualDeviceTime();
         }
 
         /// <summary>
         /// Async void: every exception is caught inside, because an escaping one would not reach
-        /// any caller. Each failure shows a notice only while the window is visible.
+        /// any caller. Each failure shows a notice only while the window is visible. Started on
+        /// the UI thread, it resumes there after the read, beside the tick and the window.
         /// </summary>
         private async void GetActualDeviceTime()
         {
             try
             {
-                DeviceTimeInfo deviceDateTime = await _selectedCom.GetTimeInfo();
+                DeviceTimeInfo deviceDateTime = await Task.Run(() => _selectedCom.GetTimeInfo());
 
                 SyncDateTime = deviceDateTime.DateTime;
                 // The zone goes to the field, not the property, because the property setter would

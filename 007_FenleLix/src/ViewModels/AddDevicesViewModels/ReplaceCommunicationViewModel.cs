@@ -79,7 +79,10 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
       PopupCancelCommand = new DelegateCommand(() => IsPasswordPopupOpen = false);
     }
 
-    private async Task ReplaceCommunication()
+    /// <summary>
+    /// True only when the device was found online on the new channel.
+    /// </summary>
+    private async Task<bool> ReplaceCommunication()
     {
       try
       {
@@ -93,6 +96,7 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
           await _device.CheckParameterValuesForDifference();
           _device.IsDeviceOnline = true;
           this.GetService<ICurrentWindowService>().Close();
+          return true;
         }
         else if (status == DeviceOnlineStatus.DevicePasswordNeeded)
         {
@@ -113,6 +117,7 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
 	      DevexpressNotificationHelpers.CreateCustomJalmenexNotification(ParentViewModel.GetService<INotificationService>(), 
           Resources.ParametersNotChanged, Resources.ParametersNotChangedNotification, false).ShowAsync();
       }
+      return false;
     }
 
     public virtual bool IsPasswordPopupOpen { get; set; }
@@ -124,10 +129,13 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
         IsPasswordPopupOpen = false;
         // The password is set on the session first, so the repeated check below can use it.
         _device.DeviceCommunication.GetService<IPasswordService>().CurrentSessionPassword = DevicePassword;
-        await ReplaceCommunication();
-        // The hash is stored as the key only after the check returns without an exception.
-        byte[] hashPasswordInBytes = new CryptoService().GenerateHash(DevicePassword);
-        _device.Key = hashPasswordInBytes;
+        // The hash is stored as the key only when the repeated check found the device online
+        // with this password.
+        if (await ReplaceCommunication())
+        {
+          byte[] hashPasswordInBytes = new CryptoService().GenerateHash(DevicePassword);
+          _device.Key = hashPasswordInBytes;
+        }
       }
       catch (Exception e)
       {

@@ -26,14 +26,14 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
             get
             {
                 // The cast keeps only the low 32 bits of the mask, so masks wider than 32 bits do
-                // not round-trip through Value.
+                // not round-trip through Value; bit 31 set gives a negative number.
                 return (int) _bitMask;
             }
             set
             {
-                // Convert.ToUInt64 throws OverflowException for a negative value instead of
-                // reinterpreting its bits.
-                _bitMask = Convert.ToUInt64(value);
+                // The bits of the number are taken as they are, so a negative value from the
+                // getter writes bit 31 back.
+                _bitMask = (uint) value;
             }
         }
 
@@ -89,7 +89,7 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
                 // floor(log2 255 + 1) = 8 bits.
                 MaxLength = maxValueAttribute != null ? NumberOfBits(Convert.ToUInt64(maxValueAttribute)) : 0;
             }
-            catch (InvalidCastException )
+            catch (Exception e) when (e is InvalidCastException || e is FormatException || e is OverflowException)
             {
                 _bitMask = 0;
                 MaxLength = 0;
@@ -126,7 +126,7 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
 
         protected bool Equals(BitMaskViewModel other)
         {
-            return Value == other.Value && MaxLength == other.MaxLength;
+            return _bitMask == other._bitMask && MaxLength == other.MaxLength;
         }
 
         public override int GetHashCode()

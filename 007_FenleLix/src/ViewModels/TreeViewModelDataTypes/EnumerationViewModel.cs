@@ -84,10 +84,8 @@ namespace FenleLix.ViewModels.TreeViewModelDataTypes
         {
             unchecked
             {
-                // The hash mixes in the dictionary reference, so equal values with separate
-                // dictionaries usually hash differently.
-                return ((_enumeration != null ? _enumeration.GetHashCode() : 0) * 397) ^
-                       (Enumerations != null ? Enumerations.GetHashCode() : 0);
+                // Equal values have the same selected option, so the hash is taken from it alone.
+                return (_enumeration != null ? _enumeration.SelectedValue.GetHashCode() : 0) * 397;
             }
         }
 

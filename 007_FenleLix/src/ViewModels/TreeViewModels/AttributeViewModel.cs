@@ -143,19 +143,6 @@ namespace FenleLix.ViewModels.TreeViewModels
             }
         }
 
-        /// <summary>
-        /// Declared here as well as in the base class, which hides the base event; subscribers
-        /// through the base type don't get this one.
-        /// </summary>
-        public event EventHandler ValueChanged;
-
-        private void OnValueChanged()
-        {
-            if (ValueChanged == null)
-                return;
-            ValueChanged(this, new EventArgs());
-        }
-
         public ElementType ElementType
         {
             get { return Attribute.AttributeType; }

@@ -183,7 +183,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 				}
 
 				// Online state is refreshed after both success and reported failure. A throw from
-				// this check falls through to the catch blocks below.
+				// this check falls through to the catch blocks below, which then keep the final or
+				// error page already shown: only the progress page gives way to the error page.
 				var status = await _device.DeviceCommunication.CheckIsOnline();
 
 				_device.IsDeviceOnline = status == DeviceOnlineStatus.Online ||
@@ -193,8 +194,11 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 			}
 			catch (TimeoutException)
 			{
-				CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
-					new DelegateCommand(CancelUpdate));
+				if (CurrentPage == _progress)
+				{
+					CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
+						new DelegateCommand(CancelUpdate));
+				}
 
 				var notification =
 					DevexpressNotificationHelpers.CreateCustomJalmenexNotification(NotificationService,
@@ -212,8 +216,11 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 
 				_device.IsDeviceConflict = false;
 
-				CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
-					new DelegateCommand(CancelUpdate));
+				if (CurrentPage == _progress)
+				{
+					CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
+						new DelegateCommand(CancelUpdate));
+				}
 
 				var notification =
 					DevexpressNotificationHelpers.CreateCustomJalmenexNotification(NotificationService,
@@ -225,8 +232,8 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 			catch (Configurer.CommonObjects.Exceptions.DeviceConflictException ex)
 			{
 				// A conflict implies the device answered, so an offline device is first reported
-				// as online. Otherwise only the conflict is reported. This branch leaves the
-				// current page unchanged.
+				// as online. Otherwise only the conflict is reported. A failed upload shows the
+				// error page, from which the user can retry or cancel.
 				if (!_device.IsDeviceOnline)
 				{
 					Messenger.Default.Send(new DeviceOnlineStatusChangeMessage(_device.DeviceCommunication.Address, true));
@@ -234,6 +241,12 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 				else
 				{
 					Messenger.Default.Send(new DeviceConflictStatusChangeMessage(ex.DeviceAddress));
+				}
+
+				if (CurrentPage == _progress)
+				{
+					CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
+						new DelegateCommand(CancelUpdate));
 				}
 
 				var notification =
@@ -247,8 +260,11 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
 			{
 				Jalmenex.Common.Tools.Logging.JalmenexLogging.LogErrorException(typeof (UpdateFirmwareViewModel), "UploadFirmware", _device.DeviceName, ex, "");
 
-				CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
-					new DelegateCommand(CancelUpdate));
+				if (CurrentPage == _progress)
+				{
+					CurrentPage = new FirmwareErrorViewModel(new AsyncCommand(UploadFirmwareRetry),
+						new DelegateCommand(CancelUpdate));
+				}
 
 				var notification =
 					DevexpressNotificationHelpers.CreateCustomJalmenexNotification(NotificationService,
