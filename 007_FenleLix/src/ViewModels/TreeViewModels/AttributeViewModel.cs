@@ -143,6 +143,20 @@ namespace FenleLix.ViewModels.TreeViewModels
             }
         }
 
+        /// <summary>
+        /// Declared here as well as in the base class, which it hides; it is raised together with
+        /// the base event, so subscribers through either type get the change.
+        /// </summary>
+        public event EventHandler ValueChanged;
+
+        private void OnValueChanged()
+        {
+            base.OnValueChanged();
+            if (ValueChanged == null)
+                return;
+            ValueChanged(this, new EventArgs());
+        }
+
         public ElementType ElementType
         {
             get { return Attribute.AttributeType; }
