@@ -41,7 +41,7 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 						 IValidator validator = null,
 						 ElementDesiredView desiredView = ElementDesiredView.Default,
 						 string suffix = "",
-						 bool isOpearive = false,
+						 bool isOperative = false,
 						 Guid? id = default(Guid?))
 		{
 			AccessRights = readWriteRights;
@@ -54,10 +54,10 @@ namespace Configurer.CommonObjects.ConfigurationClasses
 			Attributes = attributes;
 			_value = value;
 			_validator = validator;
-			IsOperative = isOpearive;
+			IsOperative = isOperative;
 			Parent = parent;
 			// A null or empty id gets a new Guid, so every parameter ends up with a non-empty Id.
-			Id = ((id == null) || (id == Guid.Empty)) ? (Guid.NewGuid()) : (id ?? Guid.NewGuid());
+			Id = (id == null || id == Guid.Empty) ? Guid.NewGuid() : id.Value;
 		}
 
 		#region Properties
