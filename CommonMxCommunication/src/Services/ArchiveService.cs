@@ -97,7 +97,7 @@ namespace CommonMxCommunication.Services
                     var archiveSet = new HashSet<string>();
                     var archiveData = new Dictionary<DateTime, ICollection<ArchiveValue>>();
 
-                    using (var parser = new LornetraParser(new MemoryStream(resultArchive.ToArray())))
+                    using (var parser = new CsvParser(new MemoryStream(resultArchive.ToArray())))
                     {
                         while (!parser.EndOfData)
                         {

@@ -12,11 +12,11 @@ namespace CommonMxCommunication.Helpers
 	/// other values as hexadecimal text of its bytes (seconds from the base date), the id and value as hexadecimal
 	/// text and the quality as 1 (good) or 0 (bad).
 	/// </summary>
-	public class LornetraParser : IDisposable
+	public class CsvParser : IDisposable
 	{
 		private readonly TextFieldParser _parser;
 
-		public LornetraParser(Stream stream)
+		public CsvParser(Stream stream)
 		{
 			_parser = new TextFieldParser(stream, Encoding.ASCII) { TextFieldType = FieldType.Delimited };
 			_parser.SetDelimiters(";");
