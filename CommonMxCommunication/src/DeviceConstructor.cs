@@ -86,7 +86,7 @@ namespace CommonMxCommunication
         /// <summary>
         /// Список модификаторов, подлежащих атрибутам
         /// </summary>
-        private static readonly IReadOnlyList<int> ModificatorsToAttributes = new List<int> { 6 };
+        private static readonly IReadOnlyList<int> ModificatorsToAttributes = new List<int> { ModificatorsValues.DefaultValue };
 
         #region Methods
         /// <summary>
@@ -196,7 +196,7 @@ namespace CommonMxCommunication
         /// <returns>true - операционный, false - не операционный</returns>
         private bool CheckIsOperative(IEnumerable<NodeModificator> modificators)
         {
-            var common = modificators.FirstOrDefault(mod => mod.Header == 0);
+            var common = modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.AccessRights);
             // A tag is operative when bit 0x20 of the first byte of the header-0 modificator is
             // set, e.g. 0x21 is operative and 0x01 is not. No such value means not operative.
             if (common.Value != null && (common.Value[0] & 0x20) == 0x20) return true;
@@ -241,7 +241,7 @@ namespace CommonMxCommunication
         {
             // A header-9 modificator whose first byte is 4 (the IP address view) overrides the
             // property's value type with Ip.
-            var modificator = modificators.FirstOrDefault(mod => mod.Header == 9);
+            var modificator = modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.DesiredView);
             if (modificator.Value != null && modificator.Value[0] == 4)
             {
                 return ElementType.Ip;
@@ -279,7 +279,7 @@ namespace CommonMxCommunication
         {
             // Materialized once because the modificators are searched up to three times below.
             var parameterModificators = modificators as NodeModificator[] ?? modificators.ToArray();
-            var common = parameterModificators.FirstOrDefault(mod => mod.Header == 0);
+            var common = parameterModificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.AccessRights);
             // The checks run in order and the first match wins. Bit 0x4 of the header-0 first byte
             // outranks bit 0x02, so a first byte of 0x06 gives ReadWriteByPassword.
             if (common.Value != null)
@@ -337,7 +337,7 @@ namespace CommonMxCommunication
             // ReadWriteByPassword and 0x03 gives Deny. A missing modificator or value also gives
             // Deny.
             if (common.FirstOrDefault(
-                mod => mod.Header == 0) is { Value: { } values } && (values[0] & 0x4) == 0x4)
+                mod => mod.Header == ModificatorsValues.AccessRights) is { Value: { } values } && (values[0] & 0x4) == 0x4)
             {
                 return AccessRights.ReadWriteByPassword;
             }

@@ -36,8 +36,8 @@ namespace CommonMxCommunication.Converters
 			_dataLength = node.Property.EnumLength();
 			_minimumValue = 0;
 			_maximumValue = size - 1;
-			var enumMaximum = node.Modificators.FirstOrDefault(mod => mod.Header == 0x08);
-			var enumMinimum = node.Modificators.FirstOrDefault(mod => mod.Header == 0x07);
+			var enumMaximum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.MaxValue);
+			var enumMinimum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.MinValue);
 			if (enumMaximum.Value != null)
 			{
 				var unsignedConverter = new UnsignedModbusConverter(_dataLength);
@@ -49,7 +49,7 @@ namespace CommonMxCommunication.Converters
 				_minimumValue = System.Convert.ToUInt32(unsignedConverter.Convert(enumMinimum.Value));
 			}
 
-			var enumStringsOffset = node.Modificators.FirstOrDefault(mod => mod.Header == 0x0a);
+			var enumStringsOffset = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.StringValueNumber);
 			// Labels are used only when the table has enough entries for the highest index;
 			// otherwise Convert uses numeric labels.
 			if ((enumStringsOffset.Value != null) && (strings.Count > (_maximumValue + BitConverter.ToUInt16(enumStringsOffset.Value, 0))))

@@ -18,7 +18,7 @@ namespace CommonMxCommunication.Converters
 		{
 			_dataLength = dataLength;
 			// Record 0x05 holds the point position as one signed byte; with no record it is 0.
-			var pointPositionModificator = node.Modificators.FirstOrDefault(mod => mod.Header == 0x05);
+			var pointPositionModificator = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.FixPointPosition);
 			var converter=new SignedModbusConverter(1);
 			// For example, raw 1234 with point position 2 gives a FixPoint of 1234 and 2.
 			PointPosition = pointPositionModificator.Value != null ? System.Convert.ToInt32(converter.Convert(pointPositionModificator.Value)) : 0;

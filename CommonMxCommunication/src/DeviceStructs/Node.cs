@@ -151,7 +151,7 @@ namespace CommonMxCommunication.DeviceStructs
 
 		public override string ToString()
 		{
-			var nametitle = Modificators.FirstOrDefault(mod => mod.Header == 0x81);
+			var nametitle = Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.NodeNameEn);
 			return nametitle.Value != null ? System.Text.Encoding.ASCII.GetString(nametitle.Value) : base.ToString();
 		}
 	}

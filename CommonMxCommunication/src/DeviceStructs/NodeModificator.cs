@@ -25,27 +25,27 @@ namespace CommonMxCommunication.DeviceStructs
 		{
 			switch (Header)
 			{
-				case 0x80:
-				case 0x81:
-				case 0x82:
-				case 0x90:
+				case ModificatorsValues.NodeNameDeafult:
+				case ModificatorsValues.NodeNameEn:
+				case ModificatorsValues.NodeNameRu:
+				case ModificatorsValues.NodeNameEmbedView:
 					return ElementType.String;
-				case 0x06:
-				case 0x08:
-				case 0x07:
+				case ModificatorsValues.DefaultValue:
+				case ModificatorsValues.MaxValue:
+				case ModificatorsValues.MinValue:
 					return type;
-				case 0x01:
+				case ModificatorsValues.JalmenexHashName:
 					return ElementType.String;
-				case 0x05:
+				case ModificatorsValues.FixPointPosition:
 					return ElementType.Integer;
-				case 0x00:
-				case 0x02:
-				case 0x03:
-				case 0x04:
-				case 0x09:
-				case 0x0a:
-				case 0x0b:
-				case 0x0c:
+				case ModificatorsValues.AccessRights:
+				case ModificatorsValues.ParameterIndex:
+				case ModificatorsValues.ModbusRegister:
+				case ModificatorsValues.Password:
+				case ModificatorsValues.DesiredView:
+				case ModificatorsValues.StringValueNumber:
+				case ModificatorsValues.CodesysChannel:
+				case ModificatorsValues.ConfigAccessRights:
 					return ElementType.Integer;
 				default:
 					throw new ArgumentOutOfRangeException();
@@ -65,7 +65,7 @@ namespace CommonMxCommunication.DeviceStructs
 		/// </summary>
 		public static bool IsPropertyBasedSize(byte header)
 		{
-			return ((header == 0x06) || (header == 0x07) || (header == 0x08));
+			return ((header == ModificatorsValues.DefaultValue) || (header == ModificatorsValues.MinValue) || (header == ModificatorsValues.MaxValue));
 		}
 	}
 }

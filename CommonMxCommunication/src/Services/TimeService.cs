@@ -64,7 +64,7 @@ namespace CommonMxCommunication.Services
 
         private static ushort GetRegister(Node node)
         {
-            var modificator = node.Modificators.FirstOrDefault(mod => mod.Header == 3);
+            var modificator = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.ModbusRegister);
 
             return modificator.Value == null ? (ushort) 0 : Convert.ToUInt16(new UnsignedModbusConverter(modificator.Size).Convert(modificator.Value));
         }
