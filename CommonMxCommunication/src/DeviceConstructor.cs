@@ -215,12 +215,11 @@ namespace CommonMxCommunication
             try
             {
                 var val = conveter.Convert(modificator.Value);
-                var attribute = new Attribute(
+                return new Attribute(
                     ModificatorsValues.GetModificatorHumanReadableName(modificator.Header),
                     val,
                     AccessRights.ReadOnly,
                     modificator.GetElementType(elementType));
-                return attribute;
             }
             catch (Exception)
             {

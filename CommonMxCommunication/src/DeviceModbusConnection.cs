@@ -142,7 +142,7 @@ namespace CommonMxCommunication
         {
             // Stays null until the bare Device is created below, so a failure before that point
             // makes this method return null.
-            var res = (Device)null;
+            Device res = null;
             const string method = "DeviceModbusConnection";
             var ownType = GetType();
             var stopWatch = new System.Diagnostics.Stopwatch();

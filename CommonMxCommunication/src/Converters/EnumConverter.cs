@@ -70,7 +70,7 @@ namespace CommonMxCommunication.Converters
 			// minimum on; an out-of-range device value selects the first entry.
 			for (int i = 0; i < Math.Max(_maximumValue - _minimumValue + 1, 1); i++)
 			{
-				possibleEnumValues.Add(new Enum(_strings != null ? _strings[(int)(i)] : (i + _minimumValue).ToString(), (int)(i + _minimumValue)));
+				possibleEnumValues.Add(new Enum(_strings != null ? _strings[i] : (i + _minimumValue).ToString(), (int)(i + _minimumValue)));
 			}
 			var converter=new UnsignedModbusConverter(rawValue.Length);
 			long index = System.Convert.ToInt32(converter.Convert(rawValue)) - _minimumValue;

@@ -40,8 +40,7 @@ namespace CommonMxCommunication.ExtensionMethods
             ushort[] modbusRegisters = new ushort[value.Length / 2];
             for (int i = 0; i < modbusRegisters.Length; i++)
             {
-                var reg = BitConverter.ToUInt16(value, i * 2);
-                modbusRegisters[i] = reg;
+                modbusRegisters[i] = BitConverter.ToUInt16(value, i * 2);
             }
             return modbusRegisters;
         }

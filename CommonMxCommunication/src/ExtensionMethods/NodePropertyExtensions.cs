@@ -12,7 +12,7 @@ namespace CommonMxCommunication.ExtensionMethods
         {
             if (property.ValueType != ValueTypes.Enum)
             {
-                throw new ArgumentException($"{typeof(NodeProperty)} of {property.ValueType} in {"EnumSize"}");
+                throw new ArgumentException($"{typeof(NodeProperty)} of {property.ValueType} in {nameof(EnumSize)}");
             }
             return (long) Math.Pow(2, property.ValueSize);
         }
@@ -21,7 +21,7 @@ namespace CommonMxCommunication.ExtensionMethods
         {
             if (property.ValueType != ValueTypes.Enum)
             {
-                throw new ArgumentException($"{typeof(NodeProperty)} of {property.ValueType} in {"EnumSize"}");
+                throw new ArgumentException($"{typeof(NodeProperty)} of {property.ValueType} in {nameof(EnumSize)}");
             }
             // Bytes needed to hold ValueSize bits, rounded up. Example: 9 bits gives (9 + 7) / 8 =
             // 2.

@@ -66,9 +66,8 @@ namespace CommonMxCommunication.Factories
                 attributes.Add(minAttr);
                 attributes.Add(maxAttr);
             }
-            Parameter param = new Parameter(parameterName, accessRights, elementType, attributes, options, paramCommunication, defaultValue, parent, validator,
+            return new Parameter(parameterName, accessRights, elementType, attributes, options, paramCommunication, defaultValue, parent, validator,
                 GetDesiredView(node.Modificators, node.Property), GetSuffix(node.Modificators), isOperative);
-            return param;
         }
 
         /// <summary>
@@ -307,9 +306,8 @@ namespace CommonMxCommunication.Factories
             // value size, and must fit a ushort or Convert.ToUInt16 throws.
             UnsignedModbusConverter converter = new UnsignedModbusConverter(modModificator.Size);
             ushort modbusAddress = Convert.ToUInt16(converter.Convert(modModificator.Value));
-            ParameterCommunication result = new ParameterCommunication(index, modbusAddress, valueLength, type,
+            return new ParameterCommunication(index, modbusAddress, valueLength, type,
                 conveter);
-            return result;
         }
     }
 }

@@ -159,10 +159,7 @@ namespace CommonMxCommunication.Services
                         }
                     }
 
-                    var parameterSet = archiveSet.ToList();
-                    var resultArchiveInstance = new Archive(parameterSet, archiveData, source);
-
-                    return resultArchiveInstance;
+                    return new Archive(archiveSet.ToList(), archiveData, source);
                 }
                 finally
                 {

@@ -53,7 +53,7 @@ namespace CommonMxCommunication.Services
             // for a bad path.
             if (!File.Exists(filePath))
             {
-                throw new FileNotFoundException(string.Format("{0}", "FirmwareFileUpdate"), filePath);
+                throw new FileNotFoundException(nameof(FirmwareFileUpdate), filePath);
             }
 
             var archiveData = File.ReadAllBytes(filePath);

@@ -225,8 +225,6 @@ namespace CommonMxCommunication.Strategies
 
                     var ppt = Node.GetProperty(_properties, propertyBinding);
 
-                    var isPropertyFolder = propertyBinding.Last() == 0xFF;
-
                     var currentNode = new Node(ppt, propertyBinding, descriptorsIndexes,
                         nodeValue, node, _descriptors, nodeIndex, position);
 
