@@ -22,10 +22,10 @@ namespace CommonMxCommunication.DeviceStructs
 		public IEnumerable<NodeModificator> Modificators { get; private set; } = Enumerable.Empty<NodeModificator>();
 		public object Value { get; set; }
 
-		public Node(NodeProperty property, byte[] nodePropertyRow, byte[] descriptorRaw, byte[] value, Node parent, List<NodeDescriptor> descriptors, int currentNodeNumber, int index)
+		public Node(NodeProperty property, byte[] nodePropertyRaw, byte[] descriptorRaw, byte[] value, Node parent, List<NodeDescriptor> descriptors, int currentNodeNumber, int index)
 		{
 			_nodeDescriptorRaw = descriptorRaw;
-			_nodePropertyRaw = nodePropertyRow;
+			_nodePropertyRaw = nodePropertyRaw;
 			Property = property;
 			_valuePointer = value;
 			Parent = parent;
@@ -39,7 +39,7 @@ namespace CommonMxCommunication.DeviceStructs
 		{
 			// A descriptor field of all 0xFF bytes means the node has no descriptor; Modificators
 			// then stays empty.
-			if (_nodeDescriptorRaw.All((propertieByte => propertieByte == 0xFF))) return;
+			if (_nodeDescriptorRaw.All((descriptorByte => descriptorByte == 0xFF))) return;
 			_descriptor = descriptors[NodeDescriptorNumber];
 			Modificators = InitializeModificators();
 		}

@@ -56,11 +56,11 @@ namespace CommonMxCommunication.Services
                 throw new FileNotFoundException(nameof(FirmwareFileUpdate), filePath);
             }
 
-            var archiveData = File.ReadAllBytes(filePath);
+            var firmwareData = File.ReadAllBytes(filePath);
 
             try
             {
-                await UpdateFirmware(archiveData, progress);
+                await UpdateFirmware(firmwareData, progress);
                 return true;
             }
             catch (InvalidOperationException ex)

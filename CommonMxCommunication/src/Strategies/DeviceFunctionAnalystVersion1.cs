@@ -54,10 +54,10 @@ namespace CommonMxCommunication.Strategies
             List<Tuple<string, string>> properties = new List<Tuple<string, string>>();
 
             // Reuses the sequence when it is already a list, so it is not enumerated twice.
-            var cnts = deviceContainers as IList<int> ?? deviceContainers.ToList();
+            var containers = deviceContainers as IList<int> ?? deviceContainers.ToList();
 
             // Modbus TCP is reported only when both containers 400 and 4352 are present.
-            if (cnts.Contains(400) && cnts.Contains(4352))
+            if (containers.Contains(400) && containers.Contains(4352))
             {
                 properties.Add(new Tuple<string, string>(Resources.Protocol, Resources.ModbusTcp));
             }

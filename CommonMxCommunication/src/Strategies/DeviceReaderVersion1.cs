@@ -32,12 +32,12 @@ namespace CommonMxCommunication.Strategies
             if (_containers.Contains(StorageContainerId))
             {
                 // When an id repeats, only its first occurrence is used.
-                var inf = _containers[StorageContainerId].First();
+                var offset = _containers[StorageContainerId].First();
 
                 // The container length sits 4 bytes after its start, right after the container id.
-                var scl = BitConverter.ToInt32(workingProgram.Skip(inf + 4).Take(4).ToArray(), 0);
+                var length = BitConverter.ToInt32(workingProgram.Skip(offset + 4).Take(4).ToArray(), 0);
 
-                return workingProgram.Skip(inf).Take(scl).ToArray();
+                return workingProgram.Skip(offset).Take(length).ToArray();
             }
 
             // Without a storage container the tree cannot be built.

@@ -135,7 +135,7 @@ namespace CommonMxCommunication.Strategies
 
             stringStorrage = stringStorrage.Skip(2).Take(stringAreaSize).ToArray();
 
-            var sb = new List<byte>();
+            var stringBytes = new List<byte>();
 
             // The strings are stored in a static collection, so each read replaces what the
             // previous container loaded.
@@ -150,12 +150,12 @@ namespace CommonMxCommunication.Strategies
 
                 if (symb != 0)
                 {
-                    sb.Add(symb);
+                    stringBytes.Add(symb);
                 }
                 else
                 {
-                    ContainerStringCollection.Strings.Add(Encoding.GetEncoding(1251).GetString(sb.ToArray()));
-                    sb.Clear();
+                    ContainerStringCollection.Strings.Add(Encoding.GetEncoding(1251).GetString(stringBytes.ToArray()));
+                    stringBytes.Clear();
                 }
             }
         }
@@ -179,7 +179,7 @@ namespace CommonMxCommunication.Strategies
 
                 var position = 0;
 
-                var nodeCnt = 0;
+                var depth = 0;
 
                 var nodeIndex = 0;
 
@@ -193,13 +193,13 @@ namespace CommonMxCommunication.Strategies
                 {
                     if (PeekIsZeroNode(zeroNodeLenght, position, configurationTree))
                     {
-                        // nodeCnt tracks depth, so returning to zero means a top-level node has
+                        // Returning to depth zero means a top-level node has
                         // just closed and is added to the result.
-                        nodeCnt--;
+                        depth--;
 
                         position += zeroNodeLenght;
 
-                        if (nodeCnt == 0)
+                        if (depth == 0)
                         {
                             levelNodes.Add(node);
                         }
@@ -223,9 +223,9 @@ namespace CommonMxCommunication.Strategies
 
                     var propertyBinding = configurationTree.Skip(position).Take(_header.PropertySize).ToArray();
 
-                    var ppt = Node.GetProperty(_properties, propertyBinding);
+                    var property = Node.GetProperty(_properties, propertyBinding);
 
-                    var currentNode = new Node(ppt, propertyBinding, descriptorsIndexes,
+                    var currentNode = new Node(property, propertyBinding, descriptorsIndexes,
                         nodeValue, node, _descriptors, nodeIndex, position);
 
                     if (node != null)
@@ -233,7 +233,7 @@ namespace CommonMxCommunication.Strategies
                         node.Children.Add(currentNode);
                     }
 
-                    nodeCnt++;
+                    depth++;
 
                     node = currentNode;
 

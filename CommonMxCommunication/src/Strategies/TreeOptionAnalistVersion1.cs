@@ -51,7 +51,7 @@ namespace CommonMxCommunication.Strategies
 
                 timeSettingNode.Children[0].Options.Add(new CommunicationConfigurationOption());
 
-                var t = timeSettingNode.Children[1];
+                _ = timeSettingNode.Children[1];
             }
             catch (Exception)
             {
