@@ -155,13 +155,13 @@ namespace CommonMxCommunication.Services
                         var userFriendlyParameter = _mxDeviceCommunication.CurrentDevice.GetParameterByCommunication(parameter);
                         if (parameter != null)
                         {
-                            string valueParameterId = null;
+                            string parameterValue = null;
 
                             try
                             {
                                 var bytes = parts[1].StringToByteArray().Reverse().ToArray();
                                 // Without a converter the raw field is shown.
-                                valueParameterId = parameter.Converter?.Convert(bytes).ToString() ?? parts[1];
+                                parameterValue = parameter.Converter?.Convert(bytes).ToString() ?? parts[1];
 
                                 try
                                 {
@@ -171,14 +171,14 @@ namespace CommonMxCommunication.Services
                                     switch (userFriendlyParameter.DesiredView)
                                     {
                                         case ElementDesiredView.Hex:
-                                            valueParameterId = uint.Parse(valueParameterId).ToString("X");
+                                            parameterValue = uint.Parse(parameterValue).ToString("X");
                                             break;
                                         case ElementDesiredView.Ip:
-                                            valueParameterId = new IPAddress(long.Parse(valueParameterId)).ToString();
+                                            parameterValue = new IPAddress(long.Parse(parameterValue)).ToString();
                                             break;
                                         case ElementDesiredView.Binary:
                                             // The bit count passed is words times two.
-                                            valueParameterId = UlongToBinary.Convert(ulong.Parse(valueParameterId), parameter.WordsLength * 2);
+                                            parameterValue = UlongToBinary.Convert(ulong.Parse(parameterValue), parameter.WordsLength * 2);
                                             break;
                                         case ElementDesiredView.Default:
                                         case ElementDesiredView.Decimal:
@@ -191,16 +191,16 @@ namespace CommonMxCommunication.Services
                                 }
                                 catch (Exception ex)
                                 {
-                                    Jalmenex.Common.Tools.Logging.JalmenexLogging.LogErrorException(typeof(InfoService), "ReadDeviceStatus", string.Format("{0} with {1}", valueParameterId, userFriendlyParameter.DesiredView), ex);
+                                    Jalmenex.Common.Tools.Logging.JalmenexLogging.LogErrorException(typeof(InfoService), "ReadDeviceStatus", string.Format("{0} with {1}", parameterValue, userFriendlyParameter.DesiredView), ex);
                                 }
                             }
                             catch (Exception)
                             {
                             }
 
-                            // If conversion itself failed, valueParameterId stays null and the raw
+                            // If conversion itself failed, parameterValue stays null and the raw
                             // field is shown instead.
-                            additionalInfo.Add(new Tuple<string, string, string>(_mxDeviceCommunication.CurrentDevice.GetParameterByCommunication(parameter).Name, valueParameterId ?? parts[1], description));
+                            additionalInfo.Add(new Tuple<string, string, string>(_mxDeviceCommunication.CurrentDevice.GetParameterByCommunication(parameter).Name, parameterValue ?? parts[1], description));
                         }
                         else
                         {
