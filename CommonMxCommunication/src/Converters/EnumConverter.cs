@@ -36,8 +36,8 @@ namespace CommonMxCommunication.Converters
 			_dataLength = node.Property.EnumLength();
 			_minimumValue = 0;
 			_maximumValue = size - 1;
-			var enumMaximum = node.Modificators.FirstOrDefault(mod => mod.Header == 0x08);
-			var enumMinimum = node.Modificators.FirstOrDefault(mod => mod.Header == 0x07);
+			var enumMaximum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.MaxValue);
+			var enumMinimum = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.MinValue);
 			if (enumMaximum.Value != null)
 			{
 				var unsignedConverter = new UnsignedModbusConverter(_dataLength);
@@ -49,7 +49,7 @@ namespace CommonMxCommunication.Converters
 				_minimumValue = System.Convert.ToUInt32(unsignedConverter.Convert(enumMinimum.Value));
 			}
 
-			var enumStringsOffset = node.Modificators.FirstOrDefault(mod => mod.Header == 0x0a);
+			var enumStringsOffset = node.Modificators.FirstOrDefault(mod => mod.Header == ModificatorsValues.StringValueNumber);
 			// Labels are used only when the table has enough entries for the highest index;
 			// otherwise Convert uses numeric labels.
 			if ((enumStringsOffset.Value != null) && (strings.Count > (_maximumValue + BitConverter.ToUInt16(enumStringsOffset.Value, 0))))
@@ -70,7 +70,7 @@ namespace CommonMxCommunication.Converters
 			// minimum on; an out-of-range device value selects the first entry.
 			for (int i = 0; i < Math.Max(_maximumValue - _minimumValue + 1, 1); i++)
 			{
-				possibleEnumValues.Add(new Enum(_strings != null ? _strings[(int)(i)] : (i + _minimumValue).ToString(), (int)(i + _minimumValue)));
+				possibleEnumValues.Add(new Enum(_strings != null ? _strings[i] : (i + _minimumValue).ToString(), (int)(i + _minimumValue)));
 			}
 			var converter=new UnsignedModbusConverter(rawValue.Length);
 			long index = System.Convert.ToInt32(converter.Convert(rawValue)) - _minimumValue;

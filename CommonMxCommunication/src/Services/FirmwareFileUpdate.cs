@@ -53,14 +53,14 @@ namespace CommonMxCommunication.Services
             // for a bad path.
             if (!File.Exists(filePath))
             {
-                throw new FileNotFoundException(string.Format("{0}", "FirmwareFileUpdate"), filePath);
+                throw new FileNotFoundException(nameof(FirmwareFileUpdate), filePath);
             }
 
-            var archiveData = File.ReadAllBytes(filePath);
+            var firmwareData = File.ReadAllBytes(filePath);
 
             try
             {
-                await UpdateFirmware(archiveData, progress);
+                await UpdateFirmware(firmwareData, progress);
                 return true;
             }
             catch (InvalidOperationException ex)
