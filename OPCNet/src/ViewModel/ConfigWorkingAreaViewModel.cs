@@ -85,7 +85,7 @@ namespace OPCNet.ViewModel
                 {
                     if (SelectedElements.All(e => e is BaseElementViewModel))
                     {
-                        if (SelectedElements.SelectMany(e => ((TreeObject) ((BaseElementViewModel) e).Element).FindChildren<TagElement>()).Count() == 0)
+                        if (SelectedElements.SelectMany(e => ((BaseElementViewModel) e).Element.FindChildren<TagElement>()).Count() == 0)
                         {
                             TabSelectedIndex = 0;
                         }

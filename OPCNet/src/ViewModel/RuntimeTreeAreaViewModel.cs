@@ -108,8 +108,7 @@ namespace OPCNet.ViewModel
             }
             foreach (var childElement in element.ChildObjects)
             {
-                var r = FindHierarchical(childElement, predicate);
-                result.AddRange(r);
+                result.AddRange(FindHierarchical(childElement, predicate));
             }
             return result;
         }

@@ -115,7 +115,7 @@ namespace OPCNet.ViewModel.TreeElements
 							GetChanged(@"PortIp"),
 							(s, b) => SetChanged(@"PortIp", b),
 							@"UnsignedTemplate",
-							(Func<ITypableValue>)(() => new NumericValue<int>(_devConfig.PortIp)),
+							() => new NumericValue<int>(_devConfig.PortIp),
 							(u, v) =>
 							{
 								
@@ -135,7 +135,7 @@ namespace OPCNet.ViewModel.TreeElements
 							GetChanged(@"Address"),
 							(s, b) => SetChanged(@"Address", b),
 							@"UnsignedTemplate",
-							(Func<ITypableValue>)(() => new NumericValue<int>(_devConfig.Address)),
+							() => new NumericValue<int>(_devConfig.Address),
 							(u, v) =>
 							{
 								
@@ -155,7 +155,7 @@ namespace OPCNet.ViewModel.TreeElements
 							GetChanged(@"TimeOut"),
 							(s, b) => SetChanged(@"TimeOut", b),
 							@"UnsignedTemplate",
-							(Func<ITypableValue>)(() => new NumericValue<int>(_devConfig.TimeOut)),
+							() => new NumericValue<int>(_devConfig.TimeOut),
 							(u, v) =>
 							{
 								
@@ -175,7 +175,7 @@ namespace OPCNet.ViewModel.TreeElements
 							GetChanged(@"Retries"),
 							(s, b) => SetChanged(@"Retries", b),
 							@"UnsignedTemplate",
-							(Func<ITypableValue>)(() => new NumericValue<int>(_devConfig.Retries)),
+							() => new NumericValue<int>(_devConfig.Retries),
 							(u, v) =>
 							{
 								
@@ -195,7 +195,7 @@ namespace OPCNet.ViewModel.TreeElements
 							GetChanged(@"RequestsPause"),
 							(s, b) => SetChanged(@"RequestsPause", b),
 							@"UnsignedTemplate",
-							(Func<ITypableValue>)(() => new NumericValue<int>(_devConfig.RequestsPause)),
+							() => new NumericValue<int>(_devConfig.RequestsPause),
 							(u, v) =>
 							{
 								

@@ -139,8 +139,7 @@ namespace OPCNet.ViewModel.Updater
             try
             {
                 _logging.Trace("Check update complete");
-                var res = task.Result;
-                switch (res)
+                switch (task.Result)
                 {
                     case NotificationResult.Activated:
                         {
