@@ -16,10 +16,10 @@ namespace OPCNet.Common
 			if (item == null)
 				return null;
 
-			string parametrString = parameter as string;
+			string parameterString = parameter as string;
 			// An empty or missing parameter falls back to the item's content, so a binding can
 			// override the caption text.
-			string message = string.IsNullOrEmpty(parametrString) ? string.Format("{0}", item.Content) : parametrString;
+			string message = string.IsNullOrEmpty(parameterString) ? string.Format("{0}", item.Content) : parameterString;
 
 			// The gesture is rendered with the invariant culture, so the shortcut text stays the
 			// same whatever the UI language.

@@ -27,11 +27,11 @@ namespace OPCNet.Common
         {
             if (!_isFilled) return false;
 
-            var path = node as BaseElement;
-            if (path == null) return false;
+            var element = node as BaseElement;
+            if (element == null) return false;
 
             // если родитель работает по JalmenexCloud, то запрещаем комманды
-            if (path.FindParent<NodeElement>()?.TypeProtocol == TypeCommunicationProtocol.JalmenexCloud) return false;
+            if (element.FindParent<NodeElement>()?.TypeProtocol == TypeCommunicationProtocol.JalmenexCloud) return false;
 
             if (node is ServerElement)
             {

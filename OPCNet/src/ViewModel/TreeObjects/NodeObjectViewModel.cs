@@ -26,9 +26,9 @@ namespace OPCNet.ViewModel.TreeObjects
 				MessengerInstance.Send(
 										new NotificationMessageAction<UserAuthParam>(
 												"GetJalmenexCloudAuth",
-												cb =>
+												auth =>
 												{
-													if (cb != null) protocol.Authentication(cb.Login, cb.Pasword);
+													if (auth != null) protocol.Authentication(auth.Login, auth.Pasword);
 												}
 										));
 			}

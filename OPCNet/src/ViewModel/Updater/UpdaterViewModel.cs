@@ -69,7 +69,7 @@ namespace OPCNet.ViewModel.Updater
                 }
 
                 _logging.Info("Starting auto update");
-                var t1 = Task.Factory.FromAsync<String, Stream>(_updater.BeginOpenFile, _updater.EndOpenFile, "config.cfg", null)
+                var newReleaseCheck = Task.Factory.FromAsync<String, Stream>(_updater.BeginOpenFile, _updater.EndOpenFile, "config.cfg", null)
                     .ContinueWith(t =>
                     {
                         if (t.IsFaulted)
@@ -83,7 +83,7 @@ namespace OPCNet.ViewModel.Updater
 
 
 
-                var t2 = Task.Factory.FromAsync<string, Stream>(_updaterCurrentVersion.BeginOpenFile, _updaterCurrentVersion.EndOpenFile, "config.cfg", null)
+                var currentVersionCheck = Task.Factory.FromAsync<string, Stream>(_updaterCurrentVersion.BeginOpenFile, _updaterCurrentVersion.EndOpenFile, "config.cfg", null)
                     .ContinueWith(t =>
                     {
                         if (t.IsFaulted)
@@ -95,9 +95,9 @@ namespace OPCNet.ViewModel.Updater
                         _updaterCurrentVersion.AnalyzeConfigFile(t.Result);
                     }).ContinueWith(t => _updaterCurrentVersion.ExistUpdates(AppDomain.CurrentDomain.BaseDirectory));
 
-                Task.WaitAll(t1, t2);
+                Task.WaitAll(newReleaseCheck, currentVersionCheck);
 
-                if (!(t1.Result || t2.Result))
+                if (!(newReleaseCheck.Result || currentVersionCheck.Result))
                 {
                     return;
                 }
@@ -108,12 +108,12 @@ namespace OPCNet.ViewModel.Updater
                     var builder = new System.Text.StringBuilder();
                     builder.AppendLine(String.Format("{0} {1}:", AppResources.OPCNet_UpdaterVersionAvailable, AppResources.OPCNet_CaptionApplication));
 
-                    if (t1.Result && _updater.GetExecutableParameters().FirstOrDefault() != null)
+                    if (newReleaseCheck.Result && _updater.GetExecutableParameters().FirstOrDefault() != null)
                     {
                         builder.AppendLine(String.Format("- {0}", _updater.GetExecutableParameters().First().Version));
                     }
 
-                    if (t2.Result && _updaterCurrentVersion.GetExecutableParameters().FirstOrDefault() != null)
+                    if (currentVersionCheck.Result && _updaterCurrentVersion.GetExecutableParameters().FirstOrDefault() != null)
                     {
                         builder.AppendLine(String.Format("- {0}", _updaterCurrentVersion.GetExecutableParameters().First().Version));
                     }
