@@ -62,10 +62,10 @@ namespace OPCNet.ViewModel.TreeObjects
             if (treeObject == null) throw new ArgumentNullException("treeObject");
             _isExpanded = true;
             Object = treeObject;
-            treeObject.PropertyChanged+=new PropertyChangedEventHandler(DevicePropertyChanged);
+            treeObject.PropertyChanged+=new PropertyChangedEventHandler(ObjectPropertyChanged);
         }
 
-        private void DevicePropertyChanged(object sender, PropertyChangedEventArgs e)
+        private void ObjectPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
             RaisePropertyChanged(e.PropertyName);
         }
@@ -90,7 +90,7 @@ namespace OPCNet.ViewModel.TreeObjects
         }
         protected virtual void Disposing()
         { 
-            if (Object != null) Object.PropertyChanged -= new PropertyChangedEventHandler(DevicePropertyChanged);
+            if (Object != null) Object.PropertyChanged -= new PropertyChangedEventHandler(ObjectPropertyChanged);
             _childObjects?.ForEach(c => c.Dispose());
         }
     }
