@@ -17,27 +17,27 @@ namespace OPCNet.Common
 		{
 			// The selector expects DevExpress grid cell data. Any other item yields null and
 			// therefore no template.
-			var t = (item as EditGridCellData)?.RowData.Row;
+			var row = (item as EditGridCellData)?.RowData.Row;
 
 			// Checks are by exact view-model family, so runtime object view models get no template
 			// here.
-			if (t is ServerElementViewModel)
+			if (row is ServerElementViewModel)
 			{				
 				return ServerTemplate;
 			}
-			if (t is NodeElementViewModel)
+			if (row is NodeElementViewModel)
 			{
 				return NodeTemplate;
 			}
-			if (t is DeviceElementViewModel)
+			if (row is DeviceElementViewModel)
 			{				
 				return DeviceTemplate;
 			}
-			if (t is TagGroupElementViewModel)
+			if (row is TagGroupElementViewModel)
 			{				
 				return TagGroupTemplate;
 			}
-			if (t is TagElementViewModel)
+			if (row is TagElementViewModel)
 			{				
 				return TagTemplate;
 			}

@@ -16,27 +16,27 @@ namespace OPCNet.Common
 		public override DataTemplate SelectTemplate(object item, DependencyObject container)
 		{
 			// The selector expects grid cell data. Other items yield no template.
-			var t = (item as EditGridCellData)?.RowData.Row;
+			var row = (item as EditGridCellData)?.RowData.Row;
 
 			// Only runtime object view models match. Configuration element view models fall
 			// through to null.
-			if (t is ServerObjectViewModel)
+			if (row is ServerObjectViewModel)
 			{
 				return ServerTemplate;
 			}
-			if (t is NodeObjectViewModel)
+			if (row is NodeObjectViewModel)
 			{
 				return NodeTemplate;
 			}
-			if (t is DeviceObjectViewModel)
+			if (row is DeviceObjectViewModel)
 			{
 				return DeviceTemplate;
 			}
-			if (t is GroupObjectViewModel)
+			if (row is GroupObjectViewModel)
 			{
 				return TagGroupTemplate;
 			}
-			if (t is TagObjectViewModel)
+			if (row is TagObjectViewModel)
 			{
 				return TagTemplate;
 			}
