@@ -51,11 +51,11 @@ namespace OPCNet.Common
 					+= (sender, e) => SetSelectedItem(view, e.NewValue);
 			}
 
-			internal void ChangeSelectedItem(object p)
+			internal void ChangeSelectedItem(object selectedItem)
 			{
 				// Only a root-level container is found, because ContainerFromItem looks only at
 				// direct children. Nested or not-yet-generated items stay unselected.
-				var item = view.ItemContainerGenerator.ContainerFromItem(p);
+				var item = view.ItemContainerGenerator.ContainerFromItem(selectedItem);
 				if (item is TreeViewItem)
 					((TreeViewItem)item).IsSelected = true;
 			}
