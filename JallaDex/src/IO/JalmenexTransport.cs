@@ -46,7 +46,7 @@ namespace JallaDex.IO
         /// Number of extra attempts after the first; with 3, a request is sent at most 4 times
         /// before the last error is rethrown.
         /// </summary>
-        public int Retries { get; set; } = 3;
+        public int Retries { get; set; } = Jalmenex.DefaultRetries;
 
         public int ReadTimeout
         {
@@ -276,7 +276,7 @@ namespace JallaDex.IO
         {
             var parameterHash = BitConverter.ToUInt16((frame.Skip(2).Take(2)).Reverse().ToArray(), 0);
             IJalmenexMessage response;
-            if (parameterHash == 0x233)
+            if (parameterHash == Jalmenex.NErrHash)
                 response = JalmenexMessageFactory.CreateJalmenexMessage<SlaveNetworkExceptionResponse>(addressType, indexed, frame);
             else
                 response = (IJalmenexMessage)JalmenexMessageFactory.CreateJalmenexMessage<T>(addressType, indexed, frame);
@@ -311,10 +311,10 @@ namespace JallaDex.IO
             var asciiMessageFrame = JalmenexUtility.GetAsciiBytes(messageFrame);
             var asciiCrc = JalmenexUtility.GetAsciiBytes(JalmenexUtility.JalmenexCrc16(messageFrame));
             var ms = new MemoryStream(2 + asciiMessageFrame.Length + asciiCrc.Length);
-            ms.WriteByte(0x23); // Start Marker
+            ms.WriteByte(Jalmenex.StartFrameMarker);
             ms.Write(asciiMessageFrame, 0, asciiMessageFrame.Length);
             ms.Write(asciiCrc, 0, asciiCrc.Length);
-            ms.WriteByte(0x0D); // End Marker
+            ms.WriteByte(Jalmenex.EndFrameMarker);
             return ms.ToArray();
         }
         #endregion
@@ -334,7 +334,7 @@ namespace JallaDex.IO
         /// </summary>
         internal byte[] ReadResponse()
         {
-            var startMarker = Encoding.UTF8.GetString(new byte[] { 0x23 });
+            var startMarker = Encoding.UTF8.GetString(new byte[] { Jalmenex.StartFrameMarker });
             var readLine = StreamResourceUtility.ReadLine(StreamResource);
             var index = readLine.IndexOf(startMarker, StringComparison.InvariantCulture);
             if (index == -1)
@@ -342,10 +342,10 @@ namespace JallaDex.IO
             readLine = readLine.Substring(index + 1);
             // Rebuilt with both markers so that logging shows the whole frame as it was on the
             // wire.
-            _tempRxBytes = Encoding.UTF8.GetBytes(startMarker + readLine + Encoding.UTF8.GetString(new byte[] { 0x0D }));
+            _tempRxBytes = Encoding.UTF8.GetBytes(startMarker + readLine + Encoding.UTF8.GetString(new byte[] { Jalmenex.EndFrameMarker }));
             var asciiFrame = JalmenexUtility.AsciiToBytes(readLine);
-            if ((asciiFrame.Length < 6) || (asciiFrame.Length > 21))
-                throw new IOException(string.Format(Resources.IOException_FrameSizeOutOfRange, 6, 21));
+            if ((asciiFrame.Length < Jalmenex.MinFrameSize) || (asciiFrame.Length > Jalmenex.MaxFrameSize))
+                throw new IOException(string.Format(Resources.IOException_FrameSizeOutOfRange, Jalmenex.MinFrameSize, Jalmenex.MaxFrameSize));
             return asciiFrame;
         }
 
@@ -363,7 +363,7 @@ namespace JallaDex.IO
         {
             var sb = new StringBuilder();
             var buffer = new byte[1];
-            var endMarker = Encoding.UTF8.GetString(new byte[] { 0x0D });
+            var endMarker = Encoding.UTF8.GetString(new byte[] { Jalmenex.EndFrameMarker });
             do
             {
                 // Zero bytes read means the peer has closed the connection.

@@ -27,7 +27,7 @@ namespace JallaDex.IO
             };
             // One-second read timeout so a silent device produces a TimeoutException and a retry
             // rather than a hang.
-            ReadTimeout = 1000;
+            ReadTimeout = Jalmenex.DefaultReadTimeout;
         }
 
         /// <summary>

@@ -30,7 +30,7 @@ namespace JallaDex.IO
             _connectionTimeout = connectionTimeout;
             // Overrides the field default of 500 ms; the value is applied to the client when it is
             // created.
-            ReadTimeout = 1000;
+            ReadTimeout = Jalmenex.DefaultReadTimeout;
         }
         #endregion
 

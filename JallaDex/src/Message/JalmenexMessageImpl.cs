@@ -69,8 +69,8 @@ namespace JallaDex.Message
                 // Null is ignored, so once data is set it cannot be cleared through this setter.
                 if (value != null)
                 {
-                    if (value.Length > 15)
-                        throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
+                    if (value.Length > Jalmenex.MaxDataFieldSize)
+                        throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, Jalmenex.MaxDataFieldSize));
                     _data = value;
                 }
             }
@@ -103,9 +103,9 @@ namespace JallaDex.Message
                     dataList.AddRange(BitConverter.GetBytes(TimeStamp.Value).Reverse());
                 // 15 is the largest data field the 4-bit size field in the header can hold; the
                 // two hash bytes are not part of that field.
-                if (dataList.Count - 2 > 15)
+                if (dataList.Count - 2 > Jalmenex.MaxDataFieldSize)
                 {
-                    throw new FormatException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
+                    throw new FormatException(string.Format(Resources.FormatException_DataFieldOutOfRange, Jalmenex.MaxDataFieldSize));
                 }
                 return dataList.ToArray();
             }
@@ -156,8 +156,8 @@ namespace JallaDex.Message
             if (frame == null)
                 throw new ArgumentNullException("frame");
 
-            if (frame.Length < 6)
-                throw new FormatException(string.Format(Resources.FormatException_MinFrameSize, 6));
+            if (frame.Length < Jalmenex.MinFrameSize)
+                throw new FormatException(string.Format(Resources.FormatException_MinFrameSize, Jalmenex.MinFrameSize));
 
             if (addressLength == AddressLengthType.Bits8)
             {
@@ -175,7 +175,7 @@ namespace JallaDex.Message
             RemoteRequestFlag = (frame[1] & 16) == 0 ? RemoteRequestFlagType.WriteRequestOrResponse : RemoteRequestFlagType.ReadRequest;
             DataFieldSize = frame[1] & 15;
             ParameterHash = BitConverter.ToUInt16((frame.Skip(2).Take(2)).Reverse().ToArray(), 0);
-            if (frame.Length - 6 != DataFieldSize)
+            if (frame.Length - Jalmenex.MinFrameSize != DataFieldSize)
                 throw new FormatException(Resources.FormatException_DataFieldSize);
         }
         #endregion initialize

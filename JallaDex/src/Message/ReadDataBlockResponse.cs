@@ -28,8 +28,8 @@ namespace JallaDex.Message
                 DataFieldSize += 2;
                 ParameterIndex = parameterIndex;
             }
-            if ((data.Length + DataFieldSize) > 15)
-                throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
+            if ((data.Length + DataFieldSize) > Jalmenex.MaxDataFieldSize)
+                throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, Jalmenex.MaxDataFieldSize));
             DataFieldSize += data.Length;
             Data = data;
         }
@@ -54,7 +54,7 @@ namespace JallaDex.Message
             }
         }
 
-        public override int MinimumFrameSize => 6;
+        public override int MinimumFrameSize => Jalmenex.MinFrameSize;
 
         public override string ToString()
         {

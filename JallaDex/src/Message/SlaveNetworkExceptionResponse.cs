@@ -20,7 +20,7 @@ namespace JallaDex.Message
         }
 
         public SlaveNetworkExceptionResponse(int address, AddressLengthType addressLength, string parameterName, byte errorCode)
-            : base(address, addressLength, 0x233, RemoteRequestFlagType.WriteRequestOrResponse)
+            : base(address, addressLength, Jalmenex.NErrHash, RemoteRequestFlagType.WriteRequestOrResponse)
         {
             NetworkErrorCode = errorCode;
             _parameterName = parameterName;
@@ -60,7 +60,7 @@ namespace JallaDex.Message
 
         protected override void InitializeUnique(bool indexed, byte[] frame)
         {
-            if (ParameterHash != 0x233)
+            if (ParameterHash != Jalmenex.NErrHash)
                 throw new FormatException(Resources.FormatException_NErrHashInvalid);
             NetworkErrorCode = frame[4];
             // The hash of the failed request is present only in a 9-byte frame; the 7-byte form
