@@ -279,7 +279,7 @@ namespace JallaDex.IO
             if (parameterHash == Jalmenex.NErrHash)
                 response = JalmenexMessageFactory.CreateJalmenexMessage<SlaveNetworkExceptionResponse>(addressType, indexed, frame);
             else
-                response = (IJalmenexMessage)JalmenexMessageFactory.CreateJalmenexMessage<T>(addressType, indexed, frame);
+                response = JalmenexMessageFactory.CreateJalmenexMessage<T>(addressType, indexed, frame);
             // The transport frame comes from the last ReadResponse call, so this must directly
             // follow the read that produced frame.
             response.TransportFrame = _tempRxBytes;

@@ -10,9 +10,9 @@ namespace JallaDex.Message
         /// </summary>
         public static T CreateJalmenexMessage<T>(AddressLengthType addressType, bool indexed, byte[] frame) where T : IJalmenexMessage, new()
         {
-            var message = (IJalmenexMessage)new T();
+            var message = new T();
             message.Initialize(addressType, indexed, frame);
-            return (T)message;
+            return message;
         }
     }
 }

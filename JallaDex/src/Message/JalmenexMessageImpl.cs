@@ -165,11 +165,9 @@ namespace JallaDex.Message
             }
             else
             {
-                int tempInt = frame[0];
-                tempInt = tempInt << 3;
                 // Inverse of the long-address encoding: first byte shifted left by 3, joined with
                 // the top 3 bits of the header.
-                Address = tempInt | (frame[1] >> 5);
+                Address = (frame[0] << 3) | (frame[1] >> 5);
             }
             AddressLength = addressLength;
             RemoteRequestFlag = (frame[1] & 16) == 0 ? RemoteRequestFlagType.WriteRequestOrResponse : RemoteRequestFlagType.ReadRequest;
