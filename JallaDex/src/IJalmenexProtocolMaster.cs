@@ -29,14 +29,14 @@ namespace JallaDex
         /// <param name="address">Адрес</param>
         /// <param name="addressLength">Длина адреса</param>
         /// <param name="parameterName">Строка содержащая имя записываемого параметра</param>
-        /// <param name="dataFild">15 байт - данные, записываемые в регистр.
+        /// <param name="dataField">15 байт - данные, записываемые в регистр.
         /// <remarks>Уже в метод передачи транспортному уровню добваляются: контрольная сумма, стартовый и конечный байты.</remarks>
         /// </param>
         /// <param name="parameterIndex"></param>
         /// <exception cref="SlaveNetworkException">Slave-устройство не принимает запрос</exception>
         /// <exception cref="JalmenexTransportException">К моменту передачи один или несколько байт отсутствуют в порту</exception>
-        /// <exception cref="ArgumentException">size of data or dataFild exceeds 15 or size of parameterName exceeds 2</exception>
-        void JalmenexWrite(int address, AddressLengthType addressLength, string parameterName, byte[] dataFild, ushort? parameterIndex = null);
+        /// <exception cref="ArgumentException">size of data or dataField exceeds 15 or size of parameterName exceeds 2</exception>
+        void JalmenexWrite(int address, AddressLengthType addressLength, string parameterName, byte[] dataField, ushort? parameterIndex = null);
 
         /// <summary>
         /// Читает данные из регистра slave-устройства.

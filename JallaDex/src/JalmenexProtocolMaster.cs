@@ -43,9 +43,9 @@ namespace JallaDex
             Transport = null;
         }
 
-        public void JalmenexWrite(int address, AddressLengthType addressLength, string parameterName, byte[] dataFild, ushort? parameterIndex = null)
+        public void JalmenexWrite(int address, AddressLengthType addressLength, string parameterName, byte[] dataField, ushort? parameterIndex = null)
         {
-            var request = new WriteDataBlockRequest(address, addressLength, parameterName, dataFild, parameterIndex);
+            var request = new WriteDataBlockRequest(address, addressLength, parameterName, dataField, parameterIndex);
             Exchange<WriteDataBlockResponse>(request);
         }
 

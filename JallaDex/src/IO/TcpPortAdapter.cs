@@ -38,29 +38,29 @@ namespace JallaDex.IO
         private readonly IPEndPoint _endPoint;
         private readonly int _connectionTimeout;
 
-        private int _rt = 500;
+        private int _readTimeout = 500;
         /// <summary>
         /// Also applied to the live client so that a change takes effect without reconnecting.
         /// </summary>
         public int ReadTimeout
         {
-            get { return _rt; }
+            get { return _readTimeout; }
             set
             {
-                _rt = value;
+                _readTimeout = value;
                 if (_tcpClient != null)
-                    _tcpClient.ReceiveTimeout = _rt;
+                    _tcpClient.ReceiveTimeout = _readTimeout;
             }
         }
-        private int _wt = 10000;
+        private int _writeTimeout = 10000;
         public int WriteTimeout
         {
-            get { return _wt; }
+            get { return _writeTimeout; }
             set
             {
-                _wt = value;
+                _writeTimeout = value;
                 if (_tcpClient != null)
-                    _tcpClient.SendTimeout = _wt;
+                    _tcpClient.SendTimeout = _writeTimeout;
             }
         }
 
@@ -235,8 +235,8 @@ namespace JallaDex.IO
                 try
                 {
                     var client = new TcpClient();
-                    client.ReceiveTimeout = _rt;
-                    client.SendTimeout = _wt;
+                    client.ReceiveTimeout = _readTimeout;
+                    client.SendTimeout = _writeTimeout;
                     // Waits at most _connectionTimeout ms. If the connect is still pending the
                     // client is closed, which ends the connect, and is not stored.
                     Task.Factory.StartNew(() => { client.Connect(_endPoint.Address, _endPoint.Port); }).Wait(_connectionTimeout);

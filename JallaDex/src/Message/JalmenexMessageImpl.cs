@@ -18,9 +18,9 @@ namespace JallaDex.Message
         {
         }
 
-        public JalmenexMessageImpl(int address, AddressLengthType addressLength, ushort paramtereHash, RemoteRequestFlagType remoteRequestFlag)
+        public JalmenexMessageImpl(int address, AddressLengthType addressLength, ushort parameterHash, RemoteRequestFlagType remoteRequestFlag)
         {
-            ParameterHash = paramtereHash;
+            ParameterHash = parameterHash;
             Address = address;
             AddressLength = addressLength;
             RemoteRequestFlag = remoteRequestFlag;
@@ -129,10 +129,10 @@ namespace JallaDex.Message
                     }
                     else
                     {
-                        var hese8Part = (byte)(Address >> 3);
-                        ms.WriteByte(hese8Part);
-                        var lowest3Parts = (byte)((Address & 7) << 5);
-                        header = (byte)(header | lowest3Parts);
+                        var highest8Bits = (byte)(Address >> 3);
+                        ms.WriteByte(highest8Bits);
+                        var lowest3Bits = (byte)((Address & 7) << 5);
+                        header = (byte)(header | lowest3Bits);
                     }
                     // Bit 4 marks a read request, and bits 0–3 hold the data field size.
                     if (RemoteRequestFlag == RemoteRequestFlagType.ReadRequest)
