@@ -124,15 +124,15 @@ namespace OfflineCommunication
 		/// <summary>
 		///     Обновляет параметры коммуникации в конфигурации устройства согласно указанному каналу
 		/// </summary>
-		/// <param name="configuration">Конфигурация с комуникацией, подлежащая обновлению</param>
+		/// <param name="communication">Конфигурация с комуникацией, подлежащая обновлению</param>
 		/// <param name="channel">Канал связи, согласно которому необходимо обновить комуникацию</param>
 		/// <returns>Обновленная коммуникация для устройства</returns>
-		public IDeviceCommunication UpdateCommunication(IDeviceCommunication configuration, CommunicationChannel channel)
+		public IDeviceCommunication UpdateCommunication(IDeviceCommunication communication, CommunicationChannel channel)
 		{
 			// The services are wrapped in a new read-only dictionary and the channel is not used,
 			// so the offline communication keeps the protocol name and version of the given one.
-			return new DeviceOfflineCommunication(new ReadOnlyDictionary<string, IDeviceService>(configuration.GetServices()),
-				configuration.ProtocolName, configuration.Version);
+			return new DeviceOfflineCommunication(new ReadOnlyDictionary<string, IDeviceService>(communication.GetServices()),
+				communication.ProtocolName, communication.Version);
 		}
 
 		/// <summary>
