@@ -22,7 +22,7 @@ namespace OfflineCommunication.Tests
 	public class OfflineTests
 	{
 		/// <summary>
-		/// Lists and reads the configuration folder as 005's MainCommunication does; that part builds
+		/// Lists and reads the configuration folder as FileConfigurationCommunication's MainCommunication does; that part builds
 		/// WPF views when it is created, so it cannot be made here.
 		/// </summary>
 		private class FileCommunication : ICommunication
@@ -69,7 +69,7 @@ namespace OfflineCommunication.Tests
 			viewModel.SelectedConfiguration = chosen;
 
 			Assert.True(_offline.CanSearchDevice);
-			// 007 looks channels up with Contains and Distinct, and every read makes a new one.
+			// FenleLix looks channels up with Contains and Distinct, and every read makes a new one.
 			Assert.Contains(_offline.Channels.Single(), _offline.Channels);
 			var device = await _offline.FindDeviceAsync(_offline.Channels.Single(), string.Empty, CancellationToken.None);
 			Assert.Equal("TR-1", device.DeviceName);
