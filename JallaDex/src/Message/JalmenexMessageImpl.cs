@@ -18,9 +18,9 @@ namespace JallaDex.Message
         {
         }
 
-        public JalmenexMessageImpl(int address, AddressLengthType addressLength, ushort paramtereHash, RemoteRequestFlagType remoteRequestFlag)
+        public JalmenexMessageImpl(int address, AddressLengthType addressLength, ushort parameterHash, RemoteRequestFlagType remoteRequestFlag)
         {
-            ParameterHash = paramtereHash;
+            ParameterHash = parameterHash;
             Address = address;
             AddressLength = addressLength;
             RemoteRequestFlag = remoteRequestFlag;
@@ -69,8 +69,8 @@ namespace JallaDex.Message
                 // Null is ignored, so once data is set it cannot be cleared through this setter.
                 if (value != null)
                 {
-                    if (value.Length > 15)
-                        throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
+                    if (value.Length > Jalmenex.MaxDataFieldSize)
+                        throw new ArgumentException(string.Format(Resources.FormatException_DataFieldOutOfRange, Jalmenex.MaxDataFieldSize));
                     _data = value;
                 }
             }
@@ -103,9 +103,9 @@ namespace JallaDex.Message
                     dataList.AddRange(BitConverter.GetBytes(TimeStamp.Value).Reverse());
                 // 15 is the largest data field the 4-bit size field in the header can hold; the
                 // two hash bytes are not part of that field.
-                if (dataList.Count - 2 > 15)
+                if (dataList.Count - 2 > Jalmenex.MaxDataFieldSize)
                 {
-                    throw new FormatException(string.Format(Resources.FormatException_DataFieldOutOfRange, 15));
+                    throw new FormatException(string.Format(Resources.FormatException_DataFieldOutOfRange, Jalmenex.MaxDataFieldSize));
                 }
                 return dataList.ToArray();
             }
@@ -129,10 +129,10 @@ namespace JallaDex.Message
                     }
                     else
                     {
-                        var hese8Part = (byte)(Address >> 3);
-                        ms.WriteByte(hese8Part);
-                        var lowest3Parts = (byte)((Address & 7) << 5);
-                        header = (byte)(header | lowest3Parts);
+                        var highest8Bits = (byte)(Address >> 3);
+                        ms.WriteByte(highest8Bits);
+                        var lowest3Bits = (byte)((Address & 7) << 5);
+                        header = (byte)(header | lowest3Bits);
                     }
                     // Bit 4 marks a read request, and bits 0–3 hold the data field size.
                     if (RemoteRequestFlag == RemoteRequestFlagType.ReadRequest)
@@ -156,8 +156,8 @@ namespace JallaDex.Message
             if (frame == null)
                 throw new ArgumentNullException("frame");
 
-            if (frame.Length < 6)
-                throw new FormatException(string.Format(Resources.FormatException_MinFrameSize, 6));
+            if (frame.Length < Jalmenex.MinFrameSize)
+                throw new FormatException(string.Format(Resources.FormatException_MinFrameSize, Jalmenex.MinFrameSize));
 
             if (addressLength == AddressLengthType.Bits8)
             {
@@ -165,17 +165,15 @@ namespace JallaDex.Message
             }
             else
             {
-                int tempInt = frame[0];
-                tempInt = tempInt << 3;
                 // Inverse of the long-address encoding: first byte shifted left by 3, joined with
                 // the top 3 bits of the header.
-                Address = tempInt | (frame[1] >> 5);
+                Address = (frame[0] << 3) | (frame[1] >> 5);
             }
             AddressLength = addressLength;
             RemoteRequestFlag = (frame[1] & 16) == 0 ? RemoteRequestFlagType.WriteRequestOrResponse : RemoteRequestFlagType.ReadRequest;
             DataFieldSize = frame[1] & 15;
             ParameterHash = BitConverter.ToUInt16((frame.Skip(2).Take(2)).Reverse().ToArray(), 0);
-            if (frame.Length - 6 != DataFieldSize)
+            if (frame.Length - Jalmenex.MinFrameSize != DataFieldSize)
                 throw new FormatException(Resources.FormatException_DataFieldSize);
         }
         #endregion initialize
