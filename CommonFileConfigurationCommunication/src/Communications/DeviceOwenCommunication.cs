@@ -123,8 +123,8 @@ namespace CommonFileConfigurationCommunication.Communications
 
 	            if (onlineCheckService == null)
 	            {
-	                var x = (JalmenexParameterCommunication)parameters.First().CommunicationParameters;
-	                await _loader.ReadData(x.Hash, x.ChannelIndex, x.Index);
+	                var communication = (JalmenexParameterCommunication)parameters.First().CommunicationParameters;
+	                await _loader.ReadData(communication.Hash, communication.ChannelIndex, communication.Index);
 	            }
 	            else
 	            {
@@ -187,9 +187,9 @@ namespace CommonFileConfigurationCommunication.Communications
 			// same list.
 			var paramList = parameters as IList<Configurer.CommonObjects.ConfigurationClasses.Parameter> ?? parameters.ToList();
 
-			var isc = await CheckIsOnline(paramList);
-			if (isc == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
-			if (isc != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
+			var onlineStatus = await CheckIsOnline(paramList);
+			if (onlineStatus == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
+			if (onlineStatus != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
 
 			return await UpdateOwenParameters(paramList);
 		}
@@ -400,9 +400,9 @@ namespace CommonFileConfigurationCommunication.Communications
 		{
 			var paramList = parameters as IList<Configurer.CommonObjects.ConfigurationClasses.Parameter> ?? parameters.ToList();
 
-			var isc = await CheckIsOnline(paramList);
-			if (isc == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
-			if (isc != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
+			var onlineStatus = await CheckIsOnline(paramList);
+			if (onlineStatus == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
+			if (onlineStatus != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
 
 			return await ReadOwenParameters(paramList);
 		}
@@ -430,10 +430,10 @@ namespace CommonFileConfigurationCommunication.Communications
 	    {
 	        var name = typeof(T).Name;
 
-	        IDeviceService p;
-	        AvailableServices.TryGetValue(name, out p);
-            if (p == null) Console.WriteLine();
-	        return p as T;
+	        IDeviceService service;
+	        AvailableServices.TryGetValue(name, out service);
+            if (service == null) Console.WriteLine();
+	        return service as T;
 	    }
 
 	    public IDictionary<string, IDeviceService> GetServices()
