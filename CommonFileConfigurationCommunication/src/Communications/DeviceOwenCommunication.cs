@@ -201,9 +201,8 @@ namespace CommonFileConfigurationCommunication.Communications
 			var sucessful = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 			var failed = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 
-			var enumerableParams = parameters ?? parameters.ToList();
 			var message = string.Empty;
-		    foreach (var parameter in enumerableParams)
+		    foreach (var parameter in parameters)
 		    {
                 var parameterCom = (JalmenexParameterCommunication)parameter.CommunicationParameters;
 		        try
@@ -219,14 +218,14 @@ namespace CommonFileConfigurationCommunication.Communications
 		            // A lost connection ends the loop: the current parameter and every one not yet
 		            // read are marked failed, since further reads on the same line are not
 		            // attempted.
-		            failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
+		            failed.AddRange(parameters.Except(sucessful).Except(failed));
 		            message = CommonResources.ReadParamsDisconnectError;
 		            break;
 		        }
 		        catch (IOException ex)
 		        {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                    failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
+                    failed.AddRange(parameters.Except(sucessful).Except(failed));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
