@@ -278,7 +278,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			return result;
 		}
 
-		#region ModbusMethods
+		#region OwenMethods
 		protected async Task<ReadWriteResult> ReadOwenParameters(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Parameter> parameters)
 		{
 			const string method = "ReadOwenParameters";
