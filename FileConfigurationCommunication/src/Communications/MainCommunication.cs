@@ -98,9 +98,9 @@ namespace FileConfigurationCommunication.Communications
             // culture so it can later be parsed back as a byte.
             var settings = new SerialPortDeviceCommunicationSettings(
                 _commonViewModel.DeviceAddress.ToString(CultureInfo.InvariantCulture),
-                (int) _commonViewModel.SpeedSettings.SelectedValue.Value,
+                _commonViewModel.SpeedSettings.SelectedValue.Value,
                 (Parity) _commonViewModel.ParitySettings.SelectedValue.Value,
-                (int) _commonViewModel.DataBitsSettings.SelectedValue.Value,
+                _commonViewModel.DataBitsSettings.SelectedValue.Value,
                 (StopBits) _commonViewModel.StopBitSettings.SelectedValue.Value,
                 ((SerialPortChannel) channel).PortName);
 
@@ -239,9 +239,9 @@ namespace FileConfigurationCommunication.Communications
             var deviceAddress = _commonViewModel.DeviceAddress;
             var settings = new SerialPortDeviceCommunicationSettings(
                 deviceAddress.ToString(CultureInfo.InvariantCulture),
-                (int) _commonViewModel.SpeedSettings.SelectedValue.Value,
+                _commonViewModel.SpeedSettings.SelectedValue.Value,
                 (Parity) _commonViewModel.ParitySettings.SelectedValue.Value,
-                (int) _commonViewModel.DataBitsSettings.SelectedValue.Value,
+                _commonViewModel.DataBitsSettings.SelectedValue.Value,
                 (StopBits) _commonViewModel.StopBitSettings.SelectedValue.Value,
                 ((SerialPortChannel) channel).PortName);
 
