@@ -236,9 +236,8 @@ namespace FileConfigurationCommunication.Communications
         {
             // The channel must be a SerialPortChannel; null or another channel type throws when
             // its port name is read.
-            var deviceAddress = _commonViewModel.DeviceAddress;
             var settings = new SerialPortDeviceCommunicationSettings(
-                deviceAddress.ToString(CultureInfo.InvariantCulture),
+                _commonViewModel.DeviceAddress.ToString(CultureInfo.InvariantCulture),
                 _commonViewModel.SpeedSettings.SelectedValue.Value,
                 (Parity) _commonViewModel.ParitySettings.SelectedValue.Value,
                 _commonViewModel.DataBitsSettings.SelectedValue.Value,
@@ -348,7 +347,7 @@ namespace FileConfigurationCommunication.Communications
                 {
                     // A group named by folder "X" looks up resource "GroupNameX"; if that resource
                     // is missing or the lookup throws, the folder name is used.
-                    groupName = CommonResources.ResourceManager.GetString(Path.GetFileName($"GroupName{Path.GetFileName(dir)}"))
+                    groupName = CommonResources.ResourceManager.GetString($"GroupName{Path.GetFileName(dir)}")
                                  ?? Path.GetFileName(dir);
                 }
                 catch (Exception)
