@@ -123,8 +123,8 @@ namespace CommonFileConfigurationCommunication.Communications
 
 	            if (onlineCheckService == null)
 	            {
-	                var x = (JalmenexParameterCommunication)parameters.First().CommunicationParameters;
-	                await _loader.ReadData(x.Hash, x.ChannelIndex, x.Index);
+	                var communication = (JalmenexParameterCommunication)parameters.First().CommunicationParameters;
+	                await _loader.ReadData(communication.Hash, communication.ChannelIndex, communication.Index);
 	            }
 	            else
 	            {
@@ -187,9 +187,9 @@ namespace CommonFileConfigurationCommunication.Communications
 			// same list.
 			var paramList = parameters as IList<Configurer.CommonObjects.ConfigurationClasses.Parameter> ?? parameters.ToList();
 
-			var isc = await CheckIsOnline(paramList);
-			if (isc == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
-			if (isc != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
+			var onlineStatus = await CheckIsOnline(paramList);
+			if (onlineStatus == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
+			if (onlineStatus != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
 
 			return await UpdateOwenParameters(paramList);
 		}
@@ -201,9 +201,8 @@ namespace CommonFileConfigurationCommunication.Communications
 			var sucessful = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 			var failed = new List<Configurer.CommonObjects.ConfigurationClasses.Parameter>();
 
-			var enumerableParams = parameters ?? parameters.ToList();
 			var message = string.Empty;
-		    foreach (var parameter in enumerableParams)
+		    foreach (var parameter in parameters)
 		    {
                 var parameterCom = (JalmenexParameterCommunication)parameter.CommunicationParameters;
 		        try
@@ -219,14 +218,14 @@ namespace CommonFileConfigurationCommunication.Communications
 		            // A lost connection ends the loop: the current parameter and every one not yet
 		            // read are marked failed, since further reads on the same line are not
 		            // attempted.
-		            failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
+		            failed.AddRange(parameters.Except(sucessful).Except(failed));
 		            message = CommonResources.ReadParamsDisconnectError;
 		            break;
 		        }
 		        catch (IOException ex)
 		        {
                     JalmenexLogging.LogErrorException(type, method, parameter.Name, ex, parameterCom.ToString());
-                    failed.AddRange(enumerableParams.Except(sucessful).Except(failed));
+                    failed.AddRange(parameters.Except(sucessful).Except(failed));
                     message = CommonResources.ReadParamsDisconnectError;
                     break;
                 }
@@ -279,7 +278,7 @@ namespace CommonFileConfigurationCommunication.Communications
 			return result;
 		}
 
-		#region ModbusMethods
+		#region OwenMethods
 		protected async Task<ReadWriteResult> ReadOwenParameters(IEnumerable<Configurer.CommonObjects.ConfigurationClasses.Parameter> parameters)
 		{
 			const string method = "ReadOwenParameters";
@@ -400,9 +399,9 @@ namespace CommonFileConfigurationCommunication.Communications
 		{
 			var paramList = parameters as IList<Configurer.CommonObjects.ConfigurationClasses.Parameter> ?? parameters.ToList();
 
-			var isc = await CheckIsOnline(paramList);
-			if (isc == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
-			if (isc != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
+			var onlineStatus = await CheckIsOnline(paramList);
+			if (onlineStatus == DeviceOnlineStatus.Conflict) throw new DeviceConflictException(Address);
+			if (onlineStatus != DeviceOnlineStatus.Online) throw new DeviceOfflineException(Address);
 
 			return await ReadOwenParameters(paramList);
 		}
@@ -430,10 +429,10 @@ namespace CommonFileConfigurationCommunication.Communications
 	    {
 	        var name = typeof(T).Name;
 
-	        IDeviceService p;
-	        AvailableServices.TryGetValue(name, out p);
-            if (p == null) Console.WriteLine();
-	        return p as T;
+	        IDeviceService service;
+	        AvailableServices.TryGetValue(name, out service);
+            if (service == null) Console.WriteLine();
+	        return service as T;
 	    }
 
 	    public IDictionary<string, IDeviceService> GetServices()

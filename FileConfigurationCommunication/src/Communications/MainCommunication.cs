@@ -98,9 +98,9 @@ namespace FileConfigurationCommunication.Communications
             // culture so it can later be parsed back as a byte.
             var settings = new SerialPortDeviceCommunicationSettings(
                 _commonViewModel.DeviceAddress.ToString(CultureInfo.InvariantCulture),
-                (int) _commonViewModel.SpeedSettings.SelectedValue.Value,
+                _commonViewModel.SpeedSettings.SelectedValue.Value,
                 (Parity) _commonViewModel.ParitySettings.SelectedValue.Value,
-                (int) _commonViewModel.DataBitsSettings.SelectedValue.Value,
+                _commonViewModel.DataBitsSettings.SelectedValue.Value,
                 (StopBits) _commonViewModel.StopBitSettings.SelectedValue.Value,
                 ((SerialPortChannel) channel).PortName);
 
@@ -236,12 +236,11 @@ namespace FileConfigurationCommunication.Communications
         {
             // The channel must be a SerialPortChannel; null or another channel type throws when
             // its port name is read.
-            var deviceAddress = _commonViewModel.DeviceAddress;
             var settings = new SerialPortDeviceCommunicationSettings(
-                deviceAddress.ToString(CultureInfo.InvariantCulture),
-                (int) _commonViewModel.SpeedSettings.SelectedValue.Value,
+                _commonViewModel.DeviceAddress.ToString(CultureInfo.InvariantCulture),
+                _commonViewModel.SpeedSettings.SelectedValue.Value,
                 (Parity) _commonViewModel.ParitySettings.SelectedValue.Value,
-                (int) _commonViewModel.DataBitsSettings.SelectedValue.Value,
+                _commonViewModel.DataBitsSettings.SelectedValue.Value,
                 (StopBits) _commonViewModel.StopBitSettings.SelectedValue.Value,
                 ((SerialPortChannel) channel).PortName);
 
@@ -348,7 +347,7 @@ namespace FileConfigurationCommunication.Communications
                 {
                     // A group named by folder "X" looks up resource "GroupNameX"; if that resource
                     // is missing or the lookup throws, the folder name is used.
-                    groupName = CommonResources.ResourceManager.GetString(Path.GetFileName($"GroupName{Path.GetFileName(dir)}"))
+                    groupName = CommonResources.ResourceManager.GetString($"GroupName{Path.GetFileName(dir)}")
                                  ?? Path.GetFileName(dir);
                 }
                 catch (Exception)
