@@ -221,9 +221,7 @@ namespace FenleLix.ViewModels
         /// </summary>
         private void UpdateDevicesPlugins()
         {
-            var listDeviceVm = new List<DeviceViewModel>();
-            listDeviceVm.AddRange(ConvertDevicesToViewModel(_project.Devices));
-            DevicesWithoutGroup = new ObservableCollection<DeviceViewModel>(listDeviceVm);
+            DevicesWithoutGroup = new ObservableCollection<DeviceViewModel>(ConvertDevicesToViewModel(_project.Devices));
         }
 
         /// <summary>

@@ -166,7 +166,7 @@ namespace FenleLix.ViewModels
                     if (offLineCommunication != null)
                     {
                         // подготавливаем коммуникацию для устройства.
-                        var offlineCommWithDevice = ((ICommunication)offLineCommunication).UpdateCommunication(deviceVm.Device.DeviceCommunication, ((ICommunication)offLineCommunication).Channels.FirstOrDefault());
+                        var offlineCommWithDevice = offLineCommunication.UpdateCommunication(deviceVm.Device.DeviceCommunication, offLineCommunication.Channels.FirstOrDefault());
                         // назначаем коммуикацию оффлайн устройству в проекте.
                         deviceVm.Device.DeviceCommunication = offlineCommWithDevice;
                         // устанавливаем статусу онлайн= false и ошибки = false, т.к. минуем CheckOnline

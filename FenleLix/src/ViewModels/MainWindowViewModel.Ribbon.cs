@@ -430,10 +430,9 @@ namespace FenleLix.ViewModels
 
 
             // A single ribbon page, titled with the project text, holds every group.
-            PageViewModel groups = new PageViewModel(MainGroups, MainResources.ProjectTxt);
             ToolBarMainPages = new ObservableCollection<FenleLix.ViewModels.RibbonViewModels.PageViewModel>
                               {
-                                  groups
+                                  new PageViewModel(MainGroups, MainResources.ProjectTxt)
                               };
             // One category with an empty caption wraps the single page.
             ToolBarPages = new ObservableCollection<CategoryViewModel>

@@ -185,7 +185,7 @@ namespace FenleLix.ViewModels
                 UpdateDevicesPlugins();
                 // The online status check runs on a pool thread and is not awaited, so the setter
                 // returns before it completes.
-                Task.Run((Func<Task>)CheckOnlineStatusDispatcher);
+                Task.Run(CheckOnlineStatusDispatcher);
                 // Taken last, so IsChanged is false right after the model is set.
                 _lastProjectChangesTime = _project.LastChagnesTime;
             }

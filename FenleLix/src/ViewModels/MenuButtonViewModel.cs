@@ -76,8 +76,7 @@ namespace FenleLix.ViewModels
             get
             {
                 if(SmallImageBitmap == null) {  return null; }
-              var ret =  new BitmapToImageSourceConverter().Convert(SmallImageBitmap, null, null,System.Globalization.CultureInfo.CurrentCulture);
-                return ret as System.Windows.Media.ImageSource;
+                return new BitmapToImageSourceConverter().Convert(SmallImageBitmap, null, null,System.Globalization.CultureInfo.CurrentCulture) as System.Windows.Media.ImageSource;
 
             }
         }
@@ -92,8 +91,7 @@ namespace FenleLix.ViewModels
             get
             {
                 if (LargeImageBitmap == null) { return null; }
-                var ret = new BitmapToImageSourceConverter().Convert(LargeImageBitmap, null, null, System.Globalization.CultureInfo.CurrentCulture);
-                return ret as System.Windows.Media.ImageSource;
+                return new BitmapToImageSourceConverter().Convert(LargeImageBitmap, null, null, System.Globalization.CultureInfo.CurrentCulture) as System.Windows.Media.ImageSource;
 
             }
         }
@@ -101,7 +99,7 @@ namespace FenleLix.ViewModels
         /// Keeps the tooltip in step with whether the command can run with the button's parameter.
         /// </summary>
         protected void CommandOnCanExecuteChanged(object sender, EventArgs eventArgs) {
-            Tooltip = ((ICommand)Command).CanExecute(CommandParameter) ? EnabledTooltip: DisabledTooltip; }
+            Tooltip = Command.CanExecute(CommandParameter) ? EnabledTooltip: DisabledTooltip; }
 
         /// <summary>
         /// Called through the POCO ImplementINotifyPropertyChanging naming convention before
@@ -110,8 +108,8 @@ namespace FenleLix.ViewModels
         /// </summary>
         protected void OnCommandChanging(IDelegateCommand newValue)
         {
-            if (Command != null) { ((ICommand)Command).CanExecuteChanged -= CommandOnCanExecuteChanged; }
-            ((ICommand)newValue).CanExecuteChanged += CommandOnCanExecuteChanged;
+            if (Command != null) { Command.CanExecuteChanged -= CommandOnCanExecuteChanged; }
+            newValue.CanExecuteChanged += CommandOnCanExecuteChanged;
         }
     }
 }

@@ -100,7 +100,7 @@ namespace FenleLix.ViewModels
                 }
                 // OnlyOnRanToCompletion means a failed or cancelled check shows nothing, and since
                 // the exception stays on the task, the catch blocks below do not see it.
-                var task = CheckUpdates().ContinueWith(t =>
+                CheckUpdates().ContinueWith(t =>
                 {
                     // Each flag says whether its loader found updates; nothing is shown unless at
                     // least one is true.

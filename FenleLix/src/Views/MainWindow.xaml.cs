@@ -44,7 +44,7 @@ namespace FenleLix.Views
             foreach (var button in buttons.Where(b => !string.IsNullOrEmpty(b.KeyGesture)).Distinct())
             {
                 var gesture = (KeyGesture)new KeyGestureConverter().ConvertFromString(button.KeyGesture);
-                InputBindings.Add(new KeyBinding((ICommand)button.Command, gesture));
+                InputBindings.Add(new KeyBinding(button.Command, gesture));
             }
 
             ((INotifyPropertyChanged)viewModel).PropertyChanged += OnViewModelPropertyChanged;

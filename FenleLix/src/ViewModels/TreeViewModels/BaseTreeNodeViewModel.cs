@@ -13,8 +13,7 @@ namespace FenleLix.ViewModels.TreeViewModels
     {
         protected void OnPropertyChanged<T>(Expression<Func<T>> action)
         {
-            var propertyName = GetPropertyName(action);
-            OnPropertyChanged(propertyName);
+            OnPropertyChanged(GetPropertyName(action));
         }
 
         protected virtual void OnPropertyChanged(string propertyName)
@@ -35,8 +34,7 @@ namespace FenleLix.ViewModels.TreeViewModels
             // Only works for a member access such as () => Name; any other lambda body throws
             // InvalidCastException.
             var expression = (MemberExpression)action.Body;
-            string propertyName = expression.Member.Name;
-            return propertyName;
+            return expression.Member.Name;
         }
 
         protected virtual void OnValueChanged()

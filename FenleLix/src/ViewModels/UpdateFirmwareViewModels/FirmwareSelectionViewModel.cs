@@ -96,8 +96,7 @@ namespace FenleLix.ViewModels.UpdateFirmwareViewModels
         {
             // The filter is set before every dialog because the service may be shared.
             OpenFileDialogService.Filter = _fileService.FileFormatFilter;
-            var res = OpenFileDialogService.ShowDialog();
-            if (!res) return;
+            if (!OpenFileDialogService.ShowDialog()) return;
 
             // Case-insensitive compare against the extension including its dot, for example
             // ".bin"; the filter alone does not stop another file being typed in.
