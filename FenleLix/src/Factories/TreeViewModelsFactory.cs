@@ -92,13 +92,13 @@ namespace FenleLix.Factories
             {
                 var item = new ParameterViewModel(parameter, factory);
                 children.Add(item);
-                var card = (ImageSource)new BitmapToImageSourceConverter().Convert(Icons16Pixel.AddToMonitoringBackground, typeof(ImageSource), null, CultureInfo.CurrentCulture);
+                var icon = (ImageSource)new BitmapToImageSourceConverter().Convert(Icons16Pixel.AddToMonitoringBackground, typeof(ImageSource), null, CultureInfo.CurrentCulture);
                 // The command is enabled only when the parameter has communication parameters and
                 // the device is not offline; the lambda captures this loop's parameter and device.
                 item.ContextCommand.Add(new TreeContextCommand(MainResources.AddParameterToWatchTxt, string.Empty, new DelegateCommand(() =>
                 {
                     _addParameterAction(parameter, device);
-                }, () => parameter.CommunicationParameters != null && !(device.DeviceCommunication is DeviceOfflineCommunication)), card));
+                }, () => parameter.CommunicationParameters != null && !(device.DeviceCommunication is DeviceOfflineCommunication)), icon));
             }
 
             var result = new ParameterCatalogueViewModel(catalog, factory, children);

@@ -5,9 +5,9 @@ namespace FenleLix.Messages
     /// <summary>Cообщение о клике на устройстве ли по дереву параметров</summary>
     public class DeviceMouseClickMessage
     {
-        public DeviceMouseClickMessage(DeviceViewModel devices)
+        public DeviceMouseClickMessage(DeviceViewModel device)
         {
-            Device = devices;
+            Device = device;
         }
 
         public DeviceViewModel Device { get; }

@@ -26,11 +26,11 @@ namespace FenleLix.Tools
 		{
 			// Windows whose content is not a FrameworkElement, or whose DataContext does not
 			// implement IAllowCloseViewModel, always close.
-			var content = (AssociatedWindow.Content as System.Windows.FrameworkElement)?.DataContext as IAllowCloseViewModel;
-			if (content is null)
+			var viewModel = (AssociatedWindow.Content as System.Windows.FrameworkElement)?.DataContext as IAllowCloseViewModel;
+			if (viewModel is null)
 				return;
 
-			if (!content.AllowClose)
+			if (!viewModel.AllowClose)
 				e.Cancel = true;
 		}
 	}

@@ -204,7 +204,7 @@ namespace FenleLix.ViewModels
 			MousePressCommand = new DelegateCommand(() => Messenger.Default.Send(new DeviceMouseClickMessage(this)));
 		}
 
-        protected void OnDeviceOnlineStatusChanged(object sender, bool b)
+        protected void OnDeviceOnlineStatusChanged(object sender, bool isOnline)
         {
             this.RaisePropertyChanged(vm => vm.DeviceImage);
         }

@@ -17,7 +17,7 @@ namespace FenleLix.ViewModels
         /// Clears the whole selection, not just the locked devices, as soon as any selected device
         /// is locked.
         /// </summary>
-        private void WriteNodes()
+        private void ClearLockedSelection()
         {
             if (SelectedDevices != null && SelectedDevices.Any(dev => dev.IsLocked))
             {

@@ -467,7 +467,7 @@ namespace FenleLix.ViewModels
             PopupCancelCommand = new DelegateCommand(() =>
                                                          {
                                                              IsPasswordPopupOpen = false;
-                                                             WriteNodes();
+                                                             ClearLockedSelection();
                                                          });
 
             // Closing the popup, however it happens, re-evaluates the read, write and delete

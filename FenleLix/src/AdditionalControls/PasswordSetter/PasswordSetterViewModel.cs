@@ -100,9 +100,9 @@ namespace FenleLix.AdditionalControls.PasswordSetter
             // Disabled while devices are processed so the command cannot start a second pass;
             // re-enabled at the end.
             IsChangeAllowed = false;
-            var c = new CryptoService();
+            var cryptoService = new CryptoService();
             // The hash is computed once and shared, so every successful device gets the same key.
-            byte[] hash = c.GenerateHash(NewPassword);
+            byte[] hash = cryptoService.GenerateHash(NewPassword);
             var offlineDevices = new List<string>();
             var timeOutDevices = new List<string>();
             var cryptographicErrorDevices = new List<string>();

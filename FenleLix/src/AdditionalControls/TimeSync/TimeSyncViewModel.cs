@@ -450,11 +450,11 @@ namespace FenleLix.AdditionalControls.TimeSync
         private string AppendDevicesNames(IEnumerable<string> devices)
         {
             var sb = new StringBuilder();
-            foreach (string partName in devices)
+            foreach (string deviceName in devices)
             {
                 // Each name ends with a line break, so the built list always ends with a trailing
                 // newline; an empty list gives an empty string.
-                sb.AppendLine(string.Format("- {0}", partName));
+                sb.AppendLine(string.Format("- {0}", deviceName));
             }
             return sb.ToString();
         }

@@ -51,12 +51,12 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
             _dhcpController = dhcpController;
             // Materialised once so that First and Count do not enumerate the source again. An
             // empty sequence makes First throw.
-            var protocol = protocols as IDhcpConfigurableCommunication[] ?? protocols.ToArray();
-            Protocols = protocol;
+            var protocolArray = protocols as IDhcpConfigurableCommunication[] ?? protocols.ToArray();
+            Protocols = protocolArray;
             // Setting the protocol fills Channels, which selects the first channel and pushes a
             // config to the controller. Because of this, _dhcpController must be assigned before
             // this line.
-            SelectedProtocol = protocol.First();
+            SelectedProtocol = protocolArray.First();
             IsProtocolVisible = Protocols.Count() > 1 ? Visibility.Visible : Visibility.Collapsed;
             // _host is assigned only after the config has been pushed. UpdateConfig does not read
             // it, so this order works.
@@ -68,10 +68,10 @@ namespace FenleLix.ViewModels.AddDevicesViewModels
             _dhcpController.ServerStoped += OnDhcpControllerServerStoped;
         }
 
-        private void OnDhcpControllerServerStoped(object sender, string s)
+        private void OnDhcpControllerServerStoped(object sender, string otherServer)
         {
             Dispatcher.Invoke(() =>_host.SearchViewModel = 
-                new ErrorViewModel(string.Format(MainResources.DHCPServerConflictTxt, s)));
+                new ErrorViewModel(string.Format(MainResources.DHCPServerConflictTxt, otherServer)));
         }
 
         private void OnDhcpControllerConnectionLost(object sender, IPAddress ipAddress)

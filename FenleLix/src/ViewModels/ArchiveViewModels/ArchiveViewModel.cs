@@ -127,10 +127,10 @@ namespace FenleLix.ViewModels.ArchiveViewModels
 					// 2020-01-02T10 20 30.
 					var invalidChars = Path.GetInvalidFileNameChars().ToList();
 					invalidChars.Add(':');
-					var fin = Path.Combine(FolderService.ResultPath,
+					var filePath = Path.Combine(FolderService.ResultPath,
 						$"{archive.Source}_{DateTime.Now.ToString("s")}".ReplaceAll(invalidChars.ToArray(), " "));
 
-					File.WriteAllBytes($"{fin}.csv", archive.SerializeArchive());
+					File.WriteAllBytes($"{filePath}.csv", archive.SerializeArchive());
 
 					successDevices.Add(archive.Source);
 
@@ -207,14 +207,14 @@ namespace FenleLix.ViewModels.ArchiveViewModels
 		{
 			if (failed.Any())
 			{
-				var b = new StringBuilder();
+				var devicesTxt = new StringBuilder();
 
 				foreach (var fail in failed)
 				{
-					b.AppendLine(fail);
+					devicesTxt.AppendLine(fail);
 				}
 
-				var message = string.Format(Properties.MainResources.NotificationDevicesExceptionMessage, Properties.MainResources.ArchiveOperation, b);
+				var message = string.Format(Properties.MainResources.NotificationDevicesExceptionMessage, Properties.MainResources.ArchiveOperation, devicesTxt);
 
 				NotificationService.CreateCustomNotification(new NotificationViewModel(
 							Properties.MainResources.ArchiveErrorTitle, message)).ShowAsync();
@@ -222,28 +222,28 @@ namespace FenleLix.ViewModels.ArchiveViewModels
 
 			if (failedTimeout.Any())
 			{
-				var b = new StringBuilder();
+				var devicesTxt = new StringBuilder();
 
 				foreach (var fail in failedTimeout)
 				{
-					b.AppendLine(fail);
+					devicesTxt.AppendLine(fail);
 				}
 
 				NotificationService.CreateCustomNotification(new NotificationViewModel(
-							Properties.MainResources.ArchiveErrorTitle, $"{Properties.MainResources.NotificationDeviceTimeoutMessage}\n{Properties.MainResources.DeviceListColon}\n{b}")).ShowAsync();
+							Properties.MainResources.ArchiveErrorTitle, $"{Properties.MainResources.NotificationDeviceTimeoutMessage}\n{Properties.MainResources.DeviceListColon}\n{devicesTxt}")).ShowAsync();
 			}
 
 			if (failedOffline.Any())
 			{
-				var b = new StringBuilder();
+				var devicesTxt = new StringBuilder();
 
 				foreach (var fail in failedOffline)
 				{
-					b.AppendLine(fail);
+					devicesTxt.AppendLine(fail);
 				}
 
 				NotificationService.CreateCustomNotification(new NotificationViewModel(
-							Properties.MainResources.ArchiveErrorTitle, $"{Properties.MainResources.NotificationOffline}\n{Properties.MainResources.DeviceListColon}\n{b}")).ShowAsync();
+							Properties.MainResources.ArchiveErrorTitle, $"{Properties.MainResources.NotificationOffline}\n{Properties.MainResources.DeviceListColon}\n{devicesTxt}")).ShowAsync();
 			}
 		}
 	}
