@@ -28,15 +28,15 @@ namespace FenleLix.Classes
     public class WatchCommunication : IWatchableCommunication, IEquatable<IWatchableCommunication>
     {
         private readonly Device _device;
-        private readonly INotificationService _notficationService;
+        private readonly INotificationService _notificationService;
 
         public Guid Id { get; }
 
-        public WatchCommunication(Device device, INotificationService notficationService)
+        public WatchCommunication(Device device, INotificationService notificationService)
         {
             Id = device.Id;
             _device = device;
-            _notficationService = notficationService;
+            _notificationService = notificationService;
         }
 
         #region Properties
@@ -150,7 +150,7 @@ namespace FenleLix.Classes
                     // out of the write. Invoke blocks until each notice is queued.
                     foreach (var parameter in watchableParams.Where(par => par.IsValueError))
                     {
-                        Application.Current.Dispatcher.Invoke(() => _notficationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
+                        Application.Current.Dispatcher.Invoke(() => _notificationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
                                                                                               parameter.ErrorText, false))
                                                                 .ShowAsync());
                     }
@@ -169,7 +169,7 @@ namespace FenleLix.Classes
                     // One notice per failed parameter, all showing the same result Message.
                     foreach (var parameter in task.Result.FailedParameters)
                     {
-                        Application.Current.Dispatcher.Invoke(() => _notficationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed, task.Result.Message, false))
+                        Application.Current.Dispatcher.Invoke(() => _notificationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed, task.Result.Message, false))
                                                                .ShowAsync());
                     }
                 }
@@ -182,14 +182,14 @@ namespace FenleLix.Classes
             }
             catch (DeviceOfflineException ex)
             {
-                Application.Current.Dispatcher.Invoke(() => _notficationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
+                Application.Current.Dispatcher.Invoke(() => _notificationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
                                                                                       MainResources.NotificationDeviceOfflineMessage, false))
                                                         .ShowAsync());
                 Messenger.Default.Send(new DeviceOnlineStatusChangeMessage(ex.DeviceAddress, false));
             }
             catch (DeviceConflictException ex)
             {
-                Application.Current.Dispatcher.Invoke(() => _notficationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
+                Application.Current.Dispatcher.Invoke(() => _notificationService.CreateCustomNotification(new NotificationViewModel(MainResources.ValueChangeFailed,
                                                                                       MainResources.NotificationConflictMessage, false))
                                                         .ShowAsync());
                 Messenger.Default.Send(new DeviceConflictStatusChangeMessage(ex.DeviceAddress));

@@ -23,7 +23,7 @@ namespace FenleLix.Factories
     /// </summary>
     public class TreeViewModelsFactory
     {
-        private readonly ITypableValueFactory _typableFacory;
+        private readonly ITypableValueFactory _typableFactory;
         private readonly Action<Parameter, Device> _addParameterAction;
         /// <summary>
         /// Keyed by the Action delegate, so registering the same delegate again replaces its type
@@ -33,7 +33,7 @@ namespace FenleLix.Factories
 
         public TreeViewModelsFactory(ITypableValueFactory typableFactory, Action<Parameter, Device> addParameterAction, IEnumerable<Tuple<Action, Type>> commands)
         {
-            _typableFacory = typableFactory;
+            _typableFactory = typableFactory;
             _addParameterAction = addParameterAction;
             // A null or empty command list leaves the dictionary empty; commands can still be
             // added later with RegisterCommand.
@@ -52,7 +52,7 @@ namespace FenleLix.Factories
         /// </summary>
         public ParameterCatalogueViewModel ConstructTree(ParameterCatalogue rootCatalog, Device device, ITypableValueFactory typableFactory = null)
         {
-            return RecursiveCatalogCreation(rootCatalog, typableFactory ?? _typableFacory, device);
+            return RecursiveCatalogCreation(rootCatalog, typableFactory ?? _typableFactory, device);
         }
 
         public void RegisterCommand(Action command, Type type)

@@ -32,21 +32,21 @@ namespace FenleLix.ViewModels
     {
 		private readonly ITreeView _pluginView;
 		private bool _isBusy;
-		private readonly Device _deivce;
+		private readonly Device _device;
 	    private readonly List<MenuButtonViewModel> _devicePrivateCommands;
 	    private List<IStatus> DeviceStatuses { get; } = new List<IStatus>();
 
 		public System.Windows.Input.ICommand MousePressCommand { get; }
 
-		public Device Device => _deivce;
+		public Device Device => _device;
 
-	    public virtual string Name => _deivce.DeviceName;
+	    public virtual string Name => _device.DeviceName;
 
-	    public virtual string Address => string.IsNullOrWhiteSpace(_deivce.DeviceCommunication?.Address)
+	    public virtual string Address => string.IsNullOrWhiteSpace(_device.DeviceCommunication?.Address)
 				? string.Empty
-				: $"{MainResources.AddressTxt}: {_deivce.DeviceCommunication.Address}";
+				: $"{MainResources.AddressTxt}: {_device.DeviceCommunication.Address}";
 
-	    public string AdditionalInfo => _deivce.DeviceCommunication == null ? string.Empty : _deivce.DeviceCommunication.AdditionalInfo;
+	    public string AdditionalInfo => _device.DeviceCommunication == null ? string.Empty : _device.DeviceCommunication.AdditionalInfo;
 
 		public bool IsBusy
 		{
@@ -141,18 +141,18 @@ namespace FenleLix.ViewModels
 		/// </summary>
 		public DeviceViewModel(Device device)
 		{
-			_deivce = device;
+			_device = device;
 		}
 
 		public DeviceViewModel(Device device, ITreeView pluginView, TreeViewModelsFactory treeFactory, IEnumerable<List<MenuButtonViewModel>> additionalContextButtons = null)
 		{
-			_deivce = device;
+			_device = device;
 			_pluginView = pluginView;
 			// The parameter tree is built once from the root catalogue and shown as the single
 			// root node of the plugin view.
 			_pluginView.ViewModel.ShowRootTreeNodes(new ObservableCollection<ITreeNode>
 			{
-				treeFactory.ConstructTree(_deivce.RootParameterCatalogue, Device, null)
+				treeFactory.ConstructTree(_device.RootParameterCatalogue, Device, null)
 			}, false);
 			List<IStatus> statuses = new List<IStatus>();
 			// Statuses present at construction are seeded here; later changes arrive through the
@@ -185,9 +185,9 @@ namespace FenleLix.ViewModels
 			{
 				// Comparing against the current state avoids re-raising the device event when
 				// nothing changed.
-				if (message.Address != _deivce.DeviceCommunication.Address)
+				if (message.Address != _device.DeviceCommunication.Address)
 					return;
-				if (message.IsOnline != _deivce.IsDeviceOnline)
+				if (message.IsOnline != _device.IsDeviceOnline)
 					Application.Current.Dispatcher.Invoke(() => Device.IsDeviceOnline = message.IsOnline);
 			});
 
@@ -195,9 +195,9 @@ namespace FenleLix.ViewModels
 			// Device property elsewhere.
 			Messenger.Default.Register<DeviceConflictStatusChangeMessage>(this, message =>
 			{
-				if (message.Address != _deivce.DeviceCommunication.Address)
+				if (message.Address != _device.DeviceCommunication.Address)
 					return;
-				if (!_deivce.IsDeviceConflict)
+				if (!_device.IsDeviceConflict)
 					Application.Current.Dispatcher.Invoke(() => Device.IsDeviceConflict = true);
 			});
 

@@ -22,7 +22,7 @@ namespace FenleLix.ViewModels.TreeViewModels
     {
         private bool _isNodeExpanded;
 
-        private readonly AccessRights _accsessRights;
+        private readonly AccessRights _accessRights;
         private List<ITreeNode> _children;
         private Statuses _status;
         private readonly ObservableCollection<IContextCommand> _contextCommand = new ObservableCollection<IContextCommand>();
@@ -34,7 +34,7 @@ namespace FenleLix.ViewModels.TreeViewModels
             if (catalogue == null)
                 return;
 
-            _accsessRights = catalogue.AccessRights;
+            _accessRights = catalogue.AccessRights;
             Name = catalogue.Name;
             Children = new List<ITreeNode>();
             if (children != null)
@@ -105,7 +105,7 @@ namespace FenleLix.ViewModels.TreeViewModels
         {
             // Visibility depends only on having children and the catalogue's own rights, not on
             // whether any child is visible.
-            get { return !IsCollectionEmpty && !(_accsessRights == AccessRights.Hidden); }
+            get { return !IsCollectionEmpty && !(_accessRights == AccessRights.Hidden); }
         }
 
         public Statuses Status
