@@ -23,7 +23,7 @@ namespace FenleLix.Factories
     /// </summary>
     public class TreeViewModelsFactory
     {
-        private readonly ITypableValueFactory _typableFacory;
+        private readonly ITypableValueFactory _typableFactory;
         private readonly Action<Parameter, Device> _addParameterAction;
         /// <summary>
         /// Keyed by the Action delegate, so registering the same delegate again replaces its type
@@ -33,7 +33,7 @@ namespace FenleLix.Factories
 
         public TreeViewModelsFactory(ITypableValueFactory typableFactory, Action<Parameter, Device> addParameterAction, IEnumerable<Tuple<Action, Type>> commands)
         {
-            _typableFacory = typableFactory;
+            _typableFactory = typableFactory;
             _addParameterAction = addParameterAction;
             // A null or empty command list leaves the dictionary empty; commands can still be
             // added later with RegisterCommand.
@@ -52,7 +52,7 @@ namespace FenleLix.Factories
         /// </summary>
         public ParameterCatalogueViewModel ConstructTree(ParameterCatalogue rootCatalog, Device device, ITypableValueFactory typableFactory = null)
         {
-            return RecursiveCatalogCreation(rootCatalog, typableFactory ?? _typableFacory, device);
+            return RecursiveCatalogCreation(rootCatalog, typableFactory ?? _typableFactory, device);
         }
 
         public void RegisterCommand(Action command, Type type)
@@ -92,13 +92,13 @@ namespace FenleLix.Factories
             {
                 var item = new ParameterViewModel(parameter, factory);
                 children.Add(item);
-                var card = (ImageSource)new BitmapToImageSourceConverter().Convert(Icons16Pixel.AddToMonitoringBackground, typeof(ImageSource), null, CultureInfo.CurrentCulture);
+                var icon = (ImageSource)new BitmapToImageSourceConverter().Convert(Icons16Pixel.AddToMonitoringBackground, typeof(ImageSource), null, CultureInfo.CurrentCulture);
                 // The command is enabled only when the parameter has communication parameters and
                 // the device is not offline; the lambda captures this loop's parameter and device.
                 item.ContextCommand.Add(new TreeContextCommand(MainResources.AddParameterToWatchTxt, string.Empty, new DelegateCommand(() =>
                 {
                     _addParameterAction(parameter, device);
-                }, () => parameter.CommunicationParameters != null && !(device.DeviceCommunication is DeviceOfflineCommunication)), card));
+                }, () => parameter.CommunicationParameters != null && !(device.DeviceCommunication is DeviceOfflineCommunication)), icon));
             }
 
             var result = new ParameterCatalogueViewModel(catalog, factory, children);
