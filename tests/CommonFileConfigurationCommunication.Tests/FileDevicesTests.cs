@@ -169,7 +169,7 @@ namespace CommonFileConfigurationCommunication.Tests
 		}
 
 		/// <summary>
-		/// The plug-in (005) as the program has it, without the WPF views that its constructor builds:
+		/// The plug-in (FileConfigurationCommunication) as the program has it, without the WPF views that its constructor builds:
 		/// the line settings come from its view model (9600 8N1 and the address given).
 		/// </summary>
 		private static MainCommunication Plugin(int address)
@@ -209,7 +209,7 @@ namespace CommonFileConfigurationCommunication.Tests
 		[Fact]
 		public void ModbusDeviceKeepsItsLineWhereConflictResolutionLooksForIt()
 		{
-			// 005's GetChannel takes the conflicting device's port from its first service that needs the line.
+			// The plug-in's GetChannel takes the conflicting device's port from its first service that needs the line.
 			var settings = new SerialPortDeviceCommunicationSettings("1", 9600, Parity.None, 8, StopBits.One, "COM3");
 			var device = DeviceFactory.CreateDevice(ConfigurationReader.ReadConfiguration(ConfigurationPath("ModulesAI", "AI-4")), settings, null);
 
